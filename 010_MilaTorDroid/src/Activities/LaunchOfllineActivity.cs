@@ -1,0 +1,29 @@
+using Android.App;
+using Android.Content;
+using MilaTor.Models;
+using MilaTor.Scripts;
+using Newtonsoft.Json;
+using System;
+
+namespace MilaTor.Droid.Activities
+{
+    internal class LaunchOfllineActivity : ILaunchOfflineContent
+    {
+        public static CourseItem _item;
+        public void LaunchActivityInAndroid(CourseItem courseItem)
+        {
+            try
+            {
+                var activity = Application.Context;
+                var intent = new Intent(activity, typeof(WebViewActivity));
+                intent.PutExtra("data", JsonConvert.SerializeObject(courseItem));
+                intent.AddFlags(ActivityFlags.NewTask);
+                activity.StartActivity(intent);
+            }
+            catch (Exception exc)
+            {
+                Console.WriteLine("\tERROR: " + exc.Message);
+            }
+        }
+    }
+}

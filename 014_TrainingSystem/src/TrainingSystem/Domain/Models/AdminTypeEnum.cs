@@ -1,0 +1,12 @@
+namespace TrainingSystem.Domain.Models
+{
+    /// <summary>
+    /// Unspecified is the default value, zero.
+    /// </summary>
+    public enum AdminTypeEnum
+    {
+        Unspecified,
+        FullAdmin,
+        ReportOnly
+    }
+}

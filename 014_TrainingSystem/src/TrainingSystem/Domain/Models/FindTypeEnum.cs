@@ -1,0 +1,16 @@
+namespace TrainingSystem.Domain.Models
+{
+    using System.Runtime.Serialization;
+    
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("NJsonSchema", "10.1.7.0 (Newtonsoft.Json v11.0.0.0)")]
+    public enum FindTypeEnum
+    {
+        
+        [System.Runtime.Serialization.EnumMemberAttribute(Value="AND")]
+        AND = 0,
+        
+        [System.Runtime.Serialization.EnumMemberAttribute(Value="OR")]
+        OR = 1,
+    }
+}
