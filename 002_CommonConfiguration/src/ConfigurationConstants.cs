@@ -34,7 +34,9 @@ namespace Common.Configuration
             Staging = 10,
             MobileStage = 11,
             Production = 12,
-            MobileProduction = 13
+            MobileProduction = 13,
+            PROD, LOCALDEV, STAGING, TEST, DEMO, DEV, LOCAL,
+            cicd, dev, localdev, qa, qa_docker, production, production_docker
         }
         public enum FeaturetoggleSettingEnum
         {
@@ -45,7 +47,9 @@ namespace Common.Configuration
         public enum HealthCheckEnum
         {
             Pass = 0,
-            Fail = 1
+            Fail = 1,
+            Ok = Pass, Good = Pass, GOOD = Pass, HEALTHY = Pass, Success = Pass,
+            Bad = Fail, ERROR = Fail, UNHEALTHY = Fail, Failure = Fail
         }
 
         private static IServiceProvider theDI = null;

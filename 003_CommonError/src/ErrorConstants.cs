@@ -17,7 +17,8 @@ namespace Common.Error
         {
             FAILURE = 0,
             SUCCESS = 1,
-            EXIT = 2
+            EXIT = 2,
+            Fatal = 3
         }
     }
 }

@@ -15,7 +15,9 @@ namespace Common.Service
 		{
 			SUCCESS ,
 			FAILURE ,
-			FATAL
+			FATAL,
+			Ok = SUCCESS, OK = SUCCESS, Success = SUCCESS, Successful = SUCCESS,
+			Error = FAILURE
 		};
 
 		private static ILogger theLog;

@@ -190,12 +190,12 @@ namespace Common.Utility
             var fileName = string.Format(".{0}EnvVars.txt", Path.DirectorySeparatorChar);
             Console.WriteLine("Environmental Variables written to: " + fileName);
 
-            if (File.Exists(fileName))
+            if (System.IO.File.Exists(fileName))
             {
-                File.Delete(fileName);
+                System.IO.File.Delete(fileName);
             }
 
-            using (var fs = File.OpenWrite(fileName))
+            using (var fs = System.IO.File.OpenWrite(fileName))
             using (var sw = new StreamWriter(fs))
             {
                 foreach(var key in envVarsDict.Keys)

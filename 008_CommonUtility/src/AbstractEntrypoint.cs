@@ -1,5 +1,7 @@
 using Common.Error;
 using Common.Utility.Exceptions;
+using Common.Configuration;
+using Common.Utility.Interfaces;
 using System;
 using System.Collections.Generic;
 using System.Security.Cryptography;

@@ -1,7 +1,7 @@
 using Common.Configuration.Exceptions;
 using Common.Configuration.Interfaces;
 using Common.Error;
-using Microsoft.AspNetCore.Hosting;
+using Microsoft.Extensions.Hosting;
 using System;
 
 namespace Common.Configuration.ConfigurationDiscovery
@@ -11,12 +11,12 @@ namespace Common.Configuration.ConfigurationDiscovery
     /// </summary>
     public class DotNetCoreConfig : IConfigurationDiscovery
     {
-        private IHostingEnvironment environment;
+        private IHostEnvironment environment;
 
         /// <summary>
         /// Constructor will use the DI to get SDI.
         /// </summary>
-        public DotNetCoreConfig(IHostingEnvironment environment)
+        public DotNetCoreConfig(IHostEnvironment environment)
         {
             this.environment = environment;
             ValidateArgs();

@@ -23,12 +23,12 @@ namespace Common.Configuration.ConfigurationDiscovery
         {
             // This is a fixed Windows path, so the discovery only succeeds on hosts that have this
             // file. Elsewhere it throws, which MultiConfig treats as a skip.
-            if (!File.Exists("C:\\Program Files\\Amazon\\ElasticBeanstalk\\config\\containerconfiguration"))
+            if (!System.IO.File.Exists("C:\\Program Files\\Amazon\\ElasticBeanstalk\\config\\containerconfiguration"))
             {
                 throw new DiscoveryException("The containerconfiguration does not exist.");
             }
 
-            var json = JObject.Parse(File.ReadAllText("C:\\Program Files\\Amazon\\ElasticBeanstalk\\config\\containerconfiguration"));
+            var json = JObject.Parse(System.IO.File.ReadAllText("C:\\Program Files\\Amazon\\ElasticBeanstalk\\config\\containerconfiguration"));
             if (json == null)
             {
                 throw new DiscoveryException("The containerconfiguration file could not be parsed.");

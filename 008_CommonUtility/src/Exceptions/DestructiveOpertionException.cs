@@ -1,5 +1,4 @@
 using Common.Error.Exceptions;
-using Common.Error.ExceptionWrapping;
 using System;
 using System.Collections.Generic;
 

@@ -1,0 +1,26 @@
+using System;
+using System.Reflection;
+using Microsoft.Extensions.Logging;
+using static Common.Configuration.ConfigurationConstants;
+
+namespace Common.Utility.Versioning
+{
+    public class VersionInfo
+    {
+        public VersionInfo(ConfigurationEnum configuration, string system, LogLevel logLevel)
+        {
+            Configuration = configuration;
+            System = system;
+            LogLevel = logLevel;
+            var assembly = GetType().Assembly;
+            VersionString = assembly.GetCustomAttribute<AssemblyInformationalVersionAttribute>()?.InformationalVersion ?? assembly.GetName().Version.ToString();
+            CreateDateTime = string.IsNullOrEmpty(assembly.Location) ? DateTime.UtcNow : global::System.IO.File.GetLastWriteTimeUtc(assembly.Location);
+        }
+
+        public ConfigurationEnum Configuration { get; }
+        public string System { get; }
+        public LogLevel LogLevel { get; }
+        public string VersionString { get; }
+        public DateTime CreateDateTime { get; }
+    }
+}
