@@ -130,7 +130,7 @@ namespace TrainingServer
                         ["access_token"] = token,
                         ["expires_in"] = 3600,
                         ["token_type"] = "Bearer",
-                        ["scope"] = (string)form["scope"]
+                        ["scope"] = (string)form["scope"] ?? ""
                     });
                 }
             });
@@ -561,7 +561,7 @@ namespace TrainingServer
 
         static IEnumerable<JObject> MyConversations(HttpContext c)
             => ((JArray)Data["conversations"]).Cast<JObject>().Where(x => Str(x, "studentId") == Str(Me(c), "id"))
-                .OrderByDescending(x => Str(x, "dateSubmitted"), StringComparer.Ordinal);
+                .OrderByDescending(x => DateTimeOffset.TryParse(Str(x, "dateSubmitted"), CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal, out var d) ? d : DateTimeOffset.MinValue);
 
         // The coordinators of the user's site.
         static IEnumerable<JObject> MyCoordinators(HttpContext c)
