@@ -13,7 +13,7 @@ namespace TrainingSystem.Domain.Services.Training
 	using Common.File.Service.Interfaces;
 	using Common.File.Service.Model;
 	using Common.Service;
-	using Common.Service.Constants;
+	using static Common.Service.Constants;
 	using Common.Service.Interfaces;
 	using TrainingSystem.Domain.Models;
 	using TrainingSystem.Domain.Services.Training.Repository.Interfaces;
@@ -699,6 +699,8 @@ namespace TrainingSystem.Domain.Services.Training
 		public bool UseRepository( [ValidatedNotNull] ITrainingRepository trainingRepositoryToCheck, AuthUser userToCheck = null )
 		{
 			bool ret = trainingRepositoryToCheck.RepositoryDatasource == TrainingServiceConstants.RepositoryDatasourceEnum.NotApplicable;
+			// The mobile and live-data repositories pass the call to the server, which picks the tables for the user itself.
+			ret = ret || trainingRepositoryToCheck.RepositoryDatasource == TrainingServiceConstants.RepositoryDatasourceEnum.Mobile || trainingRepositoryToCheck.RepositoryDatasource == TrainingServiceConstants.RepositoryDatasourceEnum.LiveData;
 
 			if ( !ret )
 			{

@@ -21,7 +21,9 @@ namespace TrainingSystem.Domain.Services.Training
         {
             NotApplicable = 0,
             LegacyDB = 1,
-            NewDB = 2
+            NewDB = 2,
+            LiveData = 3,
+            Mobile = 4
         }
 
         public const int DEFAULT_CACHE_TIMEOUT_IN_SECONDS = 10;

@@ -532,9 +532,9 @@ namespace TrainingSystem.Domain.Services.User
                     // Send the SMS.
                     if (foundUsers.First().HasAttribute(UserAttributeEnum.CellPhoneNumber) &&
                         (
-                            messageContext == NotificationConstants.MessageContextTypeEnum.ForgotPassword
+                            messageContext == NotificationConstants.MessageContextTypeEnum.PasswordReset
                         ||
-                            messageContext == NotificationConstants.MessageContextTypeEnum.ForgotUsername
+                            messageContext == NotificationConstants.MessageContextTypeEnum.ForgotUserName
                         ))
                     {
                         await _notification.NotifyAsync<AuthUser>(CreateNotificationRequest(foundUsers.First(), messageContext, 
@@ -572,7 +572,7 @@ namespace TrainingSystem.Domain.Services.User
             });
 
             // Do some basic checking to ensure enough info is supplied.
-            if (messageContext == NotificationConstants.MessageContextTypeEnum.ForgotPassword)
+            if (messageContext == NotificationConstants.MessageContextTypeEnum.PasswordReset)
             {
                 // The checks short-circuit, so a user name alone is enough and later validators do
                 // not run or add errors.
@@ -887,6 +887,9 @@ namespace TrainingSystem.Domain.Services.User
                 // for it and GetCurrentUser is never called on this path.
                 return true;
             }
+
+            // A REST repository passes the call to the server, which picks the tables for the user itself.
+            if (userRepositoryToCheck.RepositoryDatasource == UserServiceConstants.RepositoryDatasourceEnum.Rest) return true;
 
             // Get the current user id if not set.
             if (string.IsNullOrWhiteSpace(userIdToCheck))

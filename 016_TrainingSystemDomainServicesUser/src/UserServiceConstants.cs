@@ -73,7 +73,11 @@ namespace TrainingSystem.Domain.Services.User
             /// <summary>
             /// The security token server client.
             /// </summary>
-            SecurityTokenServer
+            SecurityTokenServer,
+            /// <summary>
+            /// The mobile training app's client id.
+            /// </summary>
+            training
         }
 
         #endregion
@@ -91,7 +95,11 @@ namespace TrainingSystem.Domain.Services.User
             /// <summary>
             /// The training web API setup training scope. Corresponds to ApiScopeConstants.TrainingWebApi.SetupTraining.
             /// </summary>
-            TrainingWebapi_SetupTraining
+            TrainingWebapi_SetupTraining,
+            /// <summary>
+            /// The scope the mobile training app asks for.
+            /// </summary>
+            training
         }
 
         #endregion
@@ -191,7 +199,11 @@ namespace TrainingSystem.Domain.Services.User
             /// <summary>
             /// New DB repository.
             /// </summary>
-            NewDB
+            NewDB,
+            /// <summary>
+            /// REST web service repository; the server behind it picks the tables.
+            /// </summary>
+            Rest
         }
 
         #endregion

@@ -6,7 +6,6 @@ using static Common.Configuration.ConfigurationConstants;
 using TrainingSystem.Domain.Models;
 using static TrainingSystem.Domain.Services.Training.TrainingServiceConstants;
 using static Common.Cache.CacheConstants;
-using Common.FileService;
 
 namespace TrainingSystem.Domain.Services.Training.Repository.Interfaces
 {

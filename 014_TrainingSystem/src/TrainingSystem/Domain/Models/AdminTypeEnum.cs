@@ -7,6 +7,8 @@ namespace TrainingSystem.Domain.Models
     {
         Unspecified,
         FullAdmin,
-        ReportOnly
+        ReportOnly,
+        Global,
+        Staff
     }
 }

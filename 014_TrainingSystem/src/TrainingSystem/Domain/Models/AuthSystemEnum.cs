@@ -18,5 +18,8 @@ namespace TrainingSystem.Domain.Models
         
         [System.Runtime.Serialization.EnumMemberAttribute(Value="Cognito")]
         Cognito = 3,
+        
+        [System.Runtime.Serialization.EnumMemberAttribute(Value="Authentication")]
+        Authentication = 4,
     }
 }

@@ -42,5 +42,14 @@ namespace TrainingSystem.Domain.Models
         
         [System.Runtime.Serialization.EnumMemberAttribute(Value="LearnerId")]
         LearnerId = 11,
+        
+        [System.Runtime.Serialization.EnumMemberAttribute(Value="UserId")]
+        UserId = 12,
+        
+        [System.Runtime.Serialization.EnumMemberAttribute(Value="BusinessMembershipApp")]
+        BusinessMembershipApp = 13,
+        
+        [System.Runtime.Serialization.EnumMemberAttribute(Value="CompanyNumber")]
+        CompanyNumber = 14,
     }
 }

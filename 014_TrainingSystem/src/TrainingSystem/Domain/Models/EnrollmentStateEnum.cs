@@ -27,5 +27,10 @@ namespace TrainingSystem.Domain.Models
         
         [System.Runtime.Serialization.EnumMemberAttribute(Value="all")]
         All = 6,
+        
+        [System.Runtime.Serialization.EnumMemberAttribute(Value="both")]
+        Both = 7,
+        
+        COMPLETED = Completed, PENDING = Active, InProcessOrNotStarted = Active, InProgress = Started, Any = All,
     }
 }

@@ -12,5 +12,16 @@ namespace TrainingSystem.Domain.Models
         
         [System.Runtime.Serialization.EnumMemberAttribute(Value="OR")]
         OR = 1,
+        
+        [System.Runtime.Serialization.EnumMemberAttribute(Value="StartsWith")]
+        StartsWith = 2,
+        
+        [System.Runtime.Serialization.EnumMemberAttribute(Value="Exact")]
+        Exact = 3,
+        
+        [System.Runtime.Serialization.EnumMemberAttribute(Value="USERID")]
+        USERID = 4,
+        
+        And = AND, Or = OR, BeginsWith = StartsWith, Starting = StartsWith, EqualTo = Exact,
     }
 }

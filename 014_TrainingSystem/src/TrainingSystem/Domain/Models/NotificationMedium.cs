@@ -12,5 +12,7 @@ namespace TrainingSystem.Domain.Models
         
         [System.Runtime.Serialization.EnumMemberAttribute(Value="SMS")]
         SMS = 1,
+        
+        Phone = SMS,
     }
 }

@@ -15,5 +15,10 @@ namespace TrainingSystem.Domain.Models
         
         [System.Runtime.Serialization.EnumMemberAttribute(Value="HomePhoneNumber")]
         HomePhoneNumber = 2,
+        
+        [System.Runtime.Serialization.EnumMemberAttribute(Value="BusinessPhoneNumber")]
+        BusinessPhoneNumber = 3,
+        
+        Home_Phone = HomePhoneNumber, Work_Email = Email, Work_Phone = BusinessPhoneNumber,
     }
 }

@@ -1,0 +1,6 @@
+namespace TrainingSystem.Domain.Models
+{
+    public partial class GlobalCourseDistribution
+    {
+    }
+}
