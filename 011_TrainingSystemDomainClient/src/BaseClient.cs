@@ -1,7 +1,15 @@
 using Common.Configuration;
 using Common.Error;
 using Microsoft.Extensions.DependencyInjection;
+using Newtonsoft.Json;
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
 using System.Net.Http;
+using System.Reflection;
+using System.Runtime.Serialization;
+using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -34,6 +42,64 @@ namespace TrainingSystem.Domain.Client
             });
 
             return Task.FromResult(ret);
+        }
+
+        /// <summary>
+        ///     Sends one request: the body (if any) as JSON, JSON accepted.
+        /// </summary>
+        protected Task<HttpResponseMessage> SendRequestAsync(HttpClient client, HttpMethod method, string url, object body, CancellationToken cancellationToken)
+        {
+            var request = new HttpRequestMessage(method, new Uri(url, UriKind.RelativeOrAbsolute));
+            if (body != null)
+            {
+                request.Content = new StringContent(JsonConvert.SerializeObject(body), Encoding.UTF8, "application/json");
+            }
+            request.Headers.Accept.Add(System.Net.Http.Headers.MediaTypeWithQualityHeaderValue.Parse("application/json"));
+
+            return client.SendAsync(request, HttpCompletionOption.ResponseContentRead, cancellationToken);
+        }
+
+        /// <summary>
+        ///     Sends one request and reads the JSON answer. The declared status code and 204 (no content,
+        ///     giving the default) are accepted; any other status code throws <seealso cref="ApiException"/>.
+        /// </summary>
+        protected async Task<TResult> SendAsync<TResult>(HttpClient client, HttpMethod method, string url, object body, int expectedStatus, CancellationToken cancellationToken)
+        {
+            using (var response = await SendRequestAsync(client, method, url, body, cancellationToken).ConfigureAwait(false))
+            {
+                var headers = response.Headers.Concat(response.Content.Headers).ToDictionary(h => h.Key, h => h.Value);
+                var status = (int)response.StatusCode;
+                var responseText = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+
+                if (status != expectedStatus && status != 204)
+                {
+                    throw new ApiException("The HTTP status code of the response was not expected (" + status + ").", status, responseText, headers, null);
+                }
+
+                try
+                {
+                    return string.IsNullOrEmpty(responseText) ? default(TResult) : JsonConvert.DeserializeObject<TResult>(responseText);
+                }
+                catch (JsonException exception)
+                {
+                    throw new ApiException("Could not deserialize the response body string as " + typeof(TResult).FullName + ".", status, responseText, headers, exception);
+                }
+            }
+        }
+
+        /// <summary>
+        ///     A path or query value as text: enum members by their EnumMember value (else their name),
+        ///     everything else in the invariant culture; escaped for the URL.
+        /// </summary>
+        protected string ConvertToString(object value)
+        {
+            var text = Convert.ToString(value, CultureInfo.InvariantCulture);
+            if (value is Enum)
+            {
+                var attribute = value.GetType().GetField(text)?.GetCustomAttribute<EnumMemberAttribute>();
+                text = attribute?.Value ?? text;
+            }
+            return Uri.EscapeDataString(text ?? "");
         }
 
         #endregion Protected Methods

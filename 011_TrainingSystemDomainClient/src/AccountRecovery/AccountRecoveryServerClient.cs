@@ -1,0 +1,61 @@
+//----------------------
+// Written by hand in the shape of the NSwag v13.2.5.0 clients (clientBaseClass BaseClient,
+// useHttpClientCreationMethod, exceptionClass ApiException): the repository has no OpenAPI document
+// to generate from. Routes are {BaseUrl}/{Action}, values in the query.
+//----------------------
+
+using Common.Configuration;
+using Microsoft.Extensions.DependencyInjection;
+using System.Net.Http;
+using System.Threading;
+using System.Threading.Tasks;
+using TrainingSystem.Domain.Client.TokenConstruction.Interfaces;
+using TrainingSystem.Domain.Models;
+
+namespace TrainingSystem.Domain.Client.AccountRecovery
+{
+    /// <summary>
+    /// The account recovery client. Each request carries the client credentials token.
+    /// </summary>
+    public partial class AccountRecoveryServerClient : BaseClient, IAccountRecoveryServerClient
+    {
+        public AccountRecoveryServerClient(string baseUrl)
+        {
+            BaseUrl = baseUrl;
+        }
+
+        public string BaseUrl { get; set; }
+
+        /// <summary>
+        /// The token builder registered in DI (a singleton).
+        /// </summary>
+        public ITokenBuilder TokenBuilder => ConfigurationConstants.DI.GetService<ITokenBuilder>();
+
+        private async Task<TResult> SendAsync<TResult>(HttpMethod method, string path, object body, int expectedStatus, CancellationToken cancellationToken)
+        {
+            var client_ = await CreateHttpClientAsync(cancellationToken).ConfigureAwait(false);
+            await TokenBuilder.UpdateAndSetClientTokenAsync(client_).ConfigureAwait(false);
+            return await SendAsync<TResult>(client_, method, BaseUrl.TrimEnd('/') + path, body, expectedStatus, cancellationToken).ConfigureAwait(false);
+        }
+
+        public Task<AuthUserRedactedIdentity> FindRedactedUserAsync(string searchInfo) => FindRedactedUserAsync(searchInfo, CancellationToken.None);
+
+        public Task<AuthUserRedactedIdentity> FindRedactedUserAsync(string searchInfo, CancellationToken cancellationToken)
+            => SendAsync<AuthUserRedactedIdentity>(HttpMethod.Get, "/FindRedactedUser?searchInfo=" + ConvertToString(searchInfo), null, 200, cancellationToken);
+
+        public Task GeneratePinAsync(string userId, NotificationMedium notificationMedium) => GeneratePinAsync(userId, notificationMedium, CancellationToken.None);
+
+        public Task GeneratePinAsync(string userId, NotificationMedium notificationMedium, CancellationToken cancellationToken)
+            => SendAsync<object>(HttpMethod.Post, "/GeneratePin?userId=" + ConvertToString(userId) + "&notificationMedium=" + ConvertToString(notificationMedium), null, 200, cancellationToken);
+
+        public Task ForgotUsernameAsync(string email) => ForgotUsernameAsync(email, CancellationToken.None);
+
+        public Task ForgotUsernameAsync(string email, CancellationToken cancellationToken)
+            => SendAsync<object>(HttpMethod.Post, "/ForgotUsername?email=" + ConvertToString(email), null, 200, cancellationToken);
+
+        public Task SetPasswordAsync(ChangePasswordRequest body) => SetPasswordAsync(body, CancellationToken.None);
+
+        public Task SetPasswordAsync(ChangePasswordRequest body, CancellationToken cancellationToken)
+            => SendAsync<object>(HttpMethod.Post, "/SetPassword", body, 200, cancellationToken);
+    }
+}
