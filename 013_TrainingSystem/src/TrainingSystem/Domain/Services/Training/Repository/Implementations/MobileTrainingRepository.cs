@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using TrainingSystem.Domain.Models;
 using TrainingSystem.Domain.Services.Training;
 using TrainingSystem.Domain.Services.Training.Repository.Interfaces;
-using TrainingSystem.Domain.Services.Training.Repository.Implementations.Proxies;
 using Common.Cache.Interfaces;
 using Common.Configuration;
 using Common.Error.Exceptions;
@@ -172,9 +171,9 @@ namespace TrainingSystem.Domain.Services.Training.Repository.Implementations
 
             return ret;
         }        
-        public async Task<Configuration.ConfigurationConstants.HealthCheckEnum> HealthCheckAsync()
+        public async Task<ConfigurationConstants.HealthCheckEnum> HealthCheckAsync()
         {
-            Configuration.ConfigurationConstants.HealthCheckEnum ret = Configuration.ConfigurationConstants.HealthCheckEnum.Bad;
+            ConfigurationConstants.HealthCheckEnum ret = ConfigurationConstants.HealthCheckEnum.Bad;
             try
             {
                 ret = await _passThruApiRepo.HealthCheckAsync().ConfigureAwait(false);
@@ -184,7 +183,7 @@ namespace TrainingSystem.Domain.Services.Training.Repository.Implementations
                 // HealthCheckEnum is a value type, so it is wrapped in a RefConverter to satisfy
                 // the class constraint; with no key this call always throws, so Value is never
                 // read.
-                ret = HandleError<RefConverter<Configuration.ConfigurationConstants.HealthCheckEnum>>(x).Value;
+                ret = HandleError<RefConverter<ConfigurationConstants.HealthCheckEnum>>(x).Value;
             }
 
             return ret;

@@ -11,7 +11,7 @@ using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
 using TrainingSystem.Domain.Services.Training.Repository.Implementations.Interfaces;
-using TrainingSystem.Domain.Services.Training.Repository.Proxies;
+using TrainingSystem.Domain.Models;
 using static TrainingSystem.Domain.Services.Training.TrainingServiceConstants;
 using static Microsoft.Extensions.DependencyInjection.ServiceProviderServiceExtensions;
 using static Microsoft.Extensions.Logging.LoggerExtensions;

@@ -72,7 +72,7 @@ namespace TrainingSystem.Domain.Services.Training.Repository.Implementations
 
         public async Task<IEnumerable<CourseValue>> GetCourseValuesAsync(string courseid, int siteId)
         {
-            var r = await _client.GetCourseValuesAsync(ContentTypeEnum.COURSE, courseid).ConfigureAwait(false);
+            var r = await _client.GetCourseValuesAsync(ContentTypeEnum.Course, courseid).ConfigureAwait(false);
 
             return CheckResult(r, "No course values for courseType: courseId: " + courseid + ".");
         }
@@ -246,6 +246,41 @@ namespace TrainingSystem.Domain.Services.Training.Repository.Implementations
 
             return ret;
         }
+
+        #region unimplemented 
+        public Task<bool> UpdateGlobalCourse(GlobalCourse course)
+        {
+            throw new System.NotImplementedException();
+        }
+        public Task<GlobalCourse> GetGlobalCourse(string courseId)
+        {
+            throw new System.NotImplementedException();
+        }
+        public Task<bool> DeleteGlobalCourse(string courseId)
+        {
+            throw new System.NotImplementedException();
+
+        }
+        public Task<bool> PublishGlobalCourse(Models.GlobalCourse course, IEnumerable<GlobalCourseDistribution> toPublish)
+        {
+            throw new System.NotImplementedException();
+        }
+
+        public Task<string> CreateGlobalCourse(GlobalCourse course)
+        {
+            throw new System.NotImplementedException();
+        }
+
+        public Task<IEnumerable<GlobalCourse>> GetGlobalCourses()
+        {
+            throw new System.NotImplementedException();
+        }
+
+        public Task<bool> UpdateAccountInformation(Models.AccountInformation accountInformation, string ownerId)
+        {
+            throw new System.NotImplementedException();
+        }
+        #endregion
 
         #region tv methods
         public async Task<GuideInfoCollectionReource> GetGuideInfoAsync()

@@ -1,11 +1,9 @@
 using Common.Cache.Interfaces;
 using Common.Configuration;
-using Common.Configuration.FileTypes;
 using Common.Error;
 using Common.Error.Exceptions;
 using Common.Notification;
 using Common.Utility;
-using Common.Utility.TypeExtensions;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -14,7 +12,7 @@ using System.Text;
 using System.Threading.Tasks;
 using TrainingSystem.Domain.Models;
 using TrainingSystem.Domain.Services.User.Repository.Interfaces;
-using TrainingSystem.Domain.Services.User.UserServiceConstants;
+using static TrainingSystem.Domain.Services.User.UserServiceConstants;
 
 
 

@@ -1,10 +1,8 @@
 using Common.Configuration;
-using Common.Configuration.FileTypes;
 using Common.Error;
 using Common.Error.Exceptions;
 using Common.Notification;
 using Common.Utility;
-using Common.Utility.TypeExtensions;
 using Microsoft.Extensions.DependencyInjection;
 using System;
 using System.Collections.Generic;
@@ -12,14 +10,11 @@ using System.Linq;
 using System.Threading.Tasks;
 using TrainingSystem.Domain.Client;
 using TrainingSystem.Domain.Client.AccountRecovery;
-using TrainingSystem.Domain.Client.MessageQueue;
-using TrainingSystem.Domain.Client.StatesCities;
-using TrainingSystem.Domain.Client.SystemCommon;
 using TrainingSystem.Domain.Client.TokenConstruction.Interfaces;
 using TrainingSystem.Domain.Client.User;
 using TrainingSystem.Domain.Models;
 using TrainingSystem.Domain.Services.User.Repository.Interfaces;
-using TrainingSystem.Domain.Services.User.UserServiceConstants;
+using static TrainingSystem.Domain.Services.User.UserServiceConstants;
 
 namespace TrainingSystem.Domain.Services.User.Repository.Implementations
 {
