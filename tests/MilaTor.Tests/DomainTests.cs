@@ -1,0 +1,138 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Reflection;
+using System.Threading.Tasks;
+using Common.Cache.Implementations;
+using Common.Configuration;
+using Common.Error.Exceptions;
+using Microsoft.Extensions.DependencyInjection;
+using Newtonsoft.Json;
+using SQLite;
+using TrainingSystem.Domain.Client.TokenConstruction.Interfaces;
+using TrainingSystem.Domain.Models;
+using TrainingSystem.Domain.Services.Training;
+using TrainingSystem.Domain.Services.Training.Repository.Implementations;
+using TrainingSystem.Domain.Services.Training.Repository.Interfaces;
+using TrainingSystem.Domain.Services.User;
+using Xunit;
+
+namespace MilaTor.Tests
+{
+    [Collection("server")]
+    public class DomainTests
+    {
+        readonly ServerFixture _fixture;
+        public DomainTests(ServerFixture fixture) { _fixture = fixture; }
+
+        [Fact]
+        public void AuthUser_attributes_and_claims_survive_the_json_cache()
+        {
+            var user = new AuthUser
+            {
+                Id = "SiteId:6|StudentId:6001",
+                Claims = new List<AuthClaim> { new AuthClaim { Name = "siteid", Value = "6" }, new AuthClaim { Name = "UserTypeClaim", Value = "AdminTrainingUser" } }
+            };
+            user.AddOrReplaceAttributeValue(UserAttributeEnum.Email, "old@example.com");
+            user.AddOrReplaceAttributeValue(UserAttributeEnum.Email, "bob@example.com");
+            user.AddOrReplaceAttributeValue(UserAttributeEnum.CellPhoneNumber, "");
+
+            var copy = JsonConvert.DeserializeObject<AuthUser>(JsonConvert.SerializeObject(user));
+
+            Assert.Equal("bob@example.com", copy.AttributeValue(UserAttributeEnum.Email));
+            Assert.False(copy.HasAttribute(UserAttributeEnum.CellPhoneNumber));
+            Assert.Null(copy.AttributeValue(UserAttributeEnum.HomePhoneNumber));
+            Assert.Equal(6, copy.GetClaimSiteId());
+            Assert.True(copy.IsAdminTrainer);
+            Assert.Equal(0, new AuthUser().GetClaimSiteId());
+        }
+
+        [Fact]
+        public void Services_refuse_a_missing_user_and_pick_the_pass_through_repositories()
+        {
+            Assert.Throws<ValidationException>(() => new UserService(""));
+            var service = new TrainingService("SiteId:1|StudentId:1001");
+            var mobile = ConfigurationConstants.DI.GetRequiredService<IMultiTrainingRepositoryWithSelector>();
+            Assert.True(service.UseRepository(FakeRepository.Create(TrainingServiceConstants.RepositoryDatasourceEnum.Mobile)));
+            Assert.True(service.UseRepository(FakeRepository.Create(TrainingServiceConstants.RepositoryDatasourceEnum.NotApplicable)));
+            Assert.False(service.UseRepository(FakeRepository.Create(TrainingServiceConstants.RepositoryDatasourceEnum.LegacyDB), new AuthUser { Claims = new List<AuthClaim> { new AuthClaim { Name = "UserTypeClaim", Value = "AdminTrainingUser" } } }));
+        }
+
+        [Fact]
+        public async Task Signed_in_user_gets_own_user_courses_and_enrollments_and_a_wrong_password_fails()
+        {
+            var tokens = ConfigurationConstants.DI.GetRequiredService<ITokenBuilder>();
+            tokens.CurrentUsername = "alice";
+            tokens.CurrentPassword = "wrong";
+            var refused = await Assert.ThrowsAsync<OperationException>(() => tokens.SetOrGetTokenAsync());
+            Assert.Contains("invalid_grant", refused.Message);
+
+            tokens.CurrentPassword = "Northwind1!";
+            await tokens.SetOrGetTokenAsync();
+            await tokens.CurrentUserDetailsAsync();
+            try
+            {
+                var user = await new UserService { CurrentUserId = tokens.CurrentUserId }.GetCurrentUserAsync();
+                Assert.True(user.Successful);
+                Assert.Equal("alice", user.Return.UserName);
+
+                var training = new TrainingService(user.Return.Id);
+                var courses = await training.GetAvailableCoursesAsync();
+                var enrollments = await training.GetCurrentUsersEnrollmentsAsync(EnrollmentStateEnum.COMPLETED);
+                Assert.True(courses.Successful && enrollments.Successful);
+                Assert.Contains(courses.Return, c => c.Id == "C101");
+                Assert.Equal(new[] { "E1001", "E1002", "E1003" }, enrollments.Return.Select(e => e.Id).OrderBy(id => id));
+                Assert.All(enrollments.Return, e => Assert.Equal("SiteId:1|StudentId:1001", e.StudentId));
+            }
+            finally
+            {
+                await tokens.RevokeTokenAsync();
+            }
+        }
+
+        [Fact]
+        public async Task Mobile_repository_answers_a_not_found_from_its_sqlite_cache_but_not_a_transport_failure()
+        {
+            var database = new SQLiteConnection(Path.Combine(_fixture.DataDirectory, "cache-test.sqlite"));
+            var cache = new SqlLiteCache(database, new object(), 60);
+            var passThru = FakeRepository.Create(TrainingServiceConstants.RepositoryDatasourceEnum.LiveData);
+            var repository = new MobileTrainingRepository(cache, passThru);
+            var user = new AuthUser { Id = "SiteId:1|StudentId:1001" };
+
+            ((FakeRepository)(object)passThru).Answer = new[] { new Course { Id = "C101", Name = "Safety" } };
+            await repository.GetAvailableCoursesAsync(user);
+            Assert.DoesNotContain("Safety", database.Table<LocalCache>().First().Entry);
+
+            ((FakeRepository)(object)passThru).Failure = new NotFoundException("nothing");
+            Assert.Equal("Safety", (await repository.GetAvailableCoursesAsync(user)).Single().Name);
+            await Assert.ThrowsAsync<NotFoundException>(() => repository.GetAvailableCoursesAsync(new AuthUser { Id = "other" }));
+
+            ((FakeRepository)(object)passThru).Failure = new HttpRequestException("server down");
+            await Assert.ThrowsAsync<OperationException>(() => repository.GetAvailableCoursesAsync(user));
+            database.Close();
+        }
+
+        /// <summary>A pass-through repository that answers the courses call with what the test sets.</summary>
+        public class FakeRepository : DispatchProxy
+        {
+            public TrainingServiceConstants.RepositoryDatasourceEnum Datasource;
+            public IEnumerable<Course> Answer;
+            public Exception Failure;
+
+            public static ITrainingRepository Create(TrainingServiceConstants.RepositoryDatasourceEnum datasource)
+            {
+                var repository = Create<ITrainingRepository, FakeRepository>();
+                ((FakeRepository)(object)repository).Datasource = datasource;
+                return repository;
+            }
+
+            protected override object Invoke(MethodInfo method, object[] args)
+            {
+                if (method.Name == "get_RepositoryDatasource") return Datasource;
+                return Failure != null ? Task.FromException<IEnumerable<Course>>(Failure) : Task.FromResult(Answer);
+            }
+        }
+    }
+}
