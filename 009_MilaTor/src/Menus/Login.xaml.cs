@@ -23,7 +23,7 @@ using StackLayout = Xamarin.Forms.StackLayout;
 using Thickness = Xamarin.Forms.Thickness;
 using View = Xamarin.Forms.View;
 using MilaTor.ViewModels;
-using MilaTor.Scripts.CustomRenderers;
+using MilaTor.Scripts.CustomRenderer;
 
 namespace MilaTor.Menus
 {
