@@ -10,7 +10,6 @@ using MilaTor.Resources;
 using Xamarin.Forms;
 using Essentials = Xamarin.Essentials;
 
-using Browser = Xamarin.Forms.Browser;
 using Device = Xamarin.Forms.Device;
 using Entry = Xamarin.Forms.Entry;
 using EntryCell = Xamarin.Forms.EntryCell;

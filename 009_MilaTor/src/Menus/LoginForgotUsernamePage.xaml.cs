@@ -101,7 +101,7 @@ namespace MilaTor.Menus
                         {
                             //Configure the request params
                             _viewModel.Email = EmailEntry.Text;
-                            _viewModel.MessageContext = NotificationConstants.MessageContextTypeEnum.ForgotUsername;
+                            _viewModel.MessageContext = NotificationConstants.MessageContextTypeEnum.ForgotUserName; // the enum names it ForgotUserName
 
                             //Submit the username request
                             await _viewModel.ExecuteGetUsernameCommand();

@@ -6,8 +6,6 @@ using MilaTor.Scripts;
 using System.Windows.Input;
 using System.Collections.Generic;
 using TrainingSystem.Domain.Client;
-using TrainingSystem.Domain.Services.User.V1;
-using TrainingSystem.Domain.Models.User.V1;
 using TrainingSystem.Domain.Services.User;
 using Common.Notification;
 

@@ -8,7 +8,7 @@ using IdentityModel.Client;
 using Newtonsoft.Json;
 
 using ICSharpCode.SharpZipLib.Zip;
-using TorsaNor.ScormContentPlayer.api.model.ActivityResultSchema;
+using static TorsaNor.ScormContentPlayer.api.model.ActivityResultSchema;
 using Xamarin.Essentials;
 
 namespace MilaTor.Scripts

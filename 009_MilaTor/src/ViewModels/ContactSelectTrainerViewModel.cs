@@ -10,7 +10,7 @@ using Common.Configuration;
 using System.Collections.Generic;
 using TrainingSystem.Domain.Client.TokenConstruction.Interfaces;
 using Microsoft.Extensions.DependencyInjection;
-using Common.Service.Constants;
+using static Common.Service.Constants;
 using Common.Error.Exceptions;
 using Common.Service;
 using System.Collections;

@@ -2,7 +2,7 @@ using System;
 using System.Threading.Tasks;
 using Common.Configuration;
 using Common.Service;
-using Common.Service.Constants;
+using static Common.Service.Constants;
 using Microsoft.Extensions.DependencyInjection;
 using Plugin.Connectivity;
 using Plugin.Connectivity.Abstractions;

@@ -5,7 +5,7 @@ using TrainingSystem.Domain.Client.TokenConstruction.Interfaces;
 using Microsoft.Extensions.DependencyInjection;
 using Common.Configuration;
 using System.Threading.Tasks;
-using Common.Service.Constants;
+using static Common.Service.Constants;
 using TrainingSystem.Domain.Services.User;
 
 

@@ -1,8 +1,7 @@
 using Common.Configuration;
 using Common.Error.Exceptions;
 using Common.Notification;
-using Common.Notification.Constants;
-using Common.Service.Constants;
+using static Common.Service.Constants;
 using IdentityModel.Client;
 using Microsoft.Extensions.DependencyInjection;
 using System;

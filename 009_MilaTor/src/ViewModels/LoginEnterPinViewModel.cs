@@ -1,6 +1,6 @@
 using TrainingSystem.Domain.Models;
 using TrainingSystem.Domain.Services.User;
-using Common.Service.Constants;
+using static Common.Service.Constants;
 using Xamarin.Forms;
 using Common.Error.Exceptions;
 

@@ -1,5 +1,5 @@
 using Common.Error.Exceptions;
-using Common.Service.Constants;
+using static Common.Service.Constants;
 using IdentityModel.Client;
 using System;
 using System.Threading.Tasks;

@@ -3,7 +3,7 @@ using Xamarin.Forms;
 using TrainingSystem.Domain.Services.User;
 using System.Security;
 using TrainingSystem.Domain.Models;
-using Common.Service.Constants;
+using static Common.Service.Constants;
 using Common.Service;
 using Common.Error.Exceptions;
 using MilaTor.Scripts;

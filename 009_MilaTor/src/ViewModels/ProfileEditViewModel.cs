@@ -6,7 +6,7 @@ using TrainingSystem.Domain.Client.TokenConstruction.Interfaces;
 using TrainingSystem.Domain.Models;
 using TrainingSystem.Domain.Services.User;
 using Microsoft.Extensions.DependencyInjection;
-using Common.Service.Constants;
+using static Common.Service.Constants;
 
 namespace MilaTor.ViewModels
 {
