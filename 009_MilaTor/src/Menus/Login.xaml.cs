@@ -10,7 +10,6 @@ using MilaTor.Resources;
 using Xamarin.Forms;
 using Essentials = Xamarin.Essentials;
 
-using Browser = Xamarin.Forms.Browser;
 using Device = Xamarin.Forms.Device;
 using Entry = Xamarin.Forms.Entry;
 using EntryCell = Xamarin.Forms.EntryCell;
@@ -23,7 +22,7 @@ using StackLayout = Xamarin.Forms.StackLayout;
 using Thickness = Xamarin.Forms.Thickness;
 using View = Xamarin.Forms.View;
 using MilaTor.ViewModels;
-using MilaTor.Scripts.CustomRenderers;
+using MilaTor.Scripts.CustomRenderer;
 
 namespace MilaTor.Menus
 {
