@@ -1,0 +1,92 @@
+// Stand-in for Android.Views as 010 uses it: View, ViewGroup, IViewParent, MotionEvent.
+using System.Collections.Generic;
+using Android.Content;
+
+namespace Android.Views
+{
+    public enum ViewStates
+    {
+        Visible = 0,
+        Invisible = 4,
+        Gone = 8,
+    }
+
+    public interface IViewParent
+    {
+        void RequestDisallowInterceptTouchEvent(bool disallowIntercept);
+    }
+
+    public class MotionEvent : Java.Lang.Object
+    {
+    }
+
+    public class View : Java.Lang.Object
+    {
+        public View(Context context)
+        {
+            Context = context;
+        }
+
+        public Context Context { get; }
+
+        public int Id { get; set; }
+
+        public IViewParent Parent { get; internal set; }
+
+        public ViewStates Visibility { get; set; } = ViewStates.Visible;
+
+        public ViewGroup.LayoutParams LayoutParameters { get; set; }
+
+        public Android.Graphics.Color BackgroundColor { get; private set; }
+
+        public void SetBackgroundColor(Android.Graphics.Color color)
+        {
+            BackgroundColor = color;
+        }
+
+        public virtual bool DispatchTouchEvent(MotionEvent e)
+        {
+            return false;
+        }
+    }
+
+    public class ViewGroup : View, IViewParent
+    {
+        private readonly List<View> _children = new List<View>();
+
+        public ViewGroup(Context context) : base(context)
+        {
+        }
+
+        public IReadOnlyList<View> Children => _children;
+
+        public bool DisallowInterceptTouchEvent { get; private set; }
+
+        public virtual void AddView(View child)
+        {
+            _children.Add(child);
+            child.Parent = this;
+        }
+
+        public void RequestDisallowInterceptTouchEvent(bool disallowIntercept)
+        {
+            DisallowInterceptTouchEvent = disallowIntercept;
+        }
+
+        public class LayoutParams : Java.Lang.Object
+        {
+            public const int MatchParent = -1;
+            public const int WrapContent = -2;
+
+            public LayoutParams(int width, int height)
+            {
+                Width = width;
+                Height = height;
+            }
+
+            public int Width { get; set; }
+
+            public int Height { get; set; }
+        }
+    }
+}

@@ -1,0 +1,26 @@
+// Stand-in for Java.Lang (Mono.Android's Java binding): Object and String as 010 uses them.
+namespace Java.Lang
+{
+    public class Object
+    {
+    }
+
+    public interface ICharSequence
+    {
+    }
+
+    public class String : Object, ICharSequence
+    {
+        private readonly string _value;
+
+        public String(string value)
+        {
+            _value = value;
+        }
+
+        public override string ToString()
+        {
+            return _value;
+        }
+    }
+}
