@@ -25,7 +25,7 @@ namespace MilaTor.Droid
     /// <summary>
     /// Rotation and resizing do not recreate the activity, so the Forms app is not reloaded.
     /// </summary>
-    [Activity(Label = "Northwind Training Center", Icon = "@mipmap/icon", Theme = "@style/MainTheme", ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.ScreenSize)]
+    [Activity(Label = "Northwind Training Center", MainLauncher = true, Icon = "@mipmap/icon", Theme = "@style/MainTheme", ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.ScreenSize)]
     public class MainActivity : Xamarin.Forms.Platform.Android.FormsAppCompatActivity
     {
         protected override void OnCreate(Bundle savedInstanceState)

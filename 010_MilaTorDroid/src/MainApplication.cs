@@ -325,7 +325,8 @@ namespace MilaTor.Droid
                 Match matches = Regex.Match(ex.Message, ".*Endpoint (arn:aws:sns[^ ]+) already exists with the same Token.*");
                 if (matches.Success)
                 {
-                    MainApplication.AWSEndpoint = matches.Groups.ToArray()[1].Value;
+                    // <Group> names the element type: on .NET a GroupCollection also enumerates as a dictionary.
+                    MainApplication.AWSEndpoint = matches.Groups.ToArray<Group>()[1].Value;
                 }
                 else
                 {
