@@ -76,6 +76,14 @@ namespace Android.App
         {
         }
 
+        protected virtual void OnResume()
+        {
+        }
+
+        protected virtual void OnPause()
+        {
+        }
+
         protected virtual void OnDestroy()
         {
         }
@@ -125,6 +133,17 @@ namespace Android.App
         {
             OnCreate(savedInstanceState);
             OnStart();
+            OnResume();
+        }
+
+        internal void PerformPause()
+        {
+            OnPause();
+        }
+
+        internal void PerformResume()
+        {
+            OnResume();
         }
 
         internal void PerformDestroy()

@@ -58,7 +58,10 @@ namespace Xamarin.Forms.Platform.Android
             _attachTimer = new Timer(_ => AttachCurrent(), null, 100, 100);
         }
 
-        /// <summary>Shows this application's pages (LoadApplication calls it).</summary>
+        /// <summary>
+        /// Shows this application's pages (LoadApplication calls it). They appear once the main
+        /// thread's current work is done (after the activity's OnCreate, as on Android).
+        /// </summary>
         public static void Attach(Application application)
         {
             Looper.MainLooper.Run(() =>
@@ -77,8 +80,24 @@ namespace Xamarin.Forms.Platform.Android
                 application.PropertyChanged += OnPropertyChanged;
                 application.ModalPushed += OnModalChanged;
                 application.ModalPopped += OnModalChanged;
-                Refresh();
+                ScheduleRefresh();
             });
+        }
+
+        internal static void SendDisappearing()
+        {
+            for (int i = _shown.Count - 1; i >= 0; i--)
+            {
+                _shown[i].SendDisappearing();
+            }
+        }
+
+        internal static void SendAppearing()
+        {
+            foreach (Page page in _shown)
+            {
+                page.SendAppearing();
+            }
         }
 
         /// <summary>

@@ -1,5 +1,6 @@
 // Stand-in for the Android OS's side of an app's life (not an Android API): it starts the app as
-// Android does (Launch), creates activities for StartActivity and runs their OnCreate, and keeps the
+// Android does (Launch), creates activities for StartActivity and runs their OnCreate (pausing the one below,
+// which resumes when the new one finishes), and keeps the
 // "screen log": everything that would show on the phone besides the Forms pages (notifications,
 // started and finished activities, opened links, crashes, quit). stubs/Device prints the log;
 // tests read it.
@@ -110,6 +111,7 @@ namespace Android.StandIn
                 var activity = (Activity)Activator.CreateInstance(intent.Component);
                 activity.Intent = intent;
                 activity.Application = (Application)Application.Context;
+                CurrentActivity?.PerformPause();
                 lock (_activities)
                 {
                     _activities.Add(activity);
@@ -121,15 +123,25 @@ namespace Android.StandIn
             });
         }
 
+        /// <summary>A finished activity goes; the one below it, if it was on top, comes back (OnResume).</summary>
         internal static void Destroy(Activity activity)
         {
+            bool wasOnTop = activity == CurrentActivity;
             lock (_activities)
             {
                 _activities.Remove(activity);
             }
             Plugin.CurrentActivity.CrossCurrentActivity.Current.Activity = CurrentActivity;
+            if (wasOnTop)
+            {
+                activity.PerformPause();
+            }
             activity.PerformDestroy();
             Post("finish", activity.GetType().Name, activity);
+            if (wasOnTop)
+            {
+                CurrentActivity?.PerformResume();
+            }
         }
     }
 }

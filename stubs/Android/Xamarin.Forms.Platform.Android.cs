@@ -28,6 +28,7 @@ namespace Xamarin.Forms.Platform.Android
     public class FormsAppCompatActivity : AppCompatActivity
     {
         private Application _application;
+        private bool _resumed;
 
         public static int TabLayoutResource { get; set; }
 
@@ -48,6 +49,31 @@ namespace Xamarin.Forms.Platform.Android
         {
             base.OnStart();
             _application?.SendStart();
+        }
+
+        /// <summary>Covered by another activity: the pages on screen disappear (Android-specific setting, on by default).</summary>
+        protected override void OnPause()
+        {
+            base.OnPause();
+            if (_application != null && PlatformConfiguration.AndroidSpecific.AppCompat.Application.GetSendDisappearingEventOnPause(_application))
+            {
+                HeadlessPlatform.SendDisappearing();
+            }
+        }
+
+        /// <summary>Back on top: the pages on screen appear again (Android-specific setting, on by default).</summary>
+        protected override void OnResume()
+        {
+            base.OnResume();
+            if (!_resumed)
+            {
+                _resumed = true;
+                return;
+            }
+            if (_application != null && PlatformConfiguration.AndroidSpecific.AppCompat.Application.GetSendAppearingEventOnResume(_application))
+            {
+                HeadlessPlatform.SendAppearing();
+            }
         }
 
         public override void OnBackPressed()
