@@ -102,6 +102,12 @@ namespace Android.OS
             return done.Task;
         }
 
+        /// <summary>Starts the async work on the main thread; the task ends when the work does.</summary>
+        public Task RunAsync(Func<Task> func)
+        {
+            return RunAsync<Task>(func).Unwrap();
+        }
+
         /// <summary>Runs the action on the main thread and waits for it (inline when already there).</summary>
         public void Run(Action action)
         {
