@@ -154,13 +154,8 @@ namespace Android.App
 
     public enum NotificationImportance
     {
-        Unspecified = -1000,
         None = 0,
-        Min = 1,
-        Low = 2,
-        Default = 3,
         High = 4,
-        Max = 5,
     }
 
     public class NotificationChannel : Java.Lang.Object
@@ -241,9 +236,7 @@ namespace Android.App
     [Flags]
     public enum PendingIntentFlags
     {
-        UpdateCurrent = 0x8000000,
         CancelCurrent = 0x10000000,
-        Immutable = 0x4000000,
     }
 
     public class PendingIntent : Java.Lang.Object

@@ -30,7 +30,6 @@ namespace Android.Content
     public enum ActivityFlags
     {
         NewTask = 0x10000000,
-        ClearTop = 0x4000000,
     }
 
     public class Intent : Java.Lang.Object
