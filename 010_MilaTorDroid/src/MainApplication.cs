@@ -235,7 +235,7 @@ namespace MilaTor.Droid
         /// Creates or recovers the SNS endpoint, then rewrites its token and Enabled flag when the
         /// stored ones differ. Failures are only written to the console.
         /// </summary>
-        private async void RegisterAWSEndpoint()
+        internal async void RegisterAWSEndpoint()
         {
             string deviceToken = CrossFirebasePushNotification.Current.Token;
             try

@@ -1,15 +1,15 @@
 using System;
 using System.IO;
-using Common.Configuration;
+using Android.StandIn;
 using Microsoft.AspNetCore.Builder;
-using TrainingSystem.Domain.Configuration;
-using TrainingSystem.Domain.Configuration.DIConfigs;
+using Xamarin.Forms.Platform.Android;
 using Xunit;
 
 namespace MilaTor.Tests
 {
     /// <summary>
-    /// Starts the stand-in server in-process and configures the domain as the app does, once for all tests.
+    /// Starts the stand-in server in-process, then the app as the phone does (MainApplication, then
+    /// the launcher activity), once for all tests.
     /// </summary>
     public class ServerFixture : IDisposable
     {
@@ -19,9 +19,11 @@ namespace MilaTor.Tests
         public ServerFixture()
         {
             Directory.CreateDirectory(DataDirectory);
+            Environment.SetEnvironmentVariable("MILATOR_DATA", DataDirectory);
+            Environment.SetEnvironmentVariable("AWS_ENDPOINT_URL_SNS", "http://127.0.0.1:5210/sns");
             Server = TrainingServer.Program.Start();
-            MobileDIConfig.SQLITE_DIRECTORY = DataDirectory;
-            MobileSysInit.Configure("{_PRIVATE_KEY_}", ConfigurationConstants.ConfigurationEnum.production);
+            Phone.Launch(typeof(MilaTor.Droid.MainApplication).Assembly);
+            HeadlessPlatform.WaitForIdle();
         }
 
         public void Dispose()

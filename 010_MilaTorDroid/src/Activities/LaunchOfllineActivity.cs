@@ -5,6 +5,7 @@ using MilaTor.Scripts;
 using Newtonsoft.Json;
 using System;
 
+[assembly: Xamarin.Forms.Dependency(typeof(MilaTor.Droid.Activities.LaunchOfllineActivity))]
 namespace MilaTor.Droid.Activities
 {
     internal class LaunchOfllineActivity : ILaunchOfflineContent
