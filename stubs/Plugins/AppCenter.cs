@@ -35,9 +35,14 @@ namespace Microsoft.AppCenter.Crashes
 {
     public class Crashes
     {
+        /// <summary>Raised with what TrackError printed (the device shows it).</summary>
+        public static event Action<string> Tracked;
+
         public static void TrackError(Exception exception, IDictionary<string, string> properties = null)
         {
-            Console.WriteLine("Crashes.TrackError " + exception.GetType().Name + ": " + exception.Message + " {" + AppCenter.Format(properties) + "}");
+            string report = exception.GetType().Name + ": " + exception.Message + " {" + AppCenter.Format(properties) + "}";
+            Console.WriteLine("Crashes.TrackError " + report);
+            Tracked?.Invoke(report);
         }
     }
 }
