@@ -287,7 +287,7 @@ namespace Device
                         Element = imageButton,
                     });
                     break;
-                case Image image when tap != null:
+                case Image image when tap != null && !string.IsNullOrEmpty(File(image.Source)):
                     w.Items.Add(new Item { Line = "[ " + File(image.Source) + " ]", Names = { File(image.Source), image.AutomationId, image.StyleId }, Tap = tap, Element = image });
                     break;
                 case InputView input:

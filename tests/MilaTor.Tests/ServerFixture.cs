@@ -1,15 +1,14 @@
 using System;
 using System.IO;
-using Android.StandIn;
+using Device;
 using Microsoft.AspNetCore.Builder;
-using Xamarin.Forms.Platform.Android;
 using Xunit;
 
 namespace MilaTor.Tests
 {
     /// <summary>
-    /// Starts the stand-in server in-process, then the app as the phone does (MainApplication, then
-    /// the launcher activity), once for all tests.
+    /// Starts the stand-in server in-process, then the app on the device stand-in as the phone does
+    /// (MainApplication, then the launcher activity), once for all tests.
     /// </summary>
     public class ServerFixture : IDisposable
     {
@@ -22,8 +21,7 @@ namespace MilaTor.Tests
             Environment.SetEnvironmentVariable("MILATOR_DATA", DataDirectory);
             Environment.SetEnvironmentVariable("AWS_ENDPOINT_URL_SNS", "http://127.0.0.1:5210/sns");
             Server = TrainingServer.Program.Start();
-            Phone.Launch(typeof(MilaTor.Droid.MainApplication).Assembly);
-            HeadlessPlatform.WaitForIdle();
+            Screen.Start();
         }
 
         public void Dispose()
