@@ -164,6 +164,7 @@ namespace MilaTor.Menus
                             qa.TrainingCoordinatorId = recipient.Id;
                             qa.SubjectId = currentConversation.SubjectId;
                             var response = await _viewModel.SendMessage(conversation.Subject, qa);
+                            if (response == null) throw new Exception(_viewModel.ErrorMessage);
 
                             // The server's returned conversation replaces the local one so the
                             // thread view opens with the sent message included.
@@ -210,6 +211,7 @@ namespace MilaTor.Menus
                         var select = SubjectPicker.PickerObject.SelectedItem.ToString();
                         var convo = new Conversation();
                         var newresponse = await _viewModel.SendMessage(select, newqa);
+                        if (newresponse == null) throw new Exception(_viewModel.ErrorMessage);
                         currentConversation = newresponse;
 
                         if (notificationCard != null)
@@ -269,7 +271,7 @@ namespace MilaTor.Menus
                 if (notificationCard != null)
                     FullLayout.Children.Remove(notificationCard);
 
-                var card = DrawNotificationCard(PageLayout.Height, PageLayout.Width, NotificationType.Error, NotificationMessage.CustomError(String.Format("There was an issue sending your message to {0}.", recipient)), "Back to Contact",
+                var card = DrawNotificationCard(PageLayout.Height, PageLayout.Width, NotificationType.Error, NotificationMessage.CustomError(String.Format("There was an issue sending your message to {0} {1}.", recipient.FirstName, recipient.LastName)), "Back to Contact",
 
                 CardButton1Clicked);
                 notificationCard = card.overlay;
