@@ -84,7 +84,7 @@ namespace Device
             var picker = (Picker)Find(field, i => i.Element is Picker).Element;
             Act(() =>
             {
-                int index = Main(() => picker.Items.ToList()).FindIndex(t => string.Equals(t, item, StringComparison.OrdinalIgnoreCase));
+                int index = picker.Items.ToList().FindIndex(t => string.Equals(t, item, StringComparison.OrdinalIgnoreCase));
                 if (index < 0)
                 {
                     throw new InvalidOperationException("No item \"" + item + "\" in " + field);
