@@ -14,8 +14,6 @@ refresh | push {json} | token TOKEN | navigate URL | storage KEY = VALUE | help 
         {
             Default("MILATOR_DATA", Path.Combine(Path.GetTempPath(), "milator-device-" + DateTime.Now.ToString("yyyyMMdd-HHmmss")));
             Default("AWS_ENDPOINT_URL_SNS", "http://127.0.0.1:5210/sns");
-            Default("AWS_ACCESS_KEY_ID", "standin");
-            Default("AWS_SECRET_ACCESS_KEY", "standin");
             Screen.Start();
             Console.WriteLine(Screen.Render());
             string line;

@@ -71,12 +71,7 @@ namespace Device
         public static void Type(string field, string text)
         {
             var input = (InputView)Find(field, i => i.Element is InputView).Element;
-            Act(() =>
-            {
-                input.Focus();
-                input.Text = text;
-                input.Unfocus();
-            });
+            Act(() => input.Text = text);
         }
 
         public static void Pick(string field, string item)
