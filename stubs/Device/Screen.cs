@@ -298,7 +298,7 @@ namespace Device
                 case Picker picker:
                     w.Items.Add(new Item
                     {
-                        Line = (picker.Title ?? w.LastLabel) + ": <" + picker.SelectedItem + "> (" + string.Join(" | ", picker.Items) + ")" + (picker.IsEnabled ? "" : " (off)"),
+                        Line = (string.IsNullOrEmpty(picker.Title) ? w.LastLabel : picker.Title) + ": <" + picker.SelectedItem + "> (" + string.Join(" | ", picker.Items) + ")" + (picker.IsEnabled ? "" : " (off)"),
                         Names = { picker.Title, w.LastLabel, picker.AutomationId, picker.StyleId },
                         Element = picker,
                     });
