@@ -72,12 +72,7 @@ namespace Device
         public static void Type(string field, string text)
         {
             var input = (InputView)Find(field, i => i.Element is InputView).Element;
-            Act(() =>
-            {
-                input.Focus();
-                input.Text = text;
-                input.Unfocus();
-            });
+            Act(() => input.Text = text);
         }
 
         public static void Pick(string field, string item)
@@ -304,7 +299,7 @@ namespace Device
                 case Picker picker:
                     w.Items.Add(new Item
                     {
-                        Line = (picker.Title ?? w.LastLabel) + ": <" + picker.SelectedItem + "> (" + string.Join(" | ", picker.Items) + ")" + (picker.IsEnabled ? "" : " (off)"),
+                        Line = (string.IsNullOrEmpty(picker.Title) ? w.LastLabel : picker.Title) + ": <" + picker.SelectedItem + "> (" + string.Join(" | ", picker.Items) + ")" + (picker.IsEnabled ? "" : " (off)"),
                         Names = { picker.Title, w.LastLabel, picker.AutomationId, picker.StyleId },
                         Element = picker,
                     });
