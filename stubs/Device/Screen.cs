@@ -160,7 +160,8 @@ namespace Device
         {
             List<Item> items = Main(() => Items(false)).Where(filter).ToList();
             string wanted = text.Trim();
-            return items.FirstOrDefault(i => i.Names.Any(n => string.Equals(n?.Trim(), wanted, StringComparison.OrdinalIgnoreCase)))
+            return items.FirstOrDefault(i => i.Names.Any(n => n?.Trim() == wanted))
+                ?? items.FirstOrDefault(i => i.Names.Any(n => string.Equals(n?.Trim(), wanted, StringComparison.OrdinalIgnoreCase)))
                 ?? items.FirstOrDefault(i => i.Names.Any(n => n != null && n.IndexOf(wanted, StringComparison.OrdinalIgnoreCase) >= 0))
                 ?? throw new InvalidOperationException("Not on the screen: \"" + text + "\"");
         }
