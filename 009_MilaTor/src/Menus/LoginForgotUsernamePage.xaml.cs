@@ -226,7 +226,7 @@ namespace MilaTor.Menus
         }
 
         /// <summary>
-        /// The null check makes a second tap do nothing, so only one LoginPage is pushed.
+        /// The null check makes a second tap do nothing, so the login page is returned to once.
         /// </summary>
         async void CardButton1Success(object sender, EventArgs e)
         {
@@ -235,7 +235,7 @@ namespace MilaTor.Menus
                 FullLayout.Children.Remove(notificationCard);
                 notificationCard = null;
 
-                await Navigation.PushAsync(new LoginPage());
+                await Navigation.PopToRootAsync();
             }
         }
 

@@ -171,9 +171,9 @@ namespace MilaTor.Menus
             // the finished request.
             if (_viewModel.PasswordReset)
             {
-                // The top two stack entries are removed before this page, so the login pages under
-                // it leave the stack along with it.
-                Navigation.RemovePage(Navigation.NavigationStack[Navigation.NavigationStack.Count - 1]);
+                // The two pages under this one (reset request, then help) are removed before this
+                // page, so the login page is shown again.
+                Navigation.RemovePage(Navigation.NavigationStack[Navigation.NavigationStack.Count - 2]);
                 Navigation.RemovePage(Navigation.NavigationStack[Navigation.NavigationStack.Count - 2]);
                 Navigation.RemovePage(this);
             }
