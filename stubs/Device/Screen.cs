@@ -257,6 +257,11 @@ namespace Device
                     {
                         break;
                     }
+                    // A tappable span (a link in a formatted text) is tapped by its own text.
+                    foreach (Span span in label.FormattedText?.Spans.Where(s => s.GestureRecognizers.Any()).ToList() ?? new List<Span>())
+                    {
+                        w.Items.Add(new Item { Names = { span.Text }, Tap = () => span.GestureRecognizers.OfType<TapGestureRecognizer>().ToList().ForEach(r => r.SendTapped(label)), Element = span });
+                    }
                     if (w.PendingCheck != null)
                     {
                         w.PendingCheck.Line += " " + text;

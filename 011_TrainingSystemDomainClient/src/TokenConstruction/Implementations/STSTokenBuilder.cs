@@ -362,8 +362,9 @@ namespace TrainingSystem.Domain.Client.TokenConstruction.Implementations
 
         #region Private Methods
 
+        // A token's lifetime counts from the time on the STS's response (its Date header).
         private bool tokenIsExpired(TokenResponse token)
-            => token == null ? true : token == null ? false : DateTime.UtcNow >= DateTime.UtcNow.AddSeconds(token.ExpiresIn);
+            => token == null ? true : token == null ? false : DateTime.UtcNow >= (token.HttpResponse?.Headers.Date ?? DateTimeOffset.UtcNow).UtcDateTime.AddSeconds(token.ExpiresIn);
 
         #endregion Private Methods
     }
