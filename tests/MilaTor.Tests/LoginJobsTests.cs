@@ -59,6 +59,7 @@ namespace MilaTor.Tests
             Screen.Tap("Reset Password");
             Screen.Type("Username/Email", user);
             Screen.Tap("SEND NOW");
+            Assert.Contains(medium, Screen.Render());
             Screen.Check(medium);
             return Regex.Match(Printed(() => Screen.Tap("SEND NOW")), @"your Northwind Training PIN is (\d{6})").Groups[1].Value;
         }
@@ -233,7 +234,7 @@ namespace MilaTor.Tests
             Screen.Back();
             Screen.Back();
 
-            string pin = SendPin("dave.okafor@example.com", "Email:");
+            string pin = SendPin("dave.okafor@example.com", "Email: d*********r@example.com");
             Screen.Type("PIN", pin);
             Screen.Type("PIN", "");
             Screen.Tap("CONTINUE");
