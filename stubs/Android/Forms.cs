@@ -114,9 +114,38 @@ namespace Xamarin.Forms.Platform.Android
             return _http.GetStreamAsync(uri);
         }
 
+        /// <summary>The app's isolated storage (UriImageSource keeps its image cache there), as on Android.</summary>
         public IIsolatedStorageFile GetUserStoreForApplication()
         {
-            throw new NotSupportedException("No isolated storage on the headless platform.");
+            return new IsolatedStorageFile(System.IO.IsolatedStorage.IsolatedStorageFile.GetUserStoreForApplication());
+        }
+
+        private class IsolatedStorageFile : IIsolatedStorageFile
+        {
+            private readonly System.IO.IsolatedStorage.IsolatedStorageFile _store;
+
+            public IsolatedStorageFile(System.IO.IsolatedStorage.IsolatedStorageFile store)
+            {
+                _store = store;
+            }
+
+            public Task CreateDirectoryAsync(string path)
+            {
+                _store.CreateDirectory(path);
+                return Task.CompletedTask;
+            }
+
+            public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(_store.DirectoryExists(path));
+
+            public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(_store.FileExists(path));
+
+            public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(_store.GetLastWriteTime(path));
+
+            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access)
+                => Task.FromResult<Stream>(_store.OpenFile(path, mode, access));
+
+            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share)
+                => Task.FromResult<Stream>(_store.OpenFile(path, mode, access, share));
         }
 
         /// <summary>The link shows on the phone's screen log (event "uri").</summary>

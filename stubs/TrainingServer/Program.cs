@@ -1,8 +1,9 @@
-// Stand-in for the servers the app calls: the security token server (/sts), account recovery (/sts/AccountRecovery), the user and training APIs (/api/User, /api/Training) and Amazon SNS (/sns).
+// Stand-in for the servers the app calls: the security token server (/sts), account recovery (/sts/AccountRecovery), the user and training APIs (/api/User, /api/Training), the SCORM engine (/scorm, with the course preview images under /files) and Amazon SNS (/sns).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Security;
 using System.Security.Cryptography;
@@ -34,6 +35,8 @@ namespace TrainingServer
         static Dictionary<string, string> Subscriptions;
         // SNS endpoint ARN → platform application ARN and attributes.
         static Dictionary<string, (string App, Dictionary<string, string> Attributes)> Endpoints;
+        // SCORM registration id → the results (runtime XML) last posted for it.
+        static Dictionary<string, string> ScormResults;
 
         public static void Main(string[] args) => Start().WaitForShutdown();
 
@@ -47,6 +50,7 @@ namespace TrainingServer
             Pins = new Dictionary<string, (string, DateTime)>();
             Subscriptions = new Dictionary<string, string>();
             Endpoints = new Dictionary<string, (string, Dictionary<string, string>)>();
+            ScormResults = new Dictionary<string, string>();
 
             var builder = WebApplication.CreateBuilder(new WebApplicationOptions
             {
@@ -66,6 +70,15 @@ namespace TrainingServer
             MapUser(app.MapGroup("/api/User").AddEndpointFilter(RequireUser));
             MapTraining(app.MapGroup("/api/Training").AddEndpointFilter(RequireUser));
             app.MapPost("/sns", (Func<HttpContext, Task<IResult>>)Sns);
+            MapScorm(app.MapGroup("/scorm"));
+            app.MapGet("/files/{name}", (string name) =>
+            {
+                lock (Gate)
+                {
+                    var file = Str(Data["files"], name);
+                    return file == null ? Error(404, "Unknown file " + name + ".") : Results.File(Convert.FromBase64String(file), "image/png");
+                }
+            });
 
             app.StartAsync().GetAwaiter().GetResult();
             Console.WriteLine("TrainingServer listening on " + string.Join(", ", urls));
@@ -593,6 +606,173 @@ namespace TrainingServer
                 "active" or "started" or "exited" or "pending" or "inprogress" or "inprocessornotstarted" => open,
                 _ => true
             });
+        }
+
+        #endregion
+
+        #region SCORM engine
+
+        // The engine's registrations are the ones in the enrollments' launch URLs
+        // (ScormPlayer ...?registration=R&courseId=C) and those made through POST registrations.
+        static void MapScorm(RouteGroupBuilder g)
+        {
+            // The offline player: the files under scorm.player, zipped.
+            g.MapGet("/player", (HttpContext c) =>
+            {
+                lock (Gate)
+                {
+                    if (c.Request.Query.ContainsKey("registration"))
+                    {
+                        return OnlinePlayer(c.Request.Query["registration"], c.Request.Query["courseId"]);
+                    }
+                    return Zip(((JObject)Data["scorm"]["player"]).Properties().ToDictionary(f => f.Name, f => (string)f.Value));
+                }
+            });
+
+            // A course's package: its manifest and its page, made from the course's record.
+            g.MapGet("/courses/{courseId}/zip", (string courseId) =>
+            {
+                lock (Gate)
+                {
+                    var course = ScormCourse(courseId);
+                    if (course == null)
+                    {
+                        return Error(404, "The engine has no package for course " + courseId + ".");
+                    }
+                    return Zip(new Dictionary<string, string>
+                    {
+                        ["imsmanifest.xml"] = "<?xml version=\"1.0\"?>\n<manifest identifier=\"" + Xml(courseId) + "\" version=\"" + Xml(Str(course, "version")) +
+                            "\"><organizations><organization><title>" + Xml(Str(course, "name")) + "</title><item identifierref=\"SCO1\"><title>" + Xml(Str(course, "name")) +
+                            "</title></item></organization></organizations><resources><resource identifier=\"SCO1\" type=\"webcontent\" adlcp:scormType=\"sco\" href=\"course/index_lms_html5.html\"/></resources></manifest>\n",
+                        ["course/index_lms_html5.html"] = CoursePage(course, null)
+                    });
+                }
+            });
+
+            g.MapPost("/registrations", async (HttpContext c) =>
+            {
+                var request = await Body(c);
+                lock (Gate)
+                {
+                    var id = Str(request, "registrationId");
+                    var courseId = Str(request, "courseId");
+                    if (string.IsNullOrEmpty(id) || ScormCourse(courseId) == null)
+                    {
+                        return Error(400, "Bad Request: a registration needs an id and a course the engine has.");
+                    }
+                    var known = RegistrationCourse(id);
+                    if (known != null && known != courseId)
+                    {
+                        return Error(400, "Bad Request: registration " + id + " is for course " + known + ".");
+                    }
+                    if (known == null)
+                    {
+                        ((JArray)Data["scorm"]["registrations"]).Add(new JObject { ["id"] = id, ["courseId"] = courseId, ["learner"] = request["learner"] });
+                    }
+                    Console.WriteLine("[Scorm] Registration " + id + " of course " + courseId + " for learner " + Str(request["learner"], "id"));
+                    return Results.NoContent();
+                }
+            });
+
+            // The offline player's configuration (configuration.js) for the registration.
+            g.MapPost("/registrations/{registrationId}/playerConfiguration", async (HttpContext c, string registrationId, string courseId) =>
+            {
+                var request = await Body(c);
+                lock (Gate)
+                {
+                    var known = RegistrationCourse(registrationId);
+                    if (known == null || (!string.IsNullOrEmpty(courseId) && courseId != known) || ScormCourse(known) == null)
+                    {
+                        return Error(404, "Unknown registration " + registrationId + " for course " + courseId + ".");
+                    }
+                    var configuration = new JObject
+                    {
+                        ["registrationId"] = registrationId,
+                        ["courseId"] = known,
+                        ["forOffline"] = request["forOffline"],
+                        ["contentUrl"] = "../Courses/" + known + "/course/index_lms_html5.html?registration=" + registrationId + "&courseId=" + known,
+                        ["resultsUrl"] = "offline-results.html",
+                        ["runtime"] = ScormResults.TryGetValue(registrationId, out var runtime) ? runtime : null
+                    };
+                    return Json(new JObject { ["legacyData"] = "var configuration = " + configuration.ToString(Formatting.None) + ";" });
+                }
+            });
+
+            g.MapPost("/registrations/{registrationId}/results", async (HttpContext c, string registrationId) =>
+            {
+                var request = await Body(c);
+                lock (Gate)
+                {
+                    if (RegistrationCourse(registrationId) == null)
+                    {
+                        return Error(404, "Unknown registration " + registrationId + ".");
+                    }
+                    if (string.IsNullOrEmpty(Str(request, "legacyData")))
+                    {
+                        return Error(400, "Bad Request: no results.");
+                    }
+                    ScormResults[registrationId] = Str(request, "legacyData");
+                    Console.WriteLine("[Scorm] Results of registration " + registrationId + ": " + Str(request, "legacyData"));
+                    return Results.NoContent();
+                }
+            });
+        }
+
+        // The course if the engine has its package (scorm.packages), else null.
+        static JObject ScormCourse(string courseId)
+            => ((JArray)Data["scorm"]["packages"]).Any(p => Str(p, "courseId") == courseId)
+                ? ((JArray)Data["courses"]).Cast<JObject>().FirstOrDefault(x => Str(x, "id") == courseId) : null;
+
+        // The course of a registration, or null when the engine does not know it.
+        static string RegistrationCourse(string registrationId)
+        {
+            var made = ((JArray)Data["scorm"]["registrations"]).FirstOrDefault(r => Str(r, "id") == registrationId);
+            if (made != null)
+            {
+                return Str(made, "courseId");
+            }
+            foreach (var enrollment in ((JArray)Data["enrollments"]).Cast<JObject>())
+            {
+                var launch = enrollment["enrollmentValues"]?.FirstOrDefault(v => Str(v, "key") == "ScormPlayer");
+                if (launch != null && Uri.TryCreate(Str(launch, "value"), UriKind.Absolute, out var uri) &&
+                    System.Web.HttpUtility.ParseQueryString(uri.Query)["registration"] == registrationId)
+                {
+                    return Str(enrollment, "courseId");
+                }
+            }
+            return null;
+        }
+
+        // The course played online (the enrollment's launch URL).
+        static IResult OnlinePlayer(string registrationId, string courseId)
+        {
+            var known = RegistrationCourse(registrationId);
+            var course = ScormCourse(known);
+            if (course == null || (!string.IsNullOrEmpty(courseId) && courseId != known))
+            {
+                return Error(404, "Unknown registration " + registrationId + ".");
+            }
+            return Results.Content(CoursePage(course, registrationId), "text/html", Encoding.UTF8);
+        }
+
+        static string CoursePage(JObject course, string registrationId)
+            => "<!DOCTYPE html>\n<html><head><title>" + Xml(Str(course, "name")) + "</title></head><body><h1>" + Xml(Str(course, "name")) + "</h1>" +
+                Str(course, "description") + (registrationId == null ? "" : "<p>Registration " + Xml(registrationId) + "</p>") + "</body></html>\n";
+
+        static IResult Zip(Dictionary<string, string> files)
+        {
+            var stream = new MemoryStream();
+            using (var zip = new ZipArchive(stream, ZipArchiveMode.Create, true))
+            {
+                foreach (var file in files)
+                {
+                    using (var writer = new StreamWriter(zip.CreateEntry(file.Key).Open()))
+                    {
+                        writer.Write(file.Value);
+                    }
+                }
+            }
+            return Results.File(stream.ToArray(), "application/zip");
         }
 
         #endregion
