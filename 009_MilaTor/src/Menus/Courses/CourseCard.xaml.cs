@@ -2,6 +2,7 @@ using MilaTor.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using MilaTor.Scripts;
 using MilaTor.ViewModels;
 using Plugin.Connectivity;
@@ -24,6 +25,8 @@ namespace MilaTor.Menus.Courses
         public EventHandler errorHandler;
 
         CourseCardViewModel _viewModel;
+        EngineApiService _engineApiService = new EngineApiService();
+        bool _isRunning = false;
         public CourseData CourseData { get; set; }
 
         /// <summary>
@@ -115,24 +118,139 @@ namespace MilaTor.Menus.Courses
         /// <summary>
         /// Both the course image and the play overlay tap into this handler.
         /// </summary>
-        public void CourseImageButton(Object sender, EventArgs args)
+        public async void CourseImageButton(Object sender, EventArgs args)
         {
+            if (_isRunning)
+                return;
+
+            _isRunning = true;
+
+            var connectionTypes = CrossConnectivity.Current.ConnectionTypes;
+            var connection = Connectivity.NetworkAccess;
+
+            if (connectionTypes.Contains(ConnectionType.WiFi) ||
+                (connectionTypes.Contains(ConnectionType.Cellular) && connection == NetworkAccess.Internet))
+            {
+                await Navigation.PushAsync(new CourseWebView(CourseData.LaunchUrl));
+            }
+            else
+            {
+                Console.WriteLine("NO INTERNET");
+                errorHandler?.Invoke(this, null);
+            }
+
+            _isRunning = false;
         }
 
-        public void CourseInfoButton(Object sender, EventArgs args)
-        { }
-
-        public void DownloadButtonClicked(Object sender, EventArgs args)
+        public async void CourseInfoButton(Object sender, EventArgs args)
         {
+            if (_isRunning)
+                return;
+
+            _isRunning = true;
+
+            await Navigation.PushAsync(new CourseDescriptionPage(CourseData, _course, _user, _courses));
+
+            _isRunning = false;
+        }
+
+        async Task<bool> DownloadCourse()
+        {
+            if (Connectivity.NetworkAccess != NetworkAccess.Internet)
+                return false;
+
+            var courseId = _viewModel.Data.CourseId;
+            try
+            {
+                SetDownloadButtonState(DownloadState.AWAITING);
+                downloadHandler?.Invoke(this, null);
+
+                var item = await App.Database.GetCourseItemsByEnrollmentID(_viewModel.Data.EnrollmentId);
+
+                SetDownloadButtonState(DownloadState.DOWNLOADING);
+
+                if (!await _engineApiService.DownloadEngineContentFilesZip(courseId))
+                {
+                    SetDownloadButtonState(DownloadState.FAILED);
+                    downloadHandler?.Invoke(this, null);
+                    return false;
+                }
+
+                _engineApiService.AddEnrollmentToCourseUserList(courseId, _user.Id, _viewModel.Data.Expiration.ToString());
+
+                var registrationId = item.EngineRegistrationId;
+                await _engineApiService.RegisterCourse(courseId, registrationId, _user.ClaimValue(CustomClaimTypeEnum.CompanyNumber), _user.FirstName, _user.LastName);
+
+                var playerConfiguration = await _engineApiService.GetPlayerConfigurationAsync(registrationId, courseId);
+                if (string.IsNullOrEmpty(playerConfiguration))
+                    return false;
+
+                item.PlayerConfiguration = playerConfiguration.Replace("\\u0026", "&");
+                if (item.CourseId != null && await App.Database.SaveCourseItemAsync(item) == 0)
+                    Console.WriteLine("\tERROR: There was an issue updating the course item record.");
+
+                if (!OfflineFileService.UpdatePlayerConfigurationFileOnDevice(item))
+                {
+                    SetDownloadButtonState(DownloadState.FAILED);
+                    downloadHandler?.Invoke(this, null);
+                    return false;
+                }
+
+                SetDownloadButtonState(DownloadState.COMPLETE);
+                downloadHandler?.Invoke(this, null);
+                return true;
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine("\tERROR: " + ex.Message);
+                SetDownloadButtonState(DownloadState.FAILED);
+                downloadHandler?.Invoke(this, null);
+                return false;
+            }
+        }
+
+        public async void DownloadButtonClicked(Object sender, EventArgs args)
+        {
+            try
+            {
+                var connectionTypes = CrossConnectivity.Current.ConnectionTypes;
+                bool requiresWifi = _course != null && _course.RequiresWiFi;
+
+                if (requiresWifi && App.IsComplianceTablet && !(connectionTypes.Contains(ConnectionType.WiFi) && Connectivity.NetworkAccess == NetworkAccess.Internet))
+                {
+                    Console.WriteLine("ERROR: NO INTERNET");
+                    SetDownloadButtonState(DownloadState.FAILED);
+                    downloadHandler?.Invoke(this, new DownloadCourseEventArgs(true, requiresWifi, App.IsComplianceTablet));
+                }
+                else if (Connectivity.NetworkAccess == NetworkAccess.Internet)
+                {
+                    await DownloadCourse();
+                }
+                else
+                {
+                    Console.WriteLine("ERROR: NO INTERNET");
+                    SetDownloadButtonState(DownloadState.FAILED);
+                }
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine(ex.Message);
+            }
         }
 
         /// <summary>
-        /// The XAML wires this by name through Clicked, so renaming it breaks the XAML compile.
-        /// Being async void, an exception from OpenAsync goes to the UI thread uncaught.
+        /// The XAML wires this by name through Clicked: the course's details page.
         /// </summary>
         async void LaunchCourseButton(object sender, EventArgs e)
         {
-            await Launcher.OpenAsync(new Uri("https://www.xamarin.com"));
+            if (_isRunning)
+                return;
+
+            _isRunning = true;
+
+            await Navigation.PushAsync(new CourseDetailPage(CourseData, _user, _courses));
+
+            _isRunning = false;
         }
 
         public string Time { get; set; }
