@@ -17,8 +17,8 @@ namespace Xamarin.Essentials
             if (string.IsNullOrWhiteSpace(dir))
                 dir = Path.Combine(Path.GetTempPath(), "MilaTor", "run-" + Process.GetCurrentProcess().Id);
             Directory.CreateDirectory(dir);
-            // As on Android, where HOME is the app's files folder: SpecialFolder.Personal is this folder too.
-            Environment.SetEnvironmentVariable("HOME", dir);
+            // As on Android, SpecialFolder.Personal is this folder too (.NET on Linux takes it from XDG_DOCUMENTS_DIR).
+            Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", dir);
             return dir;
         });
 
