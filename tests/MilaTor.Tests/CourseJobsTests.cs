@@ -1,0 +1,227 @@
+using System.IO;
+using Device;
+using Xamarin.Essentials;
+using Xunit;
+
+namespace MilaTor.Tests
+{
+    /// <summary>J17-J20 (My Courses, details, launching online) and J21-J25 (offline courses), on the device.</summary>
+    [Collection("server")]
+    public class CourseJobsTests
+    {
+        public CourseJobsTests(ServerFixture fixture) { }
+
+        static string Data(string path) => Path.Combine(FileSystem.AppDataDirectory, path);
+
+        static string SignIn(string user, string password)
+        {
+            Screen.Type("Username", user);
+            Screen.Type("Password", password);
+            Screen.Tap("SIGN IN");
+            return Screen.Render();
+        }
+
+        static void SignOut()
+        {
+            Connectivity.NetworkAccess = NetworkAccess.Internet;
+            while (!Screen.Render().Contains("[ menu_icon ]"))
+                Screen.Back();
+            Screen.Tap("menu_icon");
+            Screen.Tap("Log Out");
+            Assert.Contains("[ SIGN IN ]", Screen.Render());
+        }
+
+        // Alice downloads Workplace Safety Fundamentals (the first download button) and opens Manage Downloads.
+        static string DownloadAndManage()
+        {
+            SignIn("alice", "Northwind1!");
+            Screen.Tap("download_icon");
+            Assert.Contains("Download Complete!", Screen.Render());
+            Screen.Tap("Dismiss");
+            Screen.Tap("menu_icon");
+            Screen.Tap("Manage Downloads");
+            return Screen.Render();
+        }
+
+        static string Launch()
+        {
+            DownloadAndManage();
+            Screen.Tap("Workplace Safety Fundamentals");
+            Screen.Tap("LAUNCH COURSE");
+            return Screen.Render();
+        }
+
+        static void FinishInPlayer(string runtimeXml)
+        {
+            Screen.SetLocalStorage("configurationJs", "var configuration = {\"registrationId\":\"R-E1001\"};");
+            Screen.SetLocalStorage("runtimeXml", runtimeXml);
+            Screen.Navigate("file://" + Data("Player/offline-results.html"));
+        }
+
+        static Models.CourseItem Item() => App.Database.GetCourseItemsByEnrollmentID("E1001").Result;
+
+        [Fact]
+        public void J17_my_courses_come_from_the_server_and_are_shown_from_SQLite_on_the_next_visit()
+        {
+            string screen = SignIn("alice", "Northwind1!");
+            Assert.Contains("Workplace Safety Fundamentals\nStart Date\nCompletion Date\nExpires\n2026-09-02\n--\n09/01/2027\nMy Score\nRequired Score\nTime in Course\n--\n80\n00:30:30", screen.Replace("\r", ""));
+            Assert.Contains("Hazard Communication", screen);
+            Assert.DoesNotContain("Fire Extinguisher Use", screen);
+
+            Connectivity.NetworkAccess = NetworkAccess.None;
+            Screen.Tap("menu_icon");
+            Screen.Tap("Profile");
+            Screen.Tap("menu_icon");
+            Screen.Tap("My Courses");
+            Assert.Contains("Workplace Safety Fundamentals", Screen.Render());
+
+            Connectivity.NetworkAccess = NetworkAccess.Internet;
+            Screen.Refresh();
+            Assert.Contains("Hazard Communication", Screen.Render());
+            SignOut();
+        }
+
+        [Fact]
+        public void J17_a_user_without_enrollments_gets_the_no_enrollments_card()
+        {
+            Assert.Contains("No enrollments were found for this user.", SignIn("carol", "Northwind2!"));
+            SignOut();
+        }
+
+        [Fact]
+        public void J18_filters_redraw_the_right_courses_and_the_header_button_switches_to_the_list()
+        {
+            System.Console.WriteLine("DBG18 " + SignIn("alice", "Northwind1!"));
+            Screen.Pick("Course Filter", "All Courses");
+            string all = Screen.Render();
+            Assert.Contains("Fire Extinguisher Use", all);
+            Assert.Contains("Hazard Communication", all);
+
+            Screen.Pick("Course Filter", "From Past 18 Months");
+            string recent = Screen.Render();
+            Assert.DoesNotContain("Fire Extinguisher Use", recent);
+            Assert.Contains("Workplace Safety Fundamentals", recent);
+
+            Screen.Tap("listView_icon");
+            string list = Screen.Render();
+            Assert.Contains("[ gridView_icon ]", list);
+            Assert.Contains("Start: ", list);
+            Assert.DoesNotContain("[ play_icon ]", list);
+            SignOut();
+        }
+
+        [Fact]
+        public void J19_launch_opens_the_details_with_the_server_description_and_info_the_description_page()
+        {
+            SignIn("alice", "Northwind1!");
+            Screen.Tap("LAUNCH COURSE");
+            string details = Screen.Render();
+            Assert.Contains("== View Course ==", details);
+            Assert.Contains("September 01 2027", details);
+            Screen.Back();
+
+            Screen.Tap("info_icon");
+            string description = Screen.Render();
+            Assert.Contains("== Course Description ==", description);
+            Assert.Contains("Workplace Safety Fundamentals", description);
+            Screen.Back();
+            SignOut();
+        }
+
+        [Fact]
+        public void J20_the_course_image_opens_the_launch_url_and_a_pdf_link_the_pdf_view()
+        {
+            SignIn("alice", "Northwind1!");
+            Screen.Tap("play_icon");
+            Assert.Contains("http://127.0.0.1:5210/scorm/player?registration=R-E1001&courseId=C101", Screen.Render());
+
+            Screen.Navigate("http://127.0.0.1:5210/files/safety-sheet.pdf");
+            Assert.Contains("pdfjs/web/viewer.html?file=http%3A%2F%2F127.0.0.1%3A5210%2Ffiles%2Fsafety-sheet.pdf", Screen.Render());
+            Screen.Back();
+            Screen.Back();
+            SignOut();
+        }
+
+        [Fact]
+        public void J21_a_download_unpacks_the_package_registers_and_writes_the_player_configuration()
+        {
+            DownloadAndManage();
+            Assert.Contains("<h1>Workplace Safety Fundamentals</h1>", File.ReadAllText(Data("Courses/C101/course/index_lms_html5.html")));
+            Assert.True(File.Exists(Data("Player/modern.html")));
+            Assert.Contains("\"registrationId\":\"R-E1001\"", File.ReadAllText(Data("Player/configuration.js")));
+            SignOut();
+        }
+
+        [Fact]
+        public void J21_a_course_the_engine_has_no_package_for_shows_download_failed()
+        {
+            SignIn("dan", "Northwind3!");
+            Screen.Tap("download_icon");
+            Assert.Contains("Download Failed", Screen.Render());
+            Assert.False(Directory.Exists(Data("Courses/C104")));
+            Screen.Tap("Dismiss");
+            SignOut();
+        }
+
+        [Fact]
+        public void J22_manage_downloads_lists_the_downloaded_course()
+        {
+            string screen = DownloadAndManage();
+            Assert.Contains("== Manage Downloads ==", screen);
+            Assert.Contains("Workplace Safety Fundamentals", screen);
+            SignOut();
+        }
+
+        [Fact]
+        public void J23_launch_offline_opens_the_local_player_in_WebViewActivity()
+        {
+            string screen = Launch();
+            Assert.Contains("* activity: WebViewActivity", screen);
+            Assert.Contains("web: file://" + Data("Player/modern.html") + "?configuration=&playerConfUrl=configuration.js", screen);
+            Screen.Back();
+            SignOut();
+        }
+
+        [Fact]
+        public void J24_finishing_online_saves_the_results_and_posts_them_to_the_engine()
+        {
+            Launch();
+            FinishInPlayer("<runtime><score>85</score></runtime>");
+            Assert.Contains("* finish: WebViewActivity", Screen.Render());
+            Assert.True(Item().SentToServer);
+            // The engine hands the posted results back in the registration's player configuration.
+            Assert.Contains("<runtime><score>85</score></runtime>", File.ReadAllText(Data("Player/configuration.js")));
+            SignOut();
+        }
+
+        [Fact]
+        public void J24_results_finished_offline_are_kept_and_posted_when_my_courses_appears_online()
+        {
+            Launch();
+            Connectivity.NetworkAccess = NetworkAccess.None;
+            FinishInPlayer("<runtime><score>64</score></runtime>");
+            Assert.False(Item().SentToServer);
+            Assert.Equal("<runtime><score>64</score></runtime>", Item().RuntimeXml);
+
+            Connectivity.NetworkAccess = NetworkAccess.Internet;
+            Screen.Back();
+            Screen.Tap("menu_icon");
+            Screen.Tap("My Courses");
+            Assert.True(Item().SentToServer);
+            SignOut();
+        }
+
+        [Fact]
+        public void J25_removing_a_download_deletes_its_files()
+        {
+            DownloadAndManage();
+            Screen.Tap("kebob_icon");
+            Screen.Tap("Remove Download(s)");
+            Screen.Tap("Workplace Safety Fundamentals");
+            Screen.Tap("Remove");
+            Assert.DoesNotContain("Workplace Safety Fundamentals", Screen.Render());
+            Assert.False(Directory.Exists(Data("Courses/C101")));
+            SignOut();
+        }
+    }
+}
