@@ -1,4 +1,5 @@
 using System.IO;
+using System.Threading;
 using Device;
 using Xamarin.Essentials;
 using Xunit;
@@ -17,8 +18,18 @@ namespace MilaTor.Tests
         {
             Screen.Type("Username", user);
             Screen.Type("Password", password);
-            Screen.Tap("SIGN IN");
-            return Screen.Render();
+            // Signing in waits on the network off the main thread. A tap while the last sign-out
+            // still revokes its token (in the background) is ignored, so it is tapped again.
+            string screen = Screen.Render();
+            for (int i = 0; i < 100 && screen.Contains("== Login =="); i++)
+            {
+                if (i % 20 == 0 && screen.Contains("[ SIGN IN ]\n"))
+                    Screen.Tap("SIGN IN");
+                Thread.Sleep(100);
+                Screen.Idle();
+                screen = Screen.Render();
+            }
+            return screen;
         }
 
         static void SignOut()
@@ -91,7 +102,7 @@ namespace MilaTor.Tests
         [Fact]
         public void J18_filters_redraw_the_right_courses_and_the_header_button_switches_to_the_list()
         {
-            System.Console.WriteLine("DBG18 " + SignIn("alice", "Northwind1!"));
+            SignIn("alice", "Northwind1!");
             Screen.Pick("Course Filter", "All Courses");
             string all = Screen.Render();
             Assert.Contains("Fire Extinguisher Use", all);
