@@ -154,6 +154,19 @@ namespace MilaTor.Tests
         }
 
         [Fact]
+        public void J20_launching_online_without_a_connection_shows_the_error_card()
+        {
+            SignIn("alice", "Northwind1!");
+            Connectivity.NetworkAccess = NetworkAccess.None;
+            Screen.Tap("play_icon");
+            string screen = Screen.Render();
+            Assert.Contains("== My Courses ==", screen);
+            Assert.Contains("Something went wrong", screen);
+            Screen.Tap("Dismiss");
+            SignOut();
+        }
+
+        [Fact]
         public void J21_a_download_unpacks_the_package_registers_and_writes_the_player_configuration()
         {
             DownloadAndManage();
