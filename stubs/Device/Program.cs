@@ -12,7 +12,8 @@ refresh | push {json} | token TOKEN | navigate URL | storage KEY = VALUE | help 
 
         public static void Main(string[] args)
         {
-            Default("MILATOR_DATA", Path.Combine(Path.GetTempPath(), "milator-device-" + DateTime.Now.ToString("yyyyMMdd-HHmmss")));
+            // The app's data folder stays from one start to the next, as a phone keeps it.
+            Default("MILATOR_DATA", Path.Combine(Path.GetTempPath(), "milator-device"));
             Default("AWS_ENDPOINT_URL_SNS", "http://127.0.0.1:5210/sns");
             Screen.Start();
             Console.WriteLine(Screen.Render());
