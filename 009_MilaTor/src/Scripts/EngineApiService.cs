@@ -178,13 +178,16 @@ namespace MilaTor.Scripts
         }
 
         /// <summary>
-        /// The downloaded courses of a user: the stored course items whose course folder lists the
-        /// user.
+        /// The downloaded courses of a user: the user's own stored course items (registration of one
+        /// of the user's enrollments; other users of the device have their own rows for the same
+        /// course) whose course folder lists the user.
         /// </summary>
         public async Task<List<CourseItem>> GetDownloadsFromStorage(string userId)
         {
             var items = await App.Database.GetCourseItems() ?? new List<CourseItem>();
-            return items.Where(i => i.CourseId != null && ReadUserList(i.CourseId).ContainsKey(userId)).ToList();
+            var enrollments = await App.Database.GetEnrollmentsForStudentAsync(userId);
+            return items.Where(i => i.CourseId != null && ReadUserList(i.CourseId).ContainsKey(userId)
+                && enrollments.Any(e => i.EngineRegistrationId != null && i.EngineRegistrationId.Contains(e.EnrollmentId))).ToList();
         }
 
         /// <summary>
