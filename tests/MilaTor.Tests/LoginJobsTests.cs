@@ -33,6 +33,19 @@ namespace MilaTor.Tests
         {
             Screen.Tap("menu_icon");
             Screen.Tap("Log Out");
+            SignedOut();
+        }
+
+        /// <summary>The token is revoked in the background; the next sign-in waits for it as a person would.</summary>
+        static void SignedOut()
+        {
+            for (int i = 0; i < 50 && SignedIn(); i++) Thread.Sleep(100);
+        }
+
+        static bool SignedIn()
+        {
+            try { return Token.CurrentUserId != null; }
+            catch (Exception) { return false; }
         }
 
         /// <summary>What the server prints (the e-mails and texts it sends) while the action runs.</summary>
@@ -75,6 +88,7 @@ namespace MilaTor.Tests
             Assert.Contains("[ Log Out ]", screen);
             Assert.Contains("[Training] Push endpoint of alice: " + MainApplication.AWSEndpoint, printed);
             Screen.Tap("Log Out");
+            SignedOut();
         }
 
         [Fact]
@@ -140,6 +154,15 @@ namespace MilaTor.Tests
             Screen.Tap("Dismiss");
             SignIn("carol", "Renewed22!");
             Assert.Contains("== My Courses ==", Screen.Render());
+            // Carol's password is put back for the other tests that sign her in.
+            Screen.Tap("menu_icon");
+            Screen.Tap("Profile");
+            Screen.Type("Current Password", "Renewed22!");
+            Screen.Type("New Password", "Northwind2!");
+            Screen.Type("Confirm Password", "Northwind2!");
+            Screen.Tap("CHANGE PASSWORD");
+            Assert.Contains("Your password has been updated", Screen.Render());
+            Screen.Tap("Dismiss");
             SignOut();
         }
 
@@ -171,6 +194,7 @@ namespace MilaTor.Tests
             Assert.Contains("[ Technical Support ]", menu);
             Assert.DoesNotContain("Contact Trainer", menu);
             Screen.Tap("Log Out");
+            SignedOut();
         }
 
         [Fact]
