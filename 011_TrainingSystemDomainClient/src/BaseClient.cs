@@ -12,6 +12,7 @@ using System.Runtime.Serialization;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using TrainingSystem.Domain.Client.TokenConstruction.Interfaces;
 
 namespace TrainingSystem.Domain.Client
 {
@@ -21,6 +22,16 @@ namespace TrainingSystem.Domain.Client
     /// </summary>
     public class BaseClient
     {
+        /// <summary>
+        /// The service's address; the request paths are appended to it.
+        /// </summary>
+        public string BaseUrl { get; set; }
+
+        /// <summary>
+        /// The token builder registered in DI (a singleton).
+        /// </summary>
+        public ITokenBuilder TokenBuilder => ConfigurationConstants.DI.GetService<ITokenBuilder>();
+
         #region Protected Methods
 
         /// <summary>
@@ -57,6 +68,17 @@ namespace TrainingSystem.Domain.Client
             request.Headers.Accept.Add(System.Net.Http.Headers.MediaTypeWithQualityHeaderValue.Parse("application/json"));
 
             return client.SendAsync(request, HttpCompletionOption.ResponseContentRead, cancellationToken);
+        }
+
+        /// <summary>
+        ///     Sends one request to BaseUrl + path after setToken has put the bearer token on the HttpClient
+        ///     from DI, and reads the JSON answer as below.
+        /// </summary>
+        protected async Task<TResult> SendAsync<TResult>(Func<HttpClient, Task<string>> setToken, HttpMethod method, string path, object body, int expectedStatus, CancellationToken cancellationToken)
+        {
+            var client_ = await CreateHttpClientAsync(cancellationToken).ConfigureAwait(false);
+            await setToken(client_).ConfigureAwait(false);
+            return await SendAsync<TResult>(client_, method, BaseUrl.TrimEnd('/') + path, body, expectedStatus, cancellationToken).ConfigureAwait(false);
         }
 
         /// <summary>

@@ -16,8 +16,6 @@ namespace TrainingSystem.Domain.Client.Train
             BaseUrl = baseUrl;
         }
 
-        public string BaseUrl { get; set; }
-
         /// <summary>
         /// POST {BaseUrl}/RecordResults/{enrollmentId}?siteId= with the results as the JSON body.
         /// </summary>

@@ -4,13 +4,10 @@
 // to generate from. Routes are {BaseUrl}/{Action}, id parameters in the path, other values in the query.
 //----------------------
 
-using Common.Configuration;
-using Microsoft.Extensions.DependencyInjection;
 using System.Collections.ObjectModel;
 using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
-using TrainingSystem.Domain.Client.TokenConstruction.Interfaces;
 using TrainingSystem.Domain.Models;
 
 namespace TrainingSystem.Domain.Client.Train
@@ -25,19 +22,8 @@ namespace TrainingSystem.Domain.Client.Train
             BaseUrl = baseUrl;
         }
 
-        public string BaseUrl { get; set; }
-
-        /// <summary>
-        /// The token builder registered in DI (a singleton).
-        /// </summary>
-        public ITokenBuilder TokenBuilder => ConfigurationConstants.DI.GetService<ITokenBuilder>();
-
-        private async Task<TResult> SendAsync<TResult>(HttpMethod method, string path, object body, int expectedStatus, CancellationToken cancellationToken)
-        {
-            var client_ = await CreateHttpClientAsync(cancellationToken).ConfigureAwait(false);
-            await TokenBuilder.UpdateAndSetTokenAsync(client_).ConfigureAwait(false);
-            return await SendAsync<TResult>(client_, method, BaseUrl.TrimEnd('/') + path, body, expectedStatus, cancellationToken).ConfigureAwait(false);
-        }
+        private Task<TResult> SendAsync<TResult>(HttpMethod method, string path, object body, int expectedStatus, CancellationToken cancellationToken)
+            => SendAsync<TResult>(TokenBuilder.UpdateAndSetTokenAsync, method, path, body, expectedStatus, cancellationToken);
 
         public Task<TrainingSystem.Domain.Models.Version> VersionAsync() => VersionAsync(CancellationToken.None);
 
