@@ -4,43 +4,29 @@ using Xamarin.Forms;
 namespace MilaTor.Scripts
 {
     /// <summary>
-    /// A label that can be tapped like a button: subscribing to Clicked adds one tap recognizer,
-    /// the same way DetailedButton does.
+    /// A label that can be tapped like a button: the first subscriber to Clicked adds the one tap
+    /// recognizer that raises it.
     /// </summary>
     public class ExtendedLabel : Label
     {
-        public event EventHandler OnClicked;
-
+        EventHandler clicked;
         TapGestureRecognizer tapGestureRecognizer;
 
         public event EventHandler Clicked
         {
             add
             {
-                lock (this)
+                if (tapGestureRecognizer == null)
                 {
-                    OnClicked += value;
-
-                    if (tapGestureRecognizer == null)
-                    {
-                        tapGestureRecognizer = new TapGestureRecognizer();
-                        tapGestureRecognizer.Tapped += (s, e) => { OnClicked?.Invoke(s, e); };
-                        GestureRecognizers.Add(tapGestureRecognizer);
-                    }
+                    tapGestureRecognizer = new TapGestureRecognizer();
+                    tapGestureRecognizer.Tapped += (s, e) => clicked?.Invoke(s, e);
+                    GestureRecognizers.Add(tapGestureRecognizer);
                 }
+                clicked += value;
             }
             remove
             {
-                lock (this)
-                {
-                    OnClicked -= value;
-
-                    if (OnClicked == null && tapGestureRecognizer != null)
-                    {
-                        GestureRecognizers.Remove(tapGestureRecognizer);
-                        tapGestureRecognizer = null;
-                    }
-                }
+                clicked -= value;
             }
         }
     }
