@@ -1,8 +1,8 @@
 using System.IO;
-using System.Threading;
 using Device;
 using Xamarin.Essentials;
 using Xunit;
+using static MilaTor.Tests.Person;
 
 namespace MilaTor.Tests
 {
@@ -14,31 +14,12 @@ namespace MilaTor.Tests
 
         static string Data(string path) => Path.Combine(FileSystem.AppDataDirectory, path);
 
-        static string SignIn(string user, string password)
-        {
-            Screen.Type("Username", user);
-            Screen.Type("Password", password);
-            // Signing in waits on the network off the main thread. A tap while the last sign-out
-            // still revokes its token (in the background) is ignored, so it is tapped again.
-            string screen = Screen.Render();
-            for (int i = 0; i < 100 && screen.Contains("== Login =="); i++)
-            {
-                if (i % 20 == 0 && screen.Contains("[ SIGN IN ]\n"))
-                    Screen.Tap("SIGN IN");
-                Thread.Sleep(100);
-                Screen.Idle();
-                screen = Screen.Render();
-            }
-            return screen;
-        }
-
         static void SignOut()
         {
             Connectivity.NetworkAccess = NetworkAccess.Internet;
             while (!Screen.Render().Contains("[ menu_icon ]"))
                 Screen.Back();
-            Screen.Tap("menu_icon");
-            Screen.Tap("Log Out");
+            Person.SignOut();
             Assert.Contains("[ SIGN IN ]", Screen.Render());
         }
 

@@ -11,6 +11,7 @@ using MilaTor.Droid;
 using Microsoft.Extensions.DependencyInjection;
 using TrainingSystem.Domain.Client.TokenConstruction.Interfaces;
 using Xunit;
+using static MilaTor.Tests.Person;
 
 namespace MilaTor.Tests
 {
@@ -21,32 +22,6 @@ namespace MilaTor.Tests
         public LoginJobsTests(ServerFixture fixture) { }
 
         static ITokenBuilder Token => ConfigurationConstants.DI.GetService<ITokenBuilder>();
-
-        static void SignIn(string username, string password)
-        {
-            Screen.Type("Username", username);
-            Screen.Type("Password", password);
-            Screen.Tap("SIGN IN");
-        }
-
-        static void SignOut()
-        {
-            Screen.Tap("menu_icon");
-            Screen.Tap("Log Out");
-            SignedOut();
-        }
-
-        /// <summary>The token is revoked in the background; the next sign-in waits for it as a person would.</summary>
-        static void SignedOut()
-        {
-            for (int i = 0; i < 50 && SignedIn(); i++) Thread.Sleep(100);
-        }
-
-        static bool SignedIn()
-        {
-            try { return Token.CurrentUserId != null; }
-            catch (Exception) { return false; }
-        }
 
         /// <summary>What the server prints (the e-mails and texts it sends) while the action runs.</summary>
         static string Printed(Action action)

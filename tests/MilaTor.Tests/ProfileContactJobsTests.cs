@@ -1,13 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading;
-using Common.Configuration;
 using Device;
-using Microsoft.Extensions.DependencyInjection;
-using TrainingSystem.Domain.Client.TokenConstruction.Interfaces;
 using Xamarin.Essentials;
 using Xunit;
+using static MilaTor.Tests.Person;
 
 namespace MilaTor.Tests
 {
@@ -24,30 +21,8 @@ namespace MilaTor.Tests
 
         static void SignIn(string user, string password)
         {
-            Screen.Type("Username", user);
-            Screen.Type("Password", password);
-            Screen.Tap("SIGN IN");
+            Person.SignIn(user, password);
             Assert.Equal("== My Courses ==", Lines()[0]);
-        }
-
-        static void Menu(string item)
-        {
-            Screen.Tap("menu_icon");
-            Screen.Tap(item);
-        }
-
-        static void SignOut()
-        {
-            Menu("Log Out");
-            Assert.Equal("== Login ==", Lines()[0]);
-            // The token is revoked in the background; the next sign-in waits for it as a person would.
-            for (int i = 0; i < 50 && SignedIn(); i++) Thread.Sleep(100);
-        }
-
-        static bool SignedIn()
-        {
-            try { return ConfigurationConstants.DI.GetService<ITokenBuilder>().CurrentUserId != null; }
-            catch (Exception) { return false; }
         }
 
         static List<string> ChangeUsername(string name)
