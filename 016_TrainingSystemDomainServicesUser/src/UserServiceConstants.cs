@@ -201,7 +201,7 @@ namespace TrainingSystem.Domain.Services.User
             /// </summary>
             NewDB,
             /// <summary>
-            /// REST web service repository; the server behind it picks the tables.
+            /// REST web service repository.
             /// </summary>
             Rest
         }

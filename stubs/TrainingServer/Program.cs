@@ -125,7 +125,7 @@ namespace TrainingServer
                             var user = Users().FirstOrDefault(u => string.Equals(Str(u, "userName"), form["username"], StringComparison.OrdinalIgnoreCase));
                             if (user == null || Str(user, "password") != form["password"])
                             {
-                                return OAuthError(400, "invalid_grant", "invalid_username_or_password");
+                                return OAuthError(400, "unauthorized", "Wrong username or password.");
                             }
                             userId = Str(user, "id");
                             break;

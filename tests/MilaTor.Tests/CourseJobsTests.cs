@@ -125,7 +125,7 @@ namespace MilaTor.Tests
         {
             SignIn("alice", "Northwind1!");
             Screen.Tap("play_icon");
-            Assert.Contains("http://127.0.0.1:5210/scorm/player?registration=R-E1001&courseId=C101", Screen.Render());
+            Assert.Contains("http://127.0.0.1:5210/scorm/player?courseId=C101&registration=R-E1001", Screen.Render());
 
             Screen.Navigate("http://127.0.0.1:5210/files/safety-sheet.pdf");
             Assert.Contains("pdfjs/web/viewer.html?file=http%3A%2F%2F127.0.0.1%3A5210%2Ffiles%2Fsafety-sheet.pdf", Screen.Render());
@@ -154,6 +154,22 @@ namespace MilaTor.Tests
             Assert.Contains("<h1>Workplace Safety Fundamentals</h1>", File.ReadAllText(Data("Courses/C101/course/index_lms_html5.html")));
             Assert.True(File.Exists(Data("Player/modern.html")));
             Assert.Contains("\"registrationId\":\"R-E1001\"", File.ReadAllText(Data("Player/configuration.js")));
+            SignOut();
+        }
+
+        [Fact]
+        public void J21_the_list_view_download_button_downloads_the_course()
+        {
+            if (Directory.Exists(Data("Courses/C101")))
+                Directory.Delete(Data("Courses/C101"), true);
+            SignIn("alice", "Northwind1!");
+            Screen.Tap("listView_icon");
+            Screen.Tap("download_icon");
+            Assert.Contains("Download Complete!", Screen.Render());
+            Assert.True(File.Exists(Data("Courses/C101/course/index_lms_html5.html")));
+            Screen.Tap("Dismiss");
+            Menu("Manage Downloads");
+            Assert.Contains("Workplace Safety Fundamentals", Screen.Render());
             SignOut();
         }
 

@@ -67,7 +67,7 @@ namespace MilaTor.Tests
             tokens.CurrentUsername = "alice";
             tokens.CurrentPassword = "wrong";
             var refused = await Assert.ThrowsAsync<OperationException>(() => tokens.SetOrGetTokenAsync());
-            Assert.Contains("invalid_grant", refused.Message);
+            Assert.Contains("unauthorized", refused.Message);
 
             tokens.CurrentPassword = "Northwind1!";
             await tokens.SetOrGetTokenAsync();

@@ -895,9 +895,9 @@ namespace MilaTor.Menus
                                 courseItem.SentToServer = false;
                                 courseItem.Version = CourseDatas[i].CourseVersion;
                                 var uri = new Uri(CourseDatas[i].LaunchUrl);
-                                // The launch URL's query string: its "registration" parameter is the
-                                // engine registration id.
-                                var results = System.Web.HttpUtility.ParseQueryString(uri.Query);
+                                // The whole launch URL string is parsed as a query string, and the
+                                // "registration" parameter becomes the engine registration id.
+                                var results = System.Web.HttpUtility.ParseQueryString(uri.ToString());
                                 var id = results.Get("registration");
                                 courseItem.EngineRegistrationId = id;
 

@@ -211,11 +211,10 @@ namespace MilaTor.Menus
                     {
                         var errorMessage = _viewModel._errorMessage;
 
-                        // Messages mentioning "unauthorized", the STS's "invalid_grant" (wrong
-                        // username or password) or an unknown username get the credentials card.
-                        // Any other error gets the generic request error card.
+                        // Messages mentioning "unauthorized" or an unknown username get the
+                        // credentials card. Any other error gets the generic request error card.
                         if (!string.IsNullOrEmpty(errorMessage) &&
-                            errorMessage.Contains("unauthorized") || errorMessage.Contains("invalid_grant") ||
+                            errorMessage.Contains("unauthorized") ||
                             errorMessage.Contains("Could not get user for username"))
                         {
                             /*  remove overlay card */

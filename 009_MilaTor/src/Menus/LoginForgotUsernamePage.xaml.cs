@@ -101,7 +101,7 @@ namespace MilaTor.Menus
                         {
                             //Configure the request params
                             _viewModel.Email = EmailEntry.Text;
-                            _viewModel.MessageContext = NotificationConstants.MessageContextTypeEnum.ForgotUserName; // the enum names it ForgotUserName
+                            _viewModel.MessageContext = NotificationConstants.MessageContextTypeEnum.ForgotUserName;
 
                             //Submit the username request
                             await _viewModel.ExecuteGetUsernameCommand();
@@ -226,7 +226,7 @@ namespace MilaTor.Menus
         }
 
         /// <summary>
-        /// The null check makes a second tap do nothing, so the login page is returned to once.
+        /// The null check makes a second tap do nothing, so only one LoginPage is pushed.
         /// </summary>
         async void CardButton1Success(object sender, EventArgs e)
         {
@@ -235,7 +235,7 @@ namespace MilaTor.Menus
                 FullLayout.Children.Remove(notificationCard);
                 notificationCard = null;
 
-                await Navigation.PopToRootAsync();
+                await Navigation.PushAsync(new LoginPage());
             }
         }
 
