@@ -1,9 +1,11 @@
-// Stand-in for Android.App as 010 uses it: Application, Activity, the manifest attributes and
-// notifications. NotificationManager.Notify shows the notification on the phone's screen
+// Stand-in for Android.App as 010 uses it: Application, Activity (SetContentView inflates 010's
+// layouts), the manifest attributes and notifications. NotificationManager.Notify shows the notification on the phone's screen
 // (Android.StandIn.Phone, event "notification").
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Xml.Linq;
 using Android.Content;
 using Android.Content.PM;
 using Android.OS;
@@ -55,7 +57,6 @@ namespace Android.App
     public class Activity : Context
     {
         private readonly Dictionary<int, Android.Views.View> _views = new Dictionary<int, Android.Views.View>();
-        private int _layout;
 
         public Intent Intent { get; set; }
 
@@ -65,7 +66,7 @@ namespace Android.App
 
         public bool IsFinishing { get; private set; }
 
-        /// <summary>The views found so far in the content view (the device reads them).</summary>
+        /// <summary>The views of the inflated content view (the device reads them).</summary>
         public IEnumerable<Android.Views.View> ContentViews => _views.Values;
 
         protected virtual void OnCreate(Bundle savedInstanceState)
@@ -97,26 +98,41 @@ namespace Android.App
         {
         }
 
+        /// <summary>
+        /// Inflates the layout that the id names in the app's Resource.Layout, from the app's
+        /// Resources/layout folder beside the assemblies: the views it declares with an id, of
+        /// the types its tags name.
+        /// </summary>
         public void SetContentView(int layoutResID)
         {
-            _layout = layoutResID;
             _views.Clear();
+            Type resource = GetType().Assembly.GetTypes().First(t => t.Name == "Resource" && !t.IsNested);
+            string name = resource.GetNestedType("Layout").GetFields().First(f => Equals(f.GetValue(null), layoutResID)).Name;
+            XNamespace android = "http://schemas.android.com/apk/res/android";
+            foreach (XElement element in XDocument.Load(Path.Combine(AppContext.BaseDirectory, "Resources", "layout", name + ".xml")).Root.DescendantsAndSelf())
+            {
+                string id = (string)element.Attribute(android + "id");
+                if (id != null)
+                {
+                    var view = (Android.Views.View)Activator.CreateInstance(ViewType(element.Name.LocalName), this);
+                    view.Id = (int)resource.GetNestedType("Id").GetField(id.Substring(id.IndexOf('/') + 1)).GetValue(null);
+                    _views[view.Id] = view;
+                }
+            }
         }
 
-        /// <summary>No layout is inflated: a view asked for by id is made on first use, as the layout would hold it.</summary>
+        /// <summary>A layout tag's view type: a full class name, or a widget of android.widget, .webkit or .view.</summary>
+        private static Type ViewType(string tag)
+        {
+            string[] names = tag.Contains('.') ? new[] { tag } : new[] { "android.widget." + tag, "android.webkit." + tag, "android.view." + tag };
+            Type[] types = typeof(Activity).Assembly.GetTypes();
+            return names.Select(n => types.FirstOrDefault(t => string.Equals(t.FullName, n, StringComparison.OrdinalIgnoreCase))).First(t => t != null);
+        }
+
+        /// <summary>The view with this id in the inflated layout, or null.</summary>
         public T FindViewById<T>(int id) where T : Android.Views.View
         {
-            if (_layout == 0)
-            {
-                return null;
-            }
-            if (!_views.TryGetValue(id, out Android.Views.View view))
-            {
-                view = (Android.Views.View)Activator.CreateInstance(typeof(T), this);
-                view.Id = id;
-                _views[id] = view;
-            }
-            return view as T;
+            return _views.TryGetValue(id, out Android.Views.View view) ? view as T : null;
         }
 
         public void Finish()

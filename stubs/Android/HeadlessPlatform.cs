@@ -1,10 +1,10 @@
 // Stand-in for the page-showing half of Xamarin.Forms' Android platform (Platform, the page
-// renderers, the alert dialogs), headless. For the attached Application it works out which pages
-// are on screen (top modal page or MainPage; a NavigationPage's or TabbedPage's current page; a
-// FlyoutPage's flyout and detail), enables them for the platform, creates the registered renderers
-// (WebView), and sends Appearing/Disappearing as they come and go, a moment later on the main
-// thread as Android does. DisplayAlert/DisplayActionSheet/DisplayPromptAsync open a Dialog that
-// stays in OpenDialogs until answered.
+// renderers, the alert dialogs), headless. For the Application that LoadApplication attaches it
+// works out which pages are on screen (top modal page or MainPage; a NavigationPage's or
+// TabbedPage's current page; a FlyoutPage's flyout and detail), enables them for the platform,
+// creates the registered renderers (WebView), and sends Appearing/Disappearing as they come and go,
+// a moment later on the main thread as Android does. DisplayAlert/DisplayActionSheet/
+// DisplayPromptAsync open a Dialog that stays in OpenDialogs until answered.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -25,7 +25,6 @@ namespace Xamarin.Forms.Platform.Android
         private static List<Page> _shown = new List<Page>();
         private static Application _application;
         private static Page _root;
-        private static Timer _attachTimer;
         private static int _refreshPending;
 
         /// <summary>The context renderers are made with (the activity that called Forms.Init).</summary>
@@ -54,8 +53,6 @@ namespace Xamarin.Forms.Platform.Android
             MessagingCenter.Subscribe<Page, AlertArguments>(_subscriber, Page.AlertSignalName, (page, arguments) => Open(new Dialog(page, arguments)));
             MessagingCenter.Subscribe<Page, ActionSheetArguments>(_subscriber, Page.ActionSheetSignalName, (page, arguments) => Open(new Dialog(page, arguments)));
             MessagingCenter.Subscribe<Page, PromptArguments>(_subscriber, Page.PromptSignalName, (page, arguments) => Open(new Dialog(page, arguments)));
-            // An Application made without LoadApplication (a test's new App()) is attached as well.
-            _attachTimer = new Timer(_ => AttachCurrent(), null, 100, 100);
         }
 
         /// <summary>
@@ -136,7 +133,6 @@ namespace Xamarin.Forms.Platform.Android
             int quiet = 0;
             while (clock.ElapsedMilliseconds < timeoutMilliseconds)
             {
-                AttachCurrent();
                 Looper looper = Looper.MainLooper;
                 bool idle = looper.IsIdle && Volatile.Read(ref _refreshPending) == 0
                     && (looper.PendingOperations == 0 || OpenDialogs.Count > 0);
@@ -148,21 +144,6 @@ namespace Xamarin.Forms.Platform.Android
                 Thread.Sleep(20);
             }
             return false;
-        }
-
-        private static void AttachCurrent()
-        {
-            Application current = Application.Current;
-            if (current != null && current != _application)
-            {
-                Looper.MainLooper.Post(() =>
-                {
-                    if (Application.Current == current)
-                    {
-                        Attach(current);
-                    }
-                });
-            }
         }
 
         private static void Open(Dialog dialog)

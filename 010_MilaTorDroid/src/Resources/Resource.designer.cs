@@ -1,5 +1,6 @@
-// Stands in for the Resource class that the Android build generates from Resources/ (layouts, ids,
-// mipmaps): the ids 010 uses. The layouts themselves are not inflated by the Android stand-in.
+// Stands in for the Resource class that the Android build generates from Resources/: the ids of the
+// layouts, of the views they declare and of the mipmap icon, as 010 uses them. The Android stand-in's
+// SetContentView finds a layout's file and its views' ids here by name.
 namespace MilaTor.Droid
 {
     public partial class Resource
