@@ -8,7 +8,7 @@ namespace Device
     public static class Program
     {
         private const string Help = @"tap TEXT | type FIELD = TEXT | pick FIELD = ITEM | check LABEL | uncheck LABEL | back | answer BUTTON
-refresh | push {json} | token TOKEN | navigate URL | storage KEY = VALUE | help | quit";
+refresh | push {json} | token TOKEN | network off | network on | navigate URL | window URL | storage KEY = VALUE | help | quit";
 
         public static void Main(string[] args)
         {
@@ -44,7 +44,9 @@ refresh | push {json} | token TOKEN | navigate URL | storage KEY = VALUE | help 
                         case "refresh": Screen.Refresh(); break;
                         case "push": Screen.Push(rest); break;
                         case "token": Screen.NewToken(rest); break;
+                        case "network" when rest == "off" || rest == "on": Screen.Network(rest == "on"); break;
                         case "navigate": Screen.Navigate(rest); break;
+                        case "window": Screen.OpenWindow(rest); break;
                         case "storage": Screen.SetLocalStorage(left, right); break;
                         default: Console.WriteLine("? " + Help); continue;
                     }

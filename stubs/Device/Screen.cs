@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using Android.OS;
 using Android.StandIn;
 using Newtonsoft.Json.Linq;
@@ -135,6 +136,19 @@ namespace Device
         {
             AWebView view = Main(ForegroundWebView);
             Act(() => view.ClickLink(url));
+        }
+
+        /// <summary>The foreground web view's page opens the link in a new window.</summary>
+        public static void OpenWindow(string url)
+        {
+            AWebView view = Main(ForegroundWebView);
+            Act(() => view.OpenWindow(url));
+        }
+
+        /// <summary>Airplane mode off (on) or on (off): with it, no internet and no connection types.</summary>
+        public static void Network(bool on)
+        {
+            Act(() => Xamarin.Essentials.Connectivity.NetworkAccess = on ? Xamarin.Essentials.NetworkAccess.Internet : Xamarin.Essentials.NetworkAccess.None);
         }
 
         /// <summary>The foreground web view's page stores the value (localStorage).</summary>
@@ -321,7 +335,9 @@ namespace Device
                     w.Items.Add(new Item { Line = refresh.IsRefreshing ? "(refreshing)" : null, Element = refresh });
                     break;
                 case WebView web:
-                    string url = (HeadlessPlatform.GetRenderer(web) as WebViewRenderer)?.Control?.Url;
+                    AWebView control = (HeadlessPlatform.GetRenderer(web) as WebViewRenderer)?.Control;
+                    // A page loaded from HTML shows its text.
+                    string url = control?.Data != null ? Text(control.Data) : control?.Url;
                     string source = web.Source is UrlWebViewSource u ? u.Url : web.Source is HtmlWebViewSource h ? "(html " + h.Html?.Length + " chars)" : null;
                     w.Items.Add(new Item { Line = "web: " + (url ?? source), Names = { web.AutomationId, web.StyleId }, Element = web });
                     break;
@@ -363,6 +379,14 @@ namespace Device
                     recognizer.SendTapped(view);
                 }
             };
+        }
+
+        /// <summary>The text of an HTML page: no tags, styles or scripts, entities decoded, spaces collapsed.</summary>
+        private static string Text(string html)
+        {
+            string text = Regex.Replace(html, @"<(style|script)\b.*?</\1\s*>", " ", RegexOptions.Singleline | RegexOptions.IgnoreCase);
+            text = Regex.Replace(text, "<[^>]*>", " ");
+            return Regex.Replace(System.Net.WebUtility.HtmlDecode(text), @"\s+", " ").Trim();
         }
 
         /// <summary>An image's file name ("menu_icon"), or null.</summary>

@@ -1,9 +1,11 @@
-// Stand-in for Plugin.FirebasePushNotification: the members 010 calls, plus the two calls by which
-// the device stand-in delivers what Firebase would (a push message, a new token).
+// Stand-in for Plugin.FirebasePushNotification: the members 010 calls (Initialize hands out a first
+// token, as Firebase does at the start), plus the two calls by which the device stand-in delivers
+// what Firebase would (a push message, a new token).
 // This project cannot see the Android stand-in, so the Android types of the real signatures
 // (Context, NotificationImportance) are taken as object.
 using System;
 using System.Collections.Generic;
+using System.Threading;
 
 namespace Plugin.FirebasePushNotification
 {
@@ -56,10 +58,14 @@ namespace Plugin.FirebasePushNotification
 
         public static bool IsInitialized { get; private set; }
 
-        /// <summary>Initialize(Context, bool resetToken).</summary>
+        /// <summary>
+        /// Initialize(Context, bool resetToken). As Firebase does when the app starts, it hands out a
+        /// generated token once the caller's current work on its thread is done (OnTokenRefresh).
+        /// </summary>
         public static void Initialize(object context, bool resetToken)
         {
             IsInitialized = true;
+            (SynchronizationContext.Current ?? new SynchronizationContext()).Post(_ => DeliverToken(Guid.NewGuid().ToString("N")), null);
         }
 
         public string Token { get; private set; }

@@ -115,7 +115,7 @@ namespace MilaTor.Tests
             Screen.Tap("info_icon");
             string description = Screen.Render();
             Assert.Contains("== Course Description ==", description);
-            Assert.Contains("Workplace Safety Fundamentals", description);
+            Assert.Contains("web: Basic safety rules for every site: hazards, protective equipment and reporting.", description);
             Screen.Back();
             SignOut();
         }
@@ -219,12 +219,12 @@ namespace MilaTor.Tests
         public void J24_results_finished_offline_are_kept_and_posted_when_my_courses_appears_online()
         {
             Launch();
-            Connectivity.NetworkAccess = NetworkAccess.None;
+            Screen.Network(false);
             FinishInPlayer("<runtime><score>64</score></runtime>");
             Assert.False(Item().SentToServer);
             Assert.Equal("<runtime><score>64</score></runtime>", Item().RuntimeXml);
 
-            Connectivity.NetworkAccess = NetworkAccess.Internet;
+            Screen.Network(true);
             Screen.Back();
             Screen.Tap("menu_icon");
             Screen.Tap("My Courses");
