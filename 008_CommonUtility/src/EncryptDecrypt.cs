@@ -15,7 +15,7 @@ namespace Common.Utility
             return Encrypt(value, UtilityConstants.DEFAULT_ENCRYPT_DECRYPT_KEY);
         }
 
-        public static string Encrypt(string value, char[] key)
+        private static string Encrypt(string value, char[] key)
         {
             using (var aes = CreateAes(key))
             using (var ms = new MemoryStream())
@@ -35,7 +35,7 @@ namespace Common.Utility
             return Decrypt(value, UtilityConstants.DEFAULT_ENCRYPT_DECRYPT_KEY);
         }
 
-        public static string Decrypt(string value, char[] key)
+        private static string Decrypt(string value, char[] key)
         {
             var data = Convert.FromBase64String(value);
             using (var aes = CreateAes(key))

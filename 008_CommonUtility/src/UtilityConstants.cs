@@ -5,7 +5,6 @@ namespace Common.Utility
 {
     public static class UtilityConstants
     {
-        public const int UTILITY_SUCCESS = 0;
         public const int UTILITY_FAILURE = 1;
         public const string ALLOW_DESTRUCTIVE_ENV_VAR_NAME = "ALLOW_DESTRUCTIVE";
         public static readonly char[] DEFAULT_ENCRYPT_DECRYPT_KEY = "{ENCRYPT_DECRYPT_KEY}".ToCharArray();

@@ -32,15 +32,13 @@ namespace MilaTor
             { AppColor.ColorPrimaryLight, Color.FromHex("#4A6A94") },
             { AppColor.ColorTransparent, Color.Transparent },
             { AppColor.ColorWhite, Color.FromHex("#FFFFFF") },
-            { AppColor.OptionLight, Color.FromHex("#F2F2F2") },
-            { AppColor.OptionDark, Color.FromHex("#7E7A7A") },
             { AppColor.ColorAccent, Color.FromHex("#F5A31F") },
             { AppColor.ColorAccentLight, Color.FromHex("#33F5A31F") },
             { AppColor.AlertDark, Color.FromHex("#D0021B") },
             { AppColor.AlertLight, Color.FromHex("#FDE8EA") }
         };
 
-        // Platform services, from the platform head (DependencyService) unless set before.
+        // Platform services, from the platform head (DependencyService).
         public static IAWSMessaging AWSMessaging { get; set; }
         public static ILocalNotification LocalNotification { get; set; }
         public static INavigationService NavigationService { get; set; }
@@ -71,11 +69,11 @@ namespace MilaTor
 
         public App()
         {
-            AWSMessaging = AWSMessaging ?? DependencyService.Get<IAWSMessaging>();
-            LocalNotification = LocalNotification ?? DependencyService.Get<ILocalNotification>();
-            NavigationService = NavigationService ?? DependencyService.Get<INavigationService>();
-            Downloader = Downloader ?? DependencyService.Get<IDownloader>();
-            OrientationListener = OrientationListener ?? DependencyService.Get<IOrientationListener>();
+            AWSMessaging = DependencyService.Get<IAWSMessaging>();
+            LocalNotification = DependencyService.Get<ILocalNotification>();
+            NavigationService = DependencyService.Get<INavigationService>();
+            Downloader = DependencyService.Get<IDownloader>();
+            OrientationListener = DependencyService.Get<IOrientationListener>();
 
             AppResources.Fill(Resources, ColorDictionary);
 

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
@@ -25,18 +24,15 @@ namespace MilaTor
         }
 
         /// <summary>
-        /// Stores the value and raises PropertyChanged only when it differs; onChanged runs before
-        /// the notification.
+        /// Stores the value and raises PropertyChanged only when it differs.
         /// </summary>
         protected bool SetProperty<T>(ref T backingStore, T value,
-            [CallerMemberName] string propertyName = "",
-            Action onChanged = null)
+            [CallerMemberName] string propertyName = "")
         {
             if (EqualityComparer<T>.Default.Equals(backingStore, value))
                 return false;
 
             backingStore = value;
-            onChanged?.Invoke();
             OnPropertyChanged(propertyName);
             return true;
         }

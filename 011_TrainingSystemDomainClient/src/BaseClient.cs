@@ -3,9 +3,7 @@ using Common.Error;
 using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json;
 using System;
-using System.Collections.Generic;
 using System.Globalization;
-using System.Linq;
 using System.Net.Http;
 using System.Reflection;
 using System.Runtime.Serialization;
@@ -89,13 +87,12 @@ namespace TrainingSystem.Domain.Client
         {
             using (var response = await SendRequestAsync(client, method, url, body, cancellationToken).ConfigureAwait(false))
             {
-                var headers = response.Headers.Concat(response.Content.Headers).ToDictionary(h => h.Key, h => h.Value);
                 var status = (int)response.StatusCode;
                 var responseText = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
 
                 if (status != expectedStatus && status != 204)
                 {
-                    throw new ApiException("The HTTP status code of the response was not expected (" + status + ").", status, responseText, headers, null);
+                    throw new ApiException("The HTTP status code of the response was not expected (" + status + ").", status, responseText, null);
                 }
 
                 try
@@ -104,7 +101,7 @@ namespace TrainingSystem.Domain.Client
                 }
                 catch (JsonException exception)
                 {
-                    throw new ApiException("Could not deserialize the response body string as " + typeof(TResult).FullName + ".", status, responseText, headers, exception);
+                    throw new ApiException("Could not deserialize the response body string as " + typeof(TResult).FullName + ".", status, responseText, exception);
                 }
             }
         }

@@ -178,40 +178,17 @@ namespace Android.App
     {
         public NotificationChannel(string id, Java.Lang.ICharSequence name, NotificationImportance importance)
         {
-            Id = id;
-            Name = name?.ToString();
-            Importance = importance;
         }
-
-        public string Id { get; }
-
-        public string Name { get; }
-
-        public NotificationImportance Importance { get; }
 
         public int LightColor { get; set; }
     }
 
-    /// <summary>What NotificationCompat.Builder builds; the fields the builder was given.</summary>
+    /// <summary>What NotificationCompat.Builder builds: the title and text the screen shows.</summary>
     public class Notification : Java.Lang.Object
     {
-        public int Id { get; internal set; }
-
-        public string ChannelId { get; internal set; }
-
         public string Title { get; internal set; }
 
         public string Text { get; internal set; }
-
-        public int Priority { get; internal set; }
-
-        public int Color { get; internal set; }
-
-        public int SmallIcon { get; internal set; }
-
-        public bool AutoCancel { get; internal set; }
-
-        public PendingIntent ContentIntent { get; internal set; }
 
         public override string ToString()
         {
@@ -223,29 +200,14 @@ namespace Android.App
     {
         internal static readonly NotificationManager Instance = new NotificationManager();
 
-        private readonly Dictionary<string, NotificationChannel> _channels = new Dictionary<string, NotificationChannel>();
-
-        public IReadOnlyCollection<NotificationChannel> NotificationChannels
-        {
-            get { lock (_channels) return _channels.Values.ToList(); }
-        }
-
-        /// <summary>As on Android, an existing channel is kept.</summary>
+        /// <summary>Channels only group notifications on a phone; the screen shows them all.</summary>
         public void CreateNotificationChannel(NotificationChannel channel)
         {
-            lock (_channels)
-            {
-                if (!_channels.ContainsKey(channel.Id))
-                {
-                    _channels[channel.Id] = channel;
-                }
-            }
         }
 
         public void Notify(int id, Notification notification)
         {
-            notification.Id = id;
-            Android.StandIn.Phone.Post("notification", notification.ToString(), notification);
+            Android.StandIn.Phone.Post("notification", notification.ToString());
         }
     }
 
@@ -257,11 +219,9 @@ namespace Android.App
 
     public class PendingIntent : Java.Lang.Object
     {
-        public Intent Intent { get; private set; }
-
         public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags)
         {
-            return new PendingIntent { Intent = intent };
+            return new PendingIntent();
         }
     }
 }

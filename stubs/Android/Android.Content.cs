@@ -48,10 +48,6 @@ namespace Android.Content
         /// <summary>The activity class the intent starts.</summary>
         public Type Component { get; }
 
-        public ActivityFlags Flags { get; private set; }
-
-        public IReadOnlyDictionary<string, object> Extras => _extras;
-
         public Intent PutExtra(string name, string value)
         {
             _extras[name] = value;
@@ -66,7 +62,6 @@ namespace Android.Content
 
         public Intent AddFlags(ActivityFlags flags)
         {
-            Flags |= flags;
             return this;
         }
 

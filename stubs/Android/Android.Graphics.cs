@@ -24,14 +24,13 @@ namespace Android.Graphics
 
     public class Bitmap : Java.Lang.Object
     {
-        public int ResourceId { get; internal set; }
     }
 
     public static class BitmapFactory
     {
         public static Bitmap DecodeResource(Resources res, int id)
         {
-            return new Bitmap { ResourceId = id };
+            return new Bitmap();
         }
     }
 }

@@ -22,7 +22,7 @@ namespace Android.OS
     {
         public static class VERSION
         {
-            public static BuildVersionCodes SdkInt { get; set; } = BuildVersionCodes.R;
+            public static BuildVersionCodes SdkInt { get; } = BuildVersionCodes.R;
         }
     }
 
@@ -60,8 +60,6 @@ namespace Android.OS
             _thread.Start();
         }
 
-        public Thread Thread => _thread;
-
         public bool IsCurrentThread => Thread.CurrentThread == _thread;
 
         /// <summary>True when nothing is queued or running.</summary>
@@ -98,12 +96,6 @@ namespace Android.OS
             return done.Task;
         }
 
-        /// <summary>Starts the async work on the main thread; the task ends when the work does.</summary>
-        public Task RunAsync(Func<Task> func)
-        {
-            return RunAsync<Task>(func).Unwrap();
-        }
-
         /// <summary>Runs the action on the main thread and waits for it (inline when already there).</summary>
         public void Run(Action action)
         {
@@ -129,7 +121,7 @@ namespace Android.OS
                 catch (Exception e)
                 {
                     Console.WriteLine("FATAL EXCEPTION: main\n" + e);
-                    Android.StandIn.Phone.Post("crash", e.GetType().Name + ": " + e.Message, e);
+                    Android.StandIn.Phone.Post("crash", e.GetType().Name + ": " + e.Message);
                 }
                 finally
                 {

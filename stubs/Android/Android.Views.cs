@@ -1,5 +1,4 @@
 // Stand-in for Android.Views as 010 uses it: View, ViewGroup, IViewParent, MotionEvent.
-using System.Collections.Generic;
 using Android.Content;
 
 namespace Android.Views
@@ -36,11 +35,8 @@ namespace Android.Views
 
         public ViewGroup.LayoutParams LayoutParameters { get; set; }
 
-        public Android.Graphics.Color BackgroundColor { get; private set; }
-
         public void SetBackgroundColor(Android.Graphics.Color color)
         {
-            BackgroundColor = color;
         }
 
         public virtual bool DispatchTouchEvent(MotionEvent e)
@@ -51,25 +47,17 @@ namespace Android.Views
 
     public class ViewGroup : View, IViewParent
     {
-        private readonly List<View> _children = new List<View>();
-
         public ViewGroup(Context context) : base(context)
         {
         }
 
-        public IReadOnlyList<View> Children => _children;
-
-        public bool DisallowInterceptTouchEvent { get; private set; }
-
         public virtual void AddView(View child)
         {
-            _children.Add(child);
             child.Parent = this;
         }
 
         public void RequestDisallowInterceptTouchEvent(bool disallowIntercept)
         {
-            DisallowInterceptTouchEvent = disallowIntercept;
         }
 
         public class LayoutParams : Java.Lang.Object
@@ -78,13 +66,7 @@ namespace Android.Views
 
             public LayoutParams(int width, int height)
             {
-                Width = width;
-                Height = height;
             }
-
-            public int Width { get; set; }
-
-            public int Height { get; set; }
         }
     }
 }

@@ -45,7 +45,6 @@ namespace Android.Webkit
     {
         AlwaysAllow = 0,
         NeverAllow = 1,
-        CompatibilityMode = 2,
     }
 
     public interface IValueCallback
@@ -60,11 +59,8 @@ namespace Android.Webkit
 
     public class SslErrorHandler : Java.Lang.Object
     {
-        public bool Cancelled { get; private set; }
-
         public void Cancel()
         {
-            Cancelled = true;
         }
     }
 
@@ -127,8 +123,6 @@ namespace Android.Webkit
         {
         }
 
-        public static bool WebContentsDebuggingEnabled { get; private set; }
-
         public WebSettings Settings { get; } = new WebSettings();
 
         public WebViewClient WebViewClient { get; private set; }
@@ -145,7 +139,6 @@ namespace Android.Webkit
 
         public static void SetWebContentsDebuggingEnabled(bool enabled)
         {
-            WebContentsDebuggingEnabled = enabled;
         }
 
         public void SetWebViewClient(WebViewClient client)

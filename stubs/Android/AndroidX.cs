@@ -8,18 +8,12 @@ namespace AndroidX.AppCompat.App
 {
     public class ActionBar : Java.Lang.Object
     {
-        public bool DisplayHomeAsUpEnabled { get; private set; }
-
-        public bool HomeButtonEnabled { get; private set; }
-
         public void SetDisplayHomeAsUpEnabled(bool showHomeAsUp)
         {
-            DisplayHomeAsUpEnabled = showHomeAsUp;
         }
 
         public void SetHomeButtonEnabled(bool enabled)
         {
-            HomeButtonEnabled = enabled;
         }
     }
 
@@ -42,11 +36,8 @@ namespace AndroidX.AppCompat.Widget
         {
         }
 
-        public int NavigationIcon { get; private set; }
-
         public void SetNavigationIcon(int resId)
         {
-            NavigationIcon = resId;
         }
     }
 }
@@ -75,12 +66,10 @@ namespace AndroidX.Core.App
 
             public Builder(Context context, string channelId)
             {
-                _notification.ChannelId = channelId;
             }
 
             public Builder SetContentIntent(PendingIntent intent)
             {
-                _notification.ContentIntent = intent;
                 return this;
             }
 
@@ -103,7 +92,6 @@ namespace AndroidX.Core.App
 
             public Builder SetSmallIcon(int icon)
             {
-                _notification.SmallIcon = icon;
                 return this;
             }
 
@@ -114,19 +102,16 @@ namespace AndroidX.Core.App
 
             public Builder SetPriority(int priority)
             {
-                _notification.Priority = priority;
                 return this;
             }
 
             public Builder SetColor(int argb)
             {
-                _notification.Color = argb;
                 return this;
             }
 
             public Builder SetAutoCancel(bool autoCancel)
             {
-                _notification.AutoCancel = autoCancel;
                 return this;
             }
 

@@ -5,11 +5,9 @@ namespace Firebase
 {
     public class FirebaseApp : Java.Lang.Object
     {
-        public static FirebaseApp Instance { get; private set; }
-
         public static FirebaseApp InitializeApp(Context context)
         {
-            return Instance ?? (Instance = new FirebaseApp());
+            return new FirebaseApp();
         }
     }
 }

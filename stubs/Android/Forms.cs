@@ -151,7 +151,7 @@ namespace Xamarin.Forms.Platform.Android
         /// <summary>The link shows on the phone's screen log (event "uri").</summary>
         public void OpenUriAction(Uri uri)
         {
-            global::Android.StandIn.Phone.Post("uri", uri.ToString(), uri);
+            global::Android.StandIn.Phone.Post("uri", uri.ToString());
         }
 
         public void StartTimer(TimeSpan interval, Func<bool> callback)

@@ -3,8 +3,8 @@
 // works out which pages are on screen (top modal page or MainPage; a NavigationPage's or
 // TabbedPage's current page; a FlyoutPage's flyout and detail), enables them for the platform,
 // creates the registered renderers (WebView), and sends Appearing/Disappearing as they come and go,
-// a moment later on the main thread as Android does. DisplayAlert/DisplayActionSheet/
-// DisplayPromptAsync open a Dialog that stays in OpenDialogs until answered.
+// a moment later on the main thread as Android does. DisplayAlert/DisplayActionSheet open a Dialog
+// that stays in OpenDialogs until answered.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -52,7 +52,6 @@ namespace Xamarin.Forms.Platform.Android
         {
             MessagingCenter.Subscribe<Page, AlertArguments>(_subscriber, Page.AlertSignalName, (page, arguments) => Open(new Dialog(page, arguments)));
             MessagingCenter.Subscribe<Page, ActionSheetArguments>(_subscriber, Page.ActionSheetSignalName, (page, arguments) => Open(new Dialog(page, arguments)));
-            MessagingCenter.Subscribe<Page, PromptArguments>(_subscriber, Page.PromptSignalName, (page, arguments) => Open(new Dialog(page, arguments)));
         }
 
         /// <summary>
@@ -273,7 +272,7 @@ namespace Xamarin.Forms.Platform.Android
         }
     }
 
-    /// <summary>An open alert, action sheet or prompt. Answer it with one of its Buttons.</summary>
+    /// <summary>An open alert or action sheet. Answer it with one of its Buttons.</summary>
     public class Dialog
     {
         private readonly Action<string> _answer;
@@ -297,20 +296,9 @@ namespace Xamarin.Forms.Platform.Android
             _answer = button => arguments.SetResult(button);
         }
 
-        internal Dialog(Page page, PromptArguments arguments)
-        {
-            Page = page;
-            Kind = "prompt";
-            Title = arguments.Title;
-            Message = arguments.Message;
-            Text = arguments.InitialValue;
-            Buttons = new[] { arguments.Accept, arguments.Cancel }.Where(b => b != null).ToList();
-            _answer = button => arguments.SetResult(button != null && button == arguments.Accept ? Text : null);
-        }
-
         public Page Page { get; }
 
-        /// <summary>"alert", "actionsheet" or "prompt".</summary>
+        /// <summary>"alert" or "actionsheet".</summary>
         public string Kind { get; }
 
         public string Title { get; }
@@ -318,9 +306,6 @@ namespace Xamarin.Forms.Platform.Android
         public string Message { get; }
 
         public IReadOnlyList<string> Buttons { get; }
-
-        /// <summary>A prompt's typed text.</summary>
-        public string Text { get; set; }
 
         /// <summary>Presses the button (null: dismissed, as by the back key).</summary>
         public void Answer(string button)

@@ -28,27 +28,15 @@ namespace Android.StandIn
 
             public string Text { get; internal set; }
 
-            /// <summary>The Notification, Activity, Uri or Exception.</summary>
-            public object Item { get; internal set; }
-
             public override string ToString()
             {
                 return Kind + ": " + Text;
             }
         }
 
-        /// <summary>Raised on the thread that posts the entry.</summary>
-        public static event Action<Event> Posted;
-
         public static IReadOnlyList<Event> Events
         {
             get { lock (_events) return _events.ToList(); }
-        }
-
-        /// <summary>Running activities, the foreground one last.</summary>
-        public static IReadOnlyList<Activity> Activities
-        {
-            get { lock (_activities) return _activities.ToList(); }
         }
 
         public static Activity CurrentActivity
@@ -56,21 +44,11 @@ namespace Android.StandIn
             get { lock (_activities) return _activities.LastOrDefault(); }
         }
 
-        public static void Post(string kind, string text, object item = null)
-        {
-            var entry = new Event { Kind = kind, Text = text, Item = item };
-            lock (_events)
-            {
-                _events.Add(entry);
-            }
-            Posted?.Invoke(entry);
-        }
-
-        public static void ClearEvents()
+        public static void Post(string kind, string text)
         {
             lock (_events)
             {
-                _events.Clear();
+                _events.Add(new Event { Kind = kind, Text = text });
             }
         }
 
@@ -118,7 +96,7 @@ namespace Android.StandIn
                 }
                 Plugin.CurrentActivity.CrossCurrentActivity.Current.Activity = activity;
                 string label = intent.Component.GetCustomAttribute<ActivityAttribute>()?.Label;
-                Post("activity", intent.Component.Name + (label == null ? "" : " \"" + label + "\""), activity);
+                Post("activity", intent.Component.Name + (label == null ? "" : " \"" + label + "\""));
                 activity.PerformCreate(null);
             });
         }
@@ -137,7 +115,7 @@ namespace Android.StandIn
                 activity.PerformPause();
             }
             activity.PerformDestroy();
-            Post("finish", activity.GetType().Name, activity);
+            Post("finish", activity.GetType().Name);
             if (wasOnTop)
             {
                 CurrentActivity?.PerformResume();

@@ -33,7 +33,7 @@ namespace Device
         public static void Start()
         {
             Microsoft.AppCenter.Crashes.Crashes.Tracked += text => Phone.Post("crash", "Crashes.TrackError " + text);
-            Xamarin.Essentials.Launcher.Opened += (sender, uri) => Phone.Post("uri", uri.ToString(), uri);
+            Xamarin.Essentials.Launcher.Opened += (sender, uri) => Phone.Post("uri", uri.ToString());
             Phone.Launch(typeof(MilaTor.Droid.MainApplication).Assembly);
             Idle();
         }

@@ -56,15 +56,12 @@ namespace Plugin.FirebasePushNotification
         /// <summary>An Android.App.NotificationImportance.</summary>
         public static object DefaultNotificationChannelImportance { get; set; }
 
-        public static bool IsInitialized { get; private set; }
-
         /// <summary>
         /// Initialize(Context, bool resetToken). As Firebase does when the app starts, it hands out a
         /// generated token once the caller's current work on its thread is done (OnTokenRefresh).
         /// </summary>
         public static void Initialize(object context, bool resetToken)
         {
-            IsInitialized = true;
             (SynchronizationContext.Current ?? new SynchronizationContext()).Post(_ => DeliverToken(Guid.NewGuid().ToString("N")), null);
         }
 

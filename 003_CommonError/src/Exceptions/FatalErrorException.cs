@@ -3,11 +3,21 @@ using System.Collections.Generic;
 
 namespace Common.Error.Exceptions
 {
+    /// <summary>
+    /// An error that stops the operation; Validation rethrows it as it is.
+    /// </summary>
     public class FatalErrorException : BaseErrorException
     {
-        public FatalErrorException(string message) : base(message) { }
-        public FatalErrorException(string message, Exception innerException) : base(message, innerException) { }
-        public FatalErrorException(string message, IEnumerable<Exception> innerExceptions) : base(message, innerExceptions) { }
-        public FatalErrorException(IEnumerable<Exception> exceptions) : base(exceptions) { }
+        public FatalErrorException(string message) : base(message)
+        {
+        }
+
+        public FatalErrorException(string message, Exception innerException) : base(message, innerException)
+        {
+        }
+
+        public FatalErrorException(IEnumerable<Exception> exceptions) : base(exceptions)
+        {
+        }
     }
 }

@@ -9,17 +9,11 @@ namespace Common.Utility.Versioning
     {
         public VersionInfo(ConfigurationEnum configuration, string system, LogLevel logLevel)
         {
-            Configuration = configuration;
-            System = system;
-            LogLevel = logLevel;
             var assembly = GetType().Assembly;
             VersionString = assembly.GetCustomAttribute<AssemblyInformationalVersionAttribute>()?.InformationalVersion ?? assembly.GetName().Version.ToString();
             CreateDateTime = string.IsNullOrEmpty(assembly.Location) ? DateTime.UtcNow : global::System.IO.File.GetLastWriteTimeUtc(assembly.Location);
         }
 
-        public ConfigurationEnum Configuration { get; }
-        public string System { get; }
-        public LogLevel LogLevel { get; }
         public string VersionString { get; }
         public DateTime CreateDateTime { get; }
     }

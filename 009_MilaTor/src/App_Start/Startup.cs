@@ -10,36 +10,31 @@ namespace MilaTor.App_Start
 {
     /// <summary>
     /// Sets up the domain for the app: the production settings from the appsettings.json shipped
-    /// beside the assemblies, overridden by environment variables (production__Key=value), the
-    /// SQLite directory in the app's data folder, and the local course database.
+    /// beside the assemblies, the SQLite directory in the app's data folder, and the local course
+    /// database.
     /// </summary>
     public static class Startup
     {
         public const string LocalDatabaseFileName = "LearningCenterLocal.db3";
 
-        static readonly object initializeLock = new object();
         static bool initialized = false;
 
         public static void Initialize()
         {
-            lock (initializeLock)
-            {
-                if (initialized)
-                    return;
+            if (initialized)
+                return;
 
-                var settingsDirectory = Path.GetDirectoryName(typeof(Startup).Assembly.Location);
-                var cb = new ConfigurationBuilder();
-                cb.AddJsonFile(Path.Combine(settingsDirectory, "appsettings.json"), true);
-                cb.AddEnvironmentVariables();
+            var settingsDirectory = Path.GetDirectoryName(typeof(Startup).Assembly.Location);
+            var cb = new ConfigurationBuilder();
+            cb.AddJsonFile(Path.Combine(settingsDirectory, "appsettings.json"), true);
 
-                MobileDIConfig.SQLITE_DIRECTORY = FileSystem.AppDataDirectory;
-                MobileSysInit.Configure(cb, ConfigurationConstants.ConfigurationEnum.production);
+            MobileDIConfig.SQLITE_DIRECTORY = FileSystem.AppDataDirectory;
+            MobileSysInit.Configure(cb, ConfigurationConstants.ConfigurationEnum.production);
 
-                App.DatabasePath = Path.Combine(FileSystem.AppDataDirectory, LocalDatabaseFileName);
-                App.Database = new LearningCenterDBLocal();
+            App.DatabasePath = Path.Combine(FileSystem.AppDataDirectory, LocalDatabaseFileName);
+            App.Database = new LearningCenterDBLocal();
 
-                initialized = true;
-            }
+            initialized = true;
         }
     }
 }

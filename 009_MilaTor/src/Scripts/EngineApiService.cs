@@ -202,20 +202,11 @@ namespace MilaTor.Scripts
         /// Records in Courses/{courseId}/user.json that the user has the course on this device, with
         /// the enrollment's expiration.
         /// </summary>
-        public bool AddEnrollmentToCourseUserList(string courseId, string userId, string expiration)
+        public void AddEnrollmentToCourseUserList(string courseId, string userId, string expiration)
         {
-            try
-            {
-                var users = ReadUserList(courseId);
-                users[userId] = expiration;
-                WriteUserList(courseId, users);
-                return true;
-            }
-            catch (Exception ex)
-            {
-                Console.WriteLine("\tERROR: " + ex.Message);
-                return false;
-            }
+            var users = ReadUserList(courseId);
+            users[userId] = expiration;
+            WriteUserList(courseId, users);
         }
 
         /// <summary>

@@ -21,27 +21,19 @@ namespace TrainingSystem.Domain.Client.AccountRecovery
             BaseUrl = baseUrl;
         }
 
-        private Task<TResult> SendAsync<TResult>(HttpMethod method, string path, object body, int expectedStatus, CancellationToken cancellationToken)
-            => SendAsync<TResult>(TokenBuilder.UpdateAndSetClientTokenAsync, method, path, body, expectedStatus, cancellationToken);
+        private Task<TResult> SendAsync<TResult>(HttpMethod method, string path, object body)
+            => SendAsync<TResult>(TokenBuilder.UpdateAndSetClientTokenAsync, method, path, body, 200, CancellationToken.None);
 
-        public Task<AuthUserRedactedIdentity> FindRedactedUserAsync(string searchInfo) => FindRedactedUserAsync(searchInfo, CancellationToken.None);
+        public Task<AuthUserRedactedIdentity> FindRedactedUserAsync(string searchInfo)
+            => SendAsync<AuthUserRedactedIdentity>(HttpMethod.Get, "/FindRedactedUser?searchInfo=" + ConvertToString(searchInfo), null);
 
-        public Task<AuthUserRedactedIdentity> FindRedactedUserAsync(string searchInfo, CancellationToken cancellationToken)
-            => SendAsync<AuthUserRedactedIdentity>(HttpMethod.Get, "/FindRedactedUser?searchInfo=" + ConvertToString(searchInfo), null, 200, cancellationToken);
+        public Task GeneratePinAsync(string userId, NotificationMedium notificationMedium)
+            => SendAsync<object>(HttpMethod.Post, "/GeneratePin?userId=" + ConvertToString(userId) + "&notificationMedium=" + ConvertToString(notificationMedium), null);
 
-        public Task GeneratePinAsync(string userId, NotificationMedium notificationMedium) => GeneratePinAsync(userId, notificationMedium, CancellationToken.None);
+        public Task ForgotUsernameAsync(string email)
+            => SendAsync<object>(HttpMethod.Post, "/ForgotUsername?email=" + ConvertToString(email), null);
 
-        public Task GeneratePinAsync(string userId, NotificationMedium notificationMedium, CancellationToken cancellationToken)
-            => SendAsync<object>(HttpMethod.Post, "/GeneratePin?userId=" + ConvertToString(userId) + "&notificationMedium=" + ConvertToString(notificationMedium), null, 200, cancellationToken);
-
-        public Task ForgotUsernameAsync(string email) => ForgotUsernameAsync(email, CancellationToken.None);
-
-        public Task ForgotUsernameAsync(string email, CancellationToken cancellationToken)
-            => SendAsync<object>(HttpMethod.Post, "/ForgotUsername?email=" + ConvertToString(email), null, 200, cancellationToken);
-
-        public Task SetPasswordAsync(ChangePasswordRequest body) => SetPasswordAsync(body, CancellationToken.None);
-
-        public Task SetPasswordAsync(ChangePasswordRequest body, CancellationToken cancellationToken)
-            => SendAsync<object>(HttpMethod.Post, "/SetPassword", body, 200, cancellationToken);
+        public Task SetPasswordAsync(ChangePasswordRequest body)
+            => SendAsync<object>(HttpMethod.Post, "/SetPassword", body);
     }
 }

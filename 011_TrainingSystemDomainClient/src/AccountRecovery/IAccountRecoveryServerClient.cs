@@ -14,15 +14,7 @@ namespace TrainingSystem.Domain.Client.AccountRecovery
 
         /// <returns>OK</returns>
         /// <exception cref="TrainingSystem.Domain.Client.ApiException">A server side error occurred.</exception>
-        System.Threading.Tasks.Task<AuthUserRedactedIdentity> FindRedactedUserAsync(string searchInfo, System.Threading.CancellationToken cancellationToken);
-
-        /// <returns>OK</returns>
-        /// <exception cref="TrainingSystem.Domain.Client.ApiException">A server side error occurred.</exception>
         System.Threading.Tasks.Task GeneratePinAsync(string userId, NotificationMedium notificationMedium);
-
-        /// <returns>OK</returns>
-        /// <exception cref="TrainingSystem.Domain.Client.ApiException">A server side error occurred.</exception>
-        System.Threading.Tasks.Task GeneratePinAsync(string userId, NotificationMedium notificationMedium, System.Threading.CancellationToken cancellationToken);
 
         /// <returns>OK</returns>
         /// <exception cref="TrainingSystem.Domain.Client.ApiException">A server side error occurred.</exception>
@@ -30,14 +22,6 @@ namespace TrainingSystem.Domain.Client.AccountRecovery
 
         /// <returns>OK</returns>
         /// <exception cref="TrainingSystem.Domain.Client.ApiException">A server side error occurred.</exception>
-        System.Threading.Tasks.Task ForgotUsernameAsync(string email, System.Threading.CancellationToken cancellationToken);
-
-        /// <returns>OK</returns>
-        /// <exception cref="TrainingSystem.Domain.Client.ApiException">A server side error occurred.</exception>
         System.Threading.Tasks.Task SetPasswordAsync(ChangePasswordRequest body);
-
-        /// <returns>OK</returns>
-        /// <exception cref="TrainingSystem.Domain.Client.ApiException">A server side error occurred.</exception>
-        System.Threading.Tasks.Task SetPasswordAsync(ChangePasswordRequest body, System.Threading.CancellationToken cancellationToken);
     }
 }

@@ -135,22 +135,14 @@ namespace TrainingSystem.Domain.Client.Train
         public Task<ObservableCollection<JobFunction>> GetJobFunctionsAsync(CancellationToken cancellationToken)
             => SendAsync<ObservableCollection<JobFunction>>(HttpMethod.Get, "/GetJobFunctions", null, 200, cancellationToken);
 
-        public Task<FileResponse> FileDownloadAsync(FileRetrievalContext body) => FileDownloadAsync(body, CancellationToken.None);
-
-        /// <summary>
-        /// The file comes back as a stream (200 or 206) with its content type as the MIME type.
-        /// </summary>
-        public async Task<FileResponse> FileDownloadAsync(FileRetrievalContext body, CancellationToken cancellationToken)
+        public Task<FileResponse> FileDownloadAsync(FileRetrievalContext body)
         {
-            var client_ = await CreateHttpClientAsync(cancellationToken).ConfigureAwait(false);
-            await TokenBuilder.UpdateAndSetTokenAsync(client_).ConfigureAwait(false);
-            var response_ = await SendRequestAsync(client_, HttpMethod.Post, BaseUrl.TrimEnd('/') + "/FileDownload", body, cancellationToken).ConfigureAwait(false);
-            var status_ = (int)response_.StatusCode;
-            if (status_ != 200 && status_ != 206)
-            {
-                throw new ApiException("The HTTP status code of the response was not expected (" + status_ + ").", status_, await response_.Content.ReadAsStringAsync().ConfigureAwait(false), null, null);
-            }
-            return new FileResponse(await response_.Content.ReadAsStreamAsync().ConfigureAwait(false), response_.Content.Headers.ContentType?.MediaType);
+            throw new System.NotImplementedException();
+        }
+
+        public Task<FileResponse> FileDownloadAsync(FileRetrievalContext body, CancellationToken cancellationToken)
+        {
+            throw new System.NotImplementedException();
         }
     }
 }
