@@ -11,7 +11,7 @@ namespace Common.Utility.Versioning
         {
             var assembly = GetType().Assembly;
             VersionString = assembly.GetCustomAttribute<AssemblyInformationalVersionAttribute>()?.InformationalVersion ?? assembly.GetName().Version.ToString();
-            CreateDateTime = string.IsNullOrEmpty(assembly.Location) ? DateTime.UtcNow : global::System.IO.File.GetLastWriteTimeUtc(assembly.Location);
+            CreateDateTime = string.IsNullOrEmpty(assembly.Location) ? DateTime.UtcNow : System.IO.File.GetLastWriteTimeUtc(assembly.Location);
         }
 
         public string VersionString { get; }
