@@ -12,8 +12,8 @@ namespace Common.Error
     public sealed class Validation 
     {
         /// <summary>
-        /// Set by the most recent check that fails or throws, so a later normal failure can clear
-        /// an earlier fatal one and decide how EndCk throws.
+        /// Set once a fatal check fails and never cleared, so EndCk throws a fatal error whenever
+        /// any collected failure is fatal.
         /// </summary>
         private bool _fatal = false;
         private readonly List<Exception> _exceptions = new List<Exception>();
@@ -120,12 +120,10 @@ namespace Common.Error
         }
 
         /// <summary>
-        /// The _fatal set here is overwritten inside Null whenever the check fails, and stays set
-        /// when it passes.
+        /// Null sets _fatal only when the check fails.
         /// </summary>
         public void NullFatal(string message, object toCheck)
         {
-            _fatal = true;
             Null(new FatalValidationException(message), toCheck);
         }
         public void NullThrow(string message, object toCheck)
@@ -135,7 +133,6 @@ namespace Common.Error
 
         public void NullFatalThrow(string message, object toCheck)
         {
-            _fatal = true;
             NullThrow(new FatalValidationException(message), toCheck);
         }
         public void Null(BaseErrorException errorException, Object toCheck)
@@ -143,15 +140,15 @@ namespace Common.Error
             if (toCheck == null && errorException != null)
             {
                 // A null errorException with a null value records nothing.
-                _fatal = errorException is FatalErrorException ? true : false;
+                _fatal = errorException is FatalErrorException ? true : _fatal;
                 _exceptions.Add(errorException);
             }
         }
         public void NullThrow(BaseErrorException errorException, Object toCheck)
         {
-            // Sets _fatal even when the value is not null, which changes how later collected
-            // failures are thrown.
-            _fatal = errorException is FatalErrorException ? true : false;
+            // Sets _fatal only when the check fails, so a passing check leaves how later
+            // collected failures are thrown as it was.
+            _fatal = toCheck == null && errorException is FatalErrorException ? true : _fatal;
             if (toCheck == null && errorException != null)
             {
                 throw errorException;
@@ -165,7 +162,6 @@ namespace Common.Error
 
         public void NullOrEmptyFatal(string message, string toCheck)
         {
-            _fatal = true;
             NullOrEmpty(new FatalValidationException(message), toCheck);
         }
         public void NullOrEmptyThrow(string message, string toCheck)
@@ -175,14 +171,13 @@ namespace Common.Error
 
         public void NullOrEmptyFatalThrow(string message, string toCheck)
         {
-            _fatal = true;
             NullOrEmptyThrow(new FatalValidationException(message), toCheck);
         }
         public void NullOrEmpty(BaseErrorException errorException, string toCheck)
         {
             if (string.IsNullOrEmpty(toCheck) && errorException != null)
             {
-                _fatal = errorException is FatalErrorException ? true : false;
+                _fatal = errorException is FatalErrorException ? true : _fatal;
                 _exceptions.Add(errorException);
             }
         }
@@ -191,7 +186,7 @@ namespace Common.Error
         {
             if (string.IsNullOrEmpty(toCheck) && errorException != null)
             {
-                _fatal = errorException is FatalErrorException ? true : false;
+                _fatal = errorException is FatalErrorException ? true : _fatal;
                 throw errorException;
             }
         }
@@ -203,7 +198,6 @@ namespace Common.Error
 
         public void NullOrEmptyContainerFatal(string message, ICollection toCheck)
         {
-            _fatal = true;
             NullOrEmptyContainer(new FatalValidationException(message), toCheck);
         }
         public void NullOrEmptyContainerThrow(string message, ICollection toCheck)
@@ -212,7 +206,7 @@ namespace Common.Error
         }
 
         /// <summary>
-        /// Unlike the other Fatal forms, it leaves _fatal untouched.
+        /// Leaves _fatal untouched: a failure is thrown at once.
         /// </summary>
         public void NullOrEmptyContainerFatalThrow(string message, ICollection toCheck)
         {
@@ -224,7 +218,7 @@ namespace Common.Error
             if (errorException != null && (toCheck == null || (toCheck != null && toCheck.Count == 0)))
             {
                 {
-                    _fatal = errorException is FatalErrorException ? true : false;
+                    _fatal = errorException is FatalErrorException ? true : _fatal;
                     _exceptions.Add(errorException);
                 }
             }
@@ -258,7 +252,6 @@ namespace Common.Error
 
         public void TrueFatalThrow(string message, Boolean toCheck)
         {
-            _fatal = true;
             TrueThrow(new FatalValidationException(message), toCheck);
         }
 
@@ -270,7 +263,7 @@ namespace Common.Error
         {
             if (errorException != null && !toCheck)
             {
-                _fatal = errorException is FatalErrorException ? true : false;
+                _fatal = errorException is FatalErrorException ? true : _fatal;
                 _exceptions.Add(errorException);
             }
         }

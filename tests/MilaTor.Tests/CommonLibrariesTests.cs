@@ -32,6 +32,15 @@ namespace MilaTor.Tests
         }
 
         [Fact]
+        public void Validation_is_fatal_only_when_a_fatal_check_fails()
+        {
+            Assert.Throws<FatalValidationException>(() => Validation.Ck(v => { v.NullFatal("fatal", null); v.Null("normal", null); }));
+            Assert.Throws<FatalValidationException>(() => Validation.Ck(v => { v.NullFatal("fatal", null); v.NullThrow("passes", "x"); }));
+            Assert.Throws<ValidationException>(() => Validation.Ck(v => { v.Null("normal", null); v.NullFatal("passes", "x"); }));
+            Assert.Throws<ValidationException>(() => Validation.Ck(v => { v.Null("normal", null); v.NullOrEmptyFatal("passes", "x"); }));
+        }
+
+        [Fact]
         public void ServiceReturn_is_successful_for_every_success_name_only()
         {
             Assert.True(new ServiceReturnNoRet(Constants.RetValEnum.Ok).Successful);
