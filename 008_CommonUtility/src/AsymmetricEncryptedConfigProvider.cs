@@ -37,7 +37,7 @@ namespace Common.Utility
         private IDictionary<string, string> DecryptConfiguration()
         {
             var json = string.Empty;
-            var kvps = new Dictionary<string, string>();
+            var kvps = new Dictionary<string, string>(System.StringComparer.OrdinalIgnoreCase);
 
             if (!string.IsNullOrEmpty(this._encryptedJson) && !string.IsNullOrEmpty(this._privateKey)
                 && this._privateKey != "{_PRIVATE_KEY_}")
@@ -67,7 +67,7 @@ namespace Common.Utility
         {
             if (!token.HasValues)
             {
-               kvs.Add(token.Path.Replace(".", ":"), token.ToObject<string>());
+               kvs.Add(token.Path.Replace(".", ":").Replace("[", ":").Replace("]", ""), token.ToObject<string>());
             }
             else
             {

@@ -47,7 +47,7 @@ namespace Common.Utility
             IConfigurationBuilder builder, string encryptedFileName, string privateKey, bool optional = false)
         {
             var b = builder;
-            if(System.IO.File.Exists(encryptedFileName))
+            if(!optional || System.IO.File.Exists(encryptedFileName))
             {
                 b.AddAsymmetricallyEncryptedJsonConfiguration(System.IO.File.ReadAllText(encryptedFileName), privateKey, optional);
             }

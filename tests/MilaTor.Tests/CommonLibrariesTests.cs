@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using Common.Cache.Implementations;
 using Common.Configuration;
 using Common.Configuration.KeyValueLoaders;
@@ -6,6 +7,7 @@ using Common.Error;
 using Common.Error.Exceptions;
 using Common.MaskingValidation;
 using Common.Service;
+using Common.Utility;
 using Microsoft.Extensions.Configuration;
 using Xunit;
 
@@ -75,6 +77,13 @@ namespace MilaTor.Tests
         }
 
         public class SectionKeyValues : BaseKeyValues { }
+
+        [Fact]
+        public void A_required_encrypted_settings_file_that_is_missing_is_reported()
+        {
+            Assert.Throws<FileNotFoundException>(() => new ConfigurationBuilder()
+                .AddAsymmetricallyEncryptedJsonFileConfiguration(Path.Combine(Path.GetTempPath(), "missing.json.asym.ENC"), "key"));
+        }
 
         [Fact]
         public void Masks_accept_bare_addresses_and_valid_numbers()
