@@ -25,15 +25,23 @@ namespace Common.MaskingValidation
 
         protected override void ValidateField(string toValidate)
         {
-            // Parse throws NumberParseException on unparseable text instead of adding a validation
-            // error.
-            var phoneNumber = _phoneNumberUtil.Parse(toValidate, REGION);
-            // A number can parse but still be invalid for its region; only this check records that
-            // case.
-            if (!PhoneNumberUtil.GetInstance()
-                .IsValidNumber(phoneNumber))
+            try
+            {
+                // Parse throws NumberParseException on unparseable text, recorded below as a
+                // validation error.
+                var phoneNumber = _phoneNumberUtil.Parse(toValidate, REGION);
+                // A number can parse but still be invalid for its region; only this check records that
+                // case.
+                if (!PhoneNumberUtil.GetInstance()
+                    .IsValidNumber(phoneNumber))
+                    AddValidationError(
+                        new Error.Exceptions.ValidationException("The phone number: " + toValidate + ", is invalid."));
+            }
+            catch (NumberParseException e)
+            {
                 AddValidationError(
-                    new Error.Exceptions.ValidationException("The phone number: " + toValidate + ", is invalid."));
+                    new Error.Exceptions.ValidationException("The phone number: " + toValidate + ", is invalid.", e));
+            }
         }
     }
 }

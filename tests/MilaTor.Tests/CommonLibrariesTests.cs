@@ -92,6 +92,7 @@ namespace MilaTor.Tests
             Assert.False(MaskBuilder<EmailValidatorMask>.Validate("Ann <ann@example.com>").Valid);
             Assert.Equal("(201) 555-0123", MaskBuilder<PhoneValidatorMask>.Mask("2015550123"));
             Assert.False(MaskBuilder<PhoneValidatorMask>.Validate("555").Valid);
+            Assert.False(MaskBuilder<PhoneValidatorMask>.Validate("abc").Valid);
             Assert.Throws<ValidationException>(() => MaskBuilder<EmailValidatorMask>.Validate(""));
         }
 
