@@ -1,10 +1,13 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Threading.Tasks;
 using Common.Cache.Implementations;
 using Common.Configuration;
 using Common.Configuration.KeyValueLoaders;
 using Common.Error;
 using Common.Error.Exceptions;
+using Common.File.Service;
 using Common.MaskingValidation;
 using Common.Service;
 using Common.Utility;
@@ -94,6 +97,20 @@ namespace MilaTor.Tests
             Assert.False(MaskBuilder<PhoneValidatorMask>.Validate("555").Valid);
             Assert.False(MaskBuilder<PhoneValidatorMask>.Validate("abc").Valid);
             Assert.Throws<ValidationException>(() => MaskBuilder<EmailValidatorMask>.Validate(""));
+        }
+
+        [Fact]
+        public async Task A_local_file_opens_for_reading_while_another_reader_has_it_open()
+        {
+            var path = Path.GetTempFileName();
+            File.WriteAllText(path, "{}");
+            using (var first = FileProviderFactory.Create(new Uri(path)))
+            using (var second = FileProviderFactory.Create(new Uri(path)))
+            {
+                await first.OpenFileAsync();
+                Assert.Equal("{}", new StreamReader(await second.OpenFileAsync()).ReadToEnd());
+            }
+            File.Delete(path);
         }
 
         [Fact]

@@ -158,7 +158,7 @@ namespace Common.File.Service.Implementations
             }
 
             // The stream is kept so Dispose can close it; the caller shares this instance.
-            _stream = System.IO.File.Open(UriToOpen.LocalPath,FileMode.OpenOrCreate);
+            _stream = System.IO.File.OpenRead(UriToOpen.LocalPath);
 
             return Task.FromResult(_stream);
         }
