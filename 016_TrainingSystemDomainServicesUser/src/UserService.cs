@@ -226,9 +226,8 @@ namespace TrainingSystem.Domain.Services.User
                     // This throws when the user may not be updated, so Value becomes true only
                     // when every rule in CheckUserForUpdate passes.
                     CheckUserForUpdate(userRet.Return);
-                    // The status is left as Error on this path, so callers should read Value
-                    // rather than the status.
                     ret.Return.Value = true;
+                    ret.Status = Constants.RetValEnum.Success;
                 }
             }
 
@@ -334,7 +333,7 @@ namespace TrainingSystem.Domain.Services.User
                 }
 
                 // Get the Group Resources of the current user
-                ret = await GetGroupResourcesAsync(ret1.Return.Id);
+                ret = await GetGroupResourcesAsync(ret1.Return.GroupId);
             }
 
             // If unhandled exception.

@@ -143,11 +143,11 @@ namespace TrainingSystem.Domain.Services.User.Repository.Implementations
         {
             // The async lambda returns the health-check task as its value, so Task.Run yields a
             // task of a task. Blocking on the outer Result hands back the inner health-check task,
-            // not its enum value.
+            // not its enum value, so that task is waited for too.
             var task = Task.Run(async () => HealthCheckAsync()).Result;
-            // The inner task is treated as failed both when it has not finished at this point and
-            // when it reports Bad. Its Exception, which may be null, is attached to the fatal
-            // error.
+            task.Wait();
+            // The inner task is treated as failed when it reports Bad. Its Exception, which may be
+            // null, is attached to the fatal error.
             if (!task.IsCompleted || task.Result == ConfigurationConstants.HealthCheckEnum.Bad)
                 throw new FatalValidationException($"User repository {userRepoName} health check failed, fatal error.", task.Exception);
         }
