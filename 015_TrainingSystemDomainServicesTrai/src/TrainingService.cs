@@ -112,17 +112,17 @@ namespace TrainingSystem.Domain.Services.Training
 
 				Uri locationUri = new Uri( fileRetrievalContext.LocationUri );
 
-				using ( IFileHandler fileHandler = FileProviderFactory.Create( locationUri, ConfigurationConstants.DI ) )
-				{
-					string filter = locationUri.AbsolutePath.TrimStart( '/' );
+				// Not disposed here: disposing the handler would close the stream handed back in the
+				// response before the caller reads it.
+				IFileHandler fileHandler = FileProviderFactory.Create( locationUri, ConfigurationConstants.DI );
+				string filter = locationUri.AbsolutePath.TrimStart( '/' );
 
-					ret.Return = new FileResponse
-					(
-						await fileHandler.OpenFileAsync().ConfigureAwait( false ),
-						await this.SetFileResponseMimeTypeAsync( fileHandler, fileRetrievalContext, filter ).ConfigureAwait( false )
-					);
-					ret.Status = Constants.RetValEnum.Ok;
-				}
+				ret.Return = new FileResponse
+				(
+					await fileHandler.OpenFileAsync().ConfigureAwait( false ),
+					await this.SetFileResponseMimeTypeAsync( fileHandler, fileRetrievalContext, filter ).ConfigureAwait( false )
+				);
+				ret.Status = Constants.RetValEnum.Ok;
 			}
 			catch (Exception e)
 			{

@@ -61,6 +61,15 @@ namespace MilaTor.Tests
         }
 
         [Fact]
+        public async Task Training_service_hands_back_a_local_file_still_open()
+        {
+            var path = Path.Combine(_fixture.DataDirectory, "guide.txt");
+            File.WriteAllText(path, "guide");
+            var file = await new TrainingService("SiteId:1|StudentId:1001").GetFileAsync(new FileRetrievalContext { LocationUri = new Uri(path).ToString(), MimeType = "text/plain" });
+            using (var reader = new StreamReader(file.Return.FileStream)) Assert.Equal("guide", reader.ReadToEnd());
+        }
+
+        [Fact]
         public async Task Signed_in_user_gets_own_user_courses_and_enrollments_and_a_wrong_password_fails()
         {
             var tokens = ConfigurationConstants.DI.GetRequiredService<ITokenBuilder>();
