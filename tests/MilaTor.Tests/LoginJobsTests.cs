@@ -220,6 +220,43 @@ namespace MilaTor.Tests
         }
 
         [Fact]
+        public void Recovery_without_network_keeps_the_connection_card_and_its_page()
+        {
+            const string offline = "You are not currently connected to the internet, please check your connection and try again.";
+            Screen.Tap("Forgot Username / Password?");
+            Screen.Tap("Forgot Username");
+            Screen.Type("Enter Email Address", "bob.tanaka@example.com");
+            Screen.Network(false);
+            Screen.Tap("SEND NOW");
+            Screen.Network(true);
+            string screen = Screen.Render();
+            Assert.Contains(offline, screen);
+            Assert.DoesNotContain("User was not found.", screen);
+            Screen.Tap("Dismiss");
+            Screen.Back();
+
+            Screen.Tap("Reset Password");
+            Screen.Type("Username/Email", "alice");
+            Screen.Network(false);
+            Screen.Tap("SEND NOW");
+            Screen.Network(true);
+            screen = Screen.Render();
+            Assert.Contains(offline, screen);
+            Assert.DoesNotContain("Please verify your entry", screen);
+            Screen.Tap("Dismiss");
+            Screen.Tap("SEND NOW");
+            Screen.Check("Email: a**********o@example.com");
+            Screen.Network(false);
+            Screen.Tap("SEND NOW");
+            Screen.Network(true);
+            screen = Screen.Render();
+            Assert.Contains(offline, screen);
+            Assert.DoesNotContain("Enter your Temporary Pin", screen);
+            Screen.Back();
+            Screen.Back();
+        }
+
+        [Fact]
         public void Reset_password_refuses_unknown_users_empty_or_wrong_PINs_mismatches_and_a_second_request()
         {
             Screen.Tap("Forgot Username / Password?");

@@ -161,7 +161,10 @@ namespace MilaTor.Menus
                     notificationCard = card.overlay;
                     FullLayout.Children.Add(notificationCard);
 
+                    headerTextButton.IsEnabled = true;
+                    headerTextButton.Opacity = 1;
                     _isRunning = false;
+                    return;
                 }
             }
             else
@@ -174,7 +177,10 @@ namespace MilaTor.Menus
                 notificationCard = card.overlay;
                 FullLayout.Children.Add(notificationCard);
 
+                headerTextButton.IsEnabled = true;
+                headerTextButton.Opacity = 1;
                 _isRunning = false;
+                return;
             }
 
             // An error from the lookup only re-enables the header button. The found and hydrated
@@ -430,6 +436,8 @@ namespace MilaTor.Menus
                         var card = DrawNotificationCard(FullLayout.Height, FullLayout.Width, NotificationType.ConnectionError, NotificationMessage.ServerConnection, "Dismiss", CardButton1Clicked);
                         notificationCard = card.overlay;
                         FullLayout.Children.Add(notificationCard);
+                        _isRunning = false;
+                        return;
                     }
                 }
                 else
@@ -441,6 +449,8 @@ namespace MilaTor.Menus
                     var card = DrawNotificationCard(FullLayout.Height, FullLayout.Width, NotificationType.ConnectionError, NotificationMessage.InternetConnection, "Dismiss", CardButton1Clicked);
                     notificationCard = card.overlay;
                     FullLayout.Children.Add(notificationCard);
+                    _isRunning = false;
+                    return;
                 }
 
                 // Any view-model error, including one left over from the earlier lookup, shows a

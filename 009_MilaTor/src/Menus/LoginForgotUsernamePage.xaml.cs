@@ -121,6 +121,8 @@ namespace MilaTor.Menus
 
                             notificationCard = yes.overlay;
                             FullLayout.Children.Add(notificationCard);
+                            _isRunning = false;
+                            return;
                         }
                     }
                     else
@@ -138,11 +140,12 @@ namespace MilaTor.Menus
 
                         notificationCard = yes.overlay;
                         FullLayout.Children.Add(notificationCard);
+                        _isRunning = false;
+                        return;
                     }
                     
-                    // This runs on every valid-email path, including the offline and server-down
-                    // ones where no request was made. RequestSent then keeps whatever the view
-                    // model last held, so a second card replaces the connection card just added.
+                    // Reached only after the request was made; the offline and server-down paths
+                    // above keep their connection card and return.
                     if (_viewModel.RequestSent)
                     {
                         _isRunning = false;
