@@ -169,9 +169,8 @@ namespace MilaTor.Menus
             if (Navigation.NavigationStack.Count > 1)
             {
                 Navigation.PopAsync();
-                // Returning false after popping leaves the back press unhandled, so the platform
-                // may also process it.
-                return false;
+                // Returning true stops the platform from popping the page a second time.
+                return true;
             }
             else
             {

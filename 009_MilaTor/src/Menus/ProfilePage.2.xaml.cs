@@ -176,12 +176,12 @@ namespace MilaTor.Menus {
     }
     protected override bool OnBackButtonPressed ()
     {
-      // The page is popped only when there is a page below it. Returning false then lets the
-      // platform's normal back handling run. On the root page, returning true consumes the back
+      // The page is popped only when there is a page below it. Returning true then stops the
+      // platform from popping a second page. On the root page, returning true consumes the back
       // press.
       if (this.Navigation.NavigationStack.Count > 1) {
         this.Navigation.PopAsync();
-        return false;
+        return true;
       }
       return true;
     }

@@ -257,12 +257,13 @@ namespace MilaTor.Menus
 
         protected override bool OnBackButtonPressed()
         {
-            // With more than one page on the stack, this pops the page itself and returns false.
-            // On the root page it returns true, which marks the back press as handled.
+            // With more than one page on the stack, this pops the page itself and returns true, so
+            // the platform does not pop a second page. On the root page it returns true as well,
+            // which marks the back press as handled.
             if (Navigation.NavigationStack.Count > 1)
             {
                 Navigation.PopAsync();
-                return false;
+                return true;
             }
             return true;
 
