@@ -124,14 +124,12 @@ namespace MilaTor.Menus
                     {
                         // guides is the field assigned inside the task, so this checks the fetched
                         // collection; a faulted fetch also counts as completed, and a null result
-                        // skips the update.
-                        if (task.IsCompleted && guides != null)
+                        // or one with fewer than two guides skips the update.
+                        if (task.IsCompleted && guides != null && guides.Items.Count > 1)
                         {
                             var test = guides.Items.Count;
                             var guidesArr = guides.Items.ToArray();
-                            // Uses the second guide in the collection, so fewer than two items
-                            // throws inside this continuation and the page keeps whatever source
-                            // it already had.
+                            // Uses the second guide in the collection.
                             var url = guidesArr[1].Url;
 
                             // The continuation runs on a pool thread, and WebView.Source must be
