@@ -399,7 +399,7 @@ namespace MilaTor.Menus
 			// typed. With both empty, this step is skipped.
 			if (!String.IsNullOrEmpty(UsernameEntry1.Text) || !String.IsNullOrEmpty(PasswordEntry1.Text))
 			{
-				if (CurrentPasswordEntry.Text != "password")
+				if (CurrentPasswordEntry.Text != _viewModel.TokenBuilder.CurrentPassword)
 				{
 					// Alert colours mark the failing group. The reset below restores the normal
 					// palette once the group passes.
