@@ -8,13 +8,14 @@ namespace MilaTor.Menus.Common {
 
         public ListItemCell(string content) {
             bullet = new Label();
-            // The bullet is bound by path rather than set as literal text.
-            bullet.SetBinding(Label.TextProperty, "•");
+            bullet.Text = "•";
 
             text = new Label();
             // The content string is used as a binding path, not as the displayed text.
             text.SetBinding(Label.TextProperty, content);
 
+            layout = new StackLayout { Orientation = StackOrientation.Horizontal, Children = { bullet, text } };
+            View = layout;
         }
     }
 }
