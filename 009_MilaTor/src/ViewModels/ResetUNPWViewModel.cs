@@ -24,10 +24,10 @@ namespace MilaTor.ViewModels
     {
         UserService _userService;
 
-        private AuthUser _user;
+        private AuthUser _user = new AuthUser();
 
         private string _returnMessage;
-        private string ReturnMessage
+        public string ReturnMessage
         {
             get => _returnMessage;
             set => SetProperty(ref _returnMessage, value);
@@ -35,7 +35,7 @@ namespace MilaTor.ViewModels
 
         private string _errorMessage;
 
-        private string ErrorMessage
+        public string ErrorMessage
         {
             get => _errorMessage;
             set => SetProperty(ref _errorMessage, value);
@@ -153,8 +153,7 @@ namespace MilaTor.ViewModels
         public ResetUNPWViewModel(string username)
         {
             Title = "Reset UN or PW";
-            // Goes through FoundUser, so _user has to be assigned before this line runs or it
-            // throws.
+            // Goes through FoundUser, which starts as an empty user.
             FoundUser.UserName = username;
         }
 
