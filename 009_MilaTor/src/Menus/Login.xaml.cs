@@ -62,10 +62,11 @@ namespace MilaTor.Menus
             this._height = displayInfo.Height;
             this._width = displayInfo.Width;
 
-            // The card is 35% of the display height and 80% of its width, in the same pixel units.
-            // For example, a 1920 by 1080 display gives a 672 by 864 card.
-            this._notyHeight = 0.35 * this._height;
-            this._notyWidth = 0.8 * this._width;
+            // The card is 35% of the display height and 80% of its width, in layout units (the
+            // pixels divided by the density). For example, a 1920 by 1080 display at density 3
+            // gives a 224 by 288 card.
+            this._notyHeight = 0.35 * this._height / displayInfo.Density;
+            this._notyWidth = 0.8 * this._width / displayInfo.Density;
 
             // If small phone, apply fixes
             if (this._height < 900 || (Device.RuntimePlatform == "iOS" && this._height < 1200))
