@@ -38,9 +38,9 @@ namespace MilaTor.Data
         // Initalizes the Databases
         public LearningCenterDBLocal()
         {
-            // Table setup starts here without being awaited, so a query issued right after
-            // construction can run before the tables exist.
-            InitalizeAsync().SafeFireAndForget(false);
+            // Table setup finishes before the constructor returns, so a query issued right after
+            // construction finds the tables.
+            InitalizeAsync().Wait();
         }
 
         // Checks to see if the mapping exists already. If it doesn't then it will create the mapping for each type
@@ -218,9 +218,9 @@ namespace MilaTor.Data
                 // name; rows already stored are left unchanged.
                 if (dbItem == null)
                 {
-                    // The insert is not awaited, so this method can return before the rows are
-                    // written.
-                    Database.InsertAsync(item);
+                    // Each insert is waited for, so the rows are written when this method returns
+                    // and a failed insert throws here.
+                    Database.InsertAsync(item).Wait();
                 }
             }
         }
@@ -240,9 +240,9 @@ namespace MilaTor.Data
 
         public async Task<CourseItem> GetItemAsync(string packageName)
         {
-            // This searches the list cached by GetItemsAsync, not the database, so it throws until
-            // that list has been loaded.
-            return await Task.FromResult(items.FirstOrDefault(s => s.PackageName == packageName));
+            // This searches the list cached by GetItemsAsync, not the database, so it returns null
+            // until that list has been loaded.
+            return await Task.FromResult(items?.FirstOrDefault(s => s.PackageName == packageName));
         }
 
         public async Task<IEnumerable<CourseItem>> GetItemsAsync(bool forceRefresh = false)
@@ -251,7 +251,7 @@ namespace MilaTor.Data
             {
                 // If the fetch fails, the error is only logged and the previous list, or null, is
                 // returned; forceRefresh is not read.
-                items = await appServerService.GetCourseList();
+                items = await (appServerService ??= new AppServerService()).GetCourseList();
             }
             catch (System.Exception e)
             {

@@ -198,11 +198,8 @@ namespace MilaTor.Scripts
             }
             finally
             {
-                //Release Response
+                //Release Response; the client stays open for this service's later requests
                 _response.Dispose();
-
-                //Release Client
-                _client.Dispose();
             }
         }
     }
