@@ -285,7 +285,8 @@ namespace MilaTor.Menus
             if (Navigation.NavigationStack.Count > 1)
             {
                 Navigation.PopAsync();
-                return false;
+                // Returning true stops the platform from popping a second page.
+                return true;
             }
 
             // At the root, the back press is reported as handled.
