@@ -1,5 +1,7 @@
 using System.IO;
+using System.Threading;
 using Device;
+using TrainingSystem.Domain.Models;
 using Xamarin.Essentials;
 using Xunit;
 using static MilaTor.Tests.Person;
@@ -77,6 +79,19 @@ namespace MilaTor.Tests
         public void J17_a_user_without_enrollments_gets_the_no_enrollments_card()
         {
             Assert.Contains("No enrollments were found for this user.", SignIn("carol", "Northwind2!"));
+            SignOut();
+        }
+
+        static readonly AuthUser Alice = new AuthUser { Id = "SiteId:1|StudentId:1001" };
+
+        [Fact]
+        public void J18_the_card_view_model_still_loads_courses_after_a_course_file_fetch()
+        {
+            SignIn("alice", "Northwind1!");
+            var viewModel = new ViewModels.CourseCardViewModel(Alice);
+            viewModel.GetCourseFile(CancellationToken.None, new FileRetrievalContext { LocationUri = "http://127.0.0.1:5210/files/C109.png", MimeType = "image/png" }).Wait();
+            viewModel.GetAllCourses(CancellationToken.None).Wait();
+            Assert.Contains(viewModel.Courses, c => c.Id == "C101");
             SignOut();
         }
 

@@ -150,7 +150,7 @@ namespace MilaTor.ViewModels
             try
             {
                 // Cancellation is checked before the call and again after it, so a cancelled
-                // request leaves no partial state behind, except that IsBusy stays true.
+                // request leaves no partial state behind.
                 ct.ThrowIfCancellationRequested();
                 IsBusy = true;
 
@@ -160,10 +160,10 @@ namespace MilaTor.ViewModels
                 if (result.NoErrors && result.StatusEquals(Common.Service.Constants.RetValEnum.SUCCESS))
                 {
                     // Reads the stream's length and position, but nothing is stored or returned.
-                    // On success IsBusy is not reset here.
                     var length = result.Return.FileStream.Length;
                     var pos = result.Return.FileStream.Position;
                 }
+                IsBusy = false;
             }
             catch (Exception e)
             {
