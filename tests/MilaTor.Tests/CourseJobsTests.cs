@@ -85,6 +85,15 @@ namespace MilaTor.Tests
         static readonly AuthUser Alice = new AuthUser { Id = "SiteId:1|StudentId:1001" };
 
         [Fact]
+        public void J17_a_course_without_values_gives_an_empty_list_not_an_error()
+        {
+            SignIn("alice", "Northwind1!");
+            var viewModel = new ViewModels.CourseViewModel(Alice);
+            Assert.Empty(viewModel.GetAllCourseValues(CancellationToken.None, "C105").Result);
+            SignOut();
+        }
+
+        [Fact]
         public void J18_the_card_view_model_still_loads_courses_after_a_course_file_fetch()
         {
             SignIn("alice", "Northwind1!");

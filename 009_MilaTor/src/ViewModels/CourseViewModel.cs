@@ -307,13 +307,12 @@ namespace MilaTor.ViewModels
                     {
                         localCorseIds.Add(item.CourseId);
                     }
-                    // Takes the course Id from the first value only. An empty result makes
-                    // FirstOrDefault return null and this line throw, which the catch turns into
-                    // Error after the server values were already stored.
-                    var courseId = CourseValues.FirstOrDefault().CourseId;
+                    // Takes the course Id from the first value only; an empty result has none, and
+                    // nothing is saved for it.
+                    var courseId = CourseValues.FirstOrDefault()?.CourseId;
                     // Saves all values as one local record only when no local record has this
                     // course Id, so values already cached for a course are never refreshed.
-                    if (localCorseIds != null && !localCorseIds.Contains(courseId))
+                    if (courseId != null && localCorseIds != null && !localCorseIds.Contains(courseId))
                     {
                         await App.Database.SaveCourseValueAsync(new LocalCourseValue(CourseValues));
                     }
