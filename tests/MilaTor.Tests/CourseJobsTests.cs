@@ -145,6 +145,21 @@ namespace MilaTor.Tests
         }
 
         [Fact]
+        public void J19_details_of_a_completed_course_show_again_after_its_launch()
+        {
+            SignIn("nora", "Northwind51!");
+            Screen.Tap("LAUNCH COURSE");
+            Screen.Tap("play_icon");
+            Screen.Back();
+            string details = Screen.Render();
+            Assert.Contains("== View Course ==", details);
+            Assert.DoesNotContain("* crash", details);
+            Screen.Back();
+            Screen.Refresh(); // clears the update flag the launch set, so My Courses draws from SQLite again
+            SignOut();
+        }
+
+        [Fact]
         public void J20_the_course_image_opens_the_launch_url_and_a_pdf_link_the_pdf_view()
         {
             SignIn("alice", "Northwind1!");

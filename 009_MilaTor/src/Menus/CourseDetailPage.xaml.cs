@@ -137,7 +137,7 @@ namespace MilaTor.Menus
                 catch (Exception ex)
                 {
                     var error = ex.Message;
-                    throw;
+                    Console.WriteLine("\tERROR: " + error);
                 }
             }
 
@@ -148,7 +148,7 @@ namespace MilaTor.Menus
                 var cts = new CancellationTokenSource();
                 Enrollments = await _viewModel.GetEnrollmentsAsync(cts.Token);
 
-                foreach (var e in Enrollments)
+                foreach (var e in Enrollments ?? Enumerable.Empty<Enrollment>())
                 {
                     if (e.Id == Data.EnrollmentId)
                     {
