@@ -197,13 +197,13 @@ namespace MilaTor.Menus
 						await App.Database.SaveCourseItemAsync ( _item );
 					}
 
-					var enrollment = await _viewModel.GetLatestDataForEnrollment ( _courseData.EnrollmentId );
+					var enrollment = await _viewModel.GetLatestDataForEnrollment ( enrollmentId );
 
                     if (enrollment != null)
                     {
 						// Server enrollment data replaces the course data, so the locally known
 						// name is kept and restored.
-						var tempName = _courseData.Name;
+						var tempName = _courseData?.Name;
 						_courseData = new CourseData ( enrollment );
 						_courseData.Name = tempName;
 						localCourse = new LocalCourseData ( _courseData );
