@@ -1,5 +1,7 @@
 using System.IO;
+using System.Threading;
 using Device;
+using TrainingSystem.Domain.Models;
 using Xamarin.Essentials;
 using Xunit;
 using static MilaTor.Tests.Person;
@@ -80,6 +82,28 @@ namespace MilaTor.Tests
             SignOut();
         }
 
+        static readonly AuthUser Alice = new AuthUser { Id = "SiteId:1|StudentId:1001" };
+
+        [Fact]
+        public void J17_a_course_without_values_gives_an_empty_list_not_an_error()
+        {
+            SignIn("alice", "Northwind1!");
+            var viewModel = new ViewModels.CourseViewModel(Alice);
+            Assert.Empty(viewModel.GetAllCourseValues(CancellationToken.None, "C105").Result);
+            SignOut();
+        }
+
+        [Fact]
+        public void J18_the_card_view_model_still_loads_courses_after_a_course_file_fetch()
+        {
+            SignIn("alice", "Northwind1!");
+            var viewModel = new ViewModels.CourseCardViewModel(Alice);
+            viewModel.GetCourseFile(CancellationToken.None, new FileRetrievalContext { LocationUri = "http://127.0.0.1:5210/files/C109.png", MimeType = "image/png" }).Wait();
+            viewModel.GetAllCourses(CancellationToken.None).Wait();
+            Assert.Contains(viewModel.Courses, c => c.Id == "C101");
+            SignOut();
+        }
+
         [Fact]
         public void J18_filters_redraw_the_right_courses_and_the_header_button_switches_to_the_list()
         {
@@ -117,6 +141,21 @@ namespace MilaTor.Tests
             Assert.Contains("== Course Description ==", description);
             Assert.Contains("web: Basic safety rules for every site: hazards, protective equipment and reporting.", description);
             Screen.Back();
+            SignOut();
+        }
+
+        [Fact]
+        public void J19_details_of_a_completed_course_show_again_after_its_launch()
+        {
+            SignIn("nora", "Northwind51!");
+            Screen.Tap("LAUNCH COURSE");
+            Screen.Tap("play_icon");
+            Screen.Back();
+            string details = Screen.Render();
+            Assert.Contains("== View Course ==", details);
+            Assert.DoesNotContain("* crash", details);
+            Screen.Back();
+            Screen.Refresh(); // clears the update flag the launch set, so My Courses draws from SQLite again
             SignOut();
         }
 
