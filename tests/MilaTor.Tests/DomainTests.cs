@@ -17,6 +17,8 @@ using TrainingSystem.Domain.Services.Training;
 using TrainingSystem.Domain.Services.Training.Repository.Implementations;
 using TrainingSystem.Domain.Services.Training.Repository.Interfaces;
 using TrainingSystem.Domain.Services.User;
+using TrainingSystem.Domain.Services.User.Repository.Implementations;
+using TrainingSystem.Domain.Services.User.Repository.Interfaces;
 using Xunit;
 
 namespace MilaTor.Tests
@@ -112,6 +114,75 @@ namespace MilaTor.Tests
             ((FakeRepository)(object)passThru).Failure = new HttpRequestException("server down");
             await Assert.ThrowsAsync<OperationException>(() => repository.GetAvailableCoursesAsync(user));
             database.Close();
+        }
+
+        [Fact]
+        public async Task Mobile_user_repository_falls_back_only_to_the_same_users_cache_and_never_for_old_credentials()
+        {
+            var database = new SQLiteConnection(Path.Combine(_fixture.DataDirectory, "user-cache-test.sqlite"));
+            Exception failure = null;
+            var remote = Answering.Create<IUserRepository>((method, args) => failure != null ? throw failure
+                : method.Name == "GetCurrentUser" ? new AuthUser { Id = (string)args[0] } : Task.FromResult(new AuthUser { Id = (string)args[0] }));
+            var repository = new MobileUserRepository(new SqlLiteCache(database, new object(), 60), remote);
+            repository.GetCurrentUser("SiteId:1|StudentId:1001");
+            await repository.GetUserByUserNameAndPasswordAsync("alice", "Northwind1!");
+
+            failure = new NotFoundException("nothing");
+            Assert.Equal("SiteId:1|StudentId:1001", repository.GetCurrentUser("SiteId:1|StudentId:1001").Id);
+            Assert.Throws<NotFoundException>(() => repository.GetCurrentUser("SiteId:1|StudentId:1002"));
+            // The remote no longer knows these credentials (the password was changed): no cached user.
+            Assert.Null(await repository.GetUserByUserNameAndPasswordAsync("alice", "Northwind1!"));
+            database.Close();
+        }
+
+        [Fact]
+        public async Task Mobile_repository_answers_course_values_from_the_cache_only_for_the_same_site()
+        {
+            var database = new SQLiteConnection(Path.Combine(_fixture.DataDirectory, "values-cache-test.sqlite"));
+            Exception failure = null;
+            var remote = Answering.Create<ITrainingRepository>((method, args) => failure != null ? throw failure
+                : Task.FromResult<IEnumerable<CourseValue>>(new[] { new CourseValue { CourseId = "C101", Key = "Description", Value = "Site 1" } }));
+            var repository = new MobileTrainingRepository(new SqlLiteCache(database, new object(), 60), remote);
+            await repository.GetCourseValuesAsync("C101", 1);
+
+            failure = new NotFoundException("nothing");
+            Assert.Equal("Site 1", (await repository.GetCourseValuesAsync("C101", 1)).Single().Value);
+            await Assert.ThrowsAsync<NotFoundException>(() => repository.GetCourseValuesAsync("C101", 6));
+            database.Close();
+        }
+
+        [Fact]
+        public async Task User_repository_tells_a_known_user_id_from_an_unknown_one()
+        {
+            var tokens = ConfigurationConstants.DI.GetRequiredService<ITokenBuilder>();
+            tokens.CurrentUsername = "alice";
+            tokens.CurrentPassword = "Northwind1!";
+            await tokens.SetOrGetTokenAsync();
+            try
+            {
+                var repository = new WebAPIUserRepository();
+                Assert.True(await repository.HasUserAsync("SiteId:1|StudentId:1001"));
+                Assert.False(await repository.HasUserAsync("SiteId:1|StudentId:9999"));
+            }
+            finally
+            {
+                await tokens.RevokeTokenAsync();
+            }
+        }
+
+        /// <summary>A repository of type T that answers each call with what the test's function gives.</summary>
+        public class Answering : DispatchProxy
+        {
+            Func<MethodInfo, object[], object> _answer;
+
+            public static T Create<T>(Func<MethodInfo, object[], object> answer) where T : class
+            {
+                T repository = Create<T, Answering>();
+                ((Answering)(object)repository)._answer = answer;
+                return repository;
+            }
+
+            protected override object Invoke(MethodInfo method, object[] args) => _answer(method, args);
         }
 
         /// <summary>A pass-through repository that answers the courses call with what the test sets.</summary>

@@ -86,13 +86,13 @@ namespace TrainingSystem.Domain.Services.Training.Repository.Implementations
                 ret = await _passThruApiRepo.GetCourseValuesAsync(courseid, siteId)
                                             .ConfigureAwait(false);
 
-                // The key uses only the course id, so the same course at different sites shares
-                // one cache entry.
-                _cache.CreateCacheEntry("RetrieveAndMapCourseValuesAsync_" + courseid, ret);
+                // The key holds the course id and the site id, so the same course at another site
+                // never answers from this entry.
+                _cache.CreateCacheEntry("RetrieveAndMapCourseValuesAsync_" + courseid + "_" + siteId, ret);
             }
             catch (System.Exception x)
             {
-                ret = HandleError<IEnumerable<CourseValue>>("RetrieveAndMapCourseValuesAsync_" + courseid, x);
+                ret = HandleError<IEnumerable<CourseValue>>("RetrieveAndMapCourseValuesAsync_" + courseid + "_" + siteId, x);
             }
 
             return ret;
@@ -215,8 +215,7 @@ namespace TrainingSystem.Domain.Services.Training.Repository.Implementations
 
             try
             {
-                // The paging context is not passed on, so the full result is asked for.
-                ret = await _passThruApiRepo.FindCoursesAsync(courseToFind, user, searchType, null)
+                ret = await _passThruApiRepo.FindCoursesAsync(courseToFind, user, searchType, pagingContext)
                                             .ConfigureAwait(false);
             }
             catch (Exception x)

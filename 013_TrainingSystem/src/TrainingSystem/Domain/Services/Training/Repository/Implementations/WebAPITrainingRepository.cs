@@ -142,13 +142,12 @@ namespace TrainingSystem.Domain.Services.Training.Repository.Implementations
         {
             Course ret = null;
 
-            // This is a StartsWith search, so an id that prefixes other ids can match several
-            // courses, and only the first one returned is used.
+            // An exact search, so an id that prefixes other ids matches only its own course.
             var r = await FindCoursesAsync(new Course()
             {
                 Id = courseId
 
-            }, user, FindTypeEnum.StartsWith);
+            }, user, FindTypeEnum.Exact);
 
             // Covers both a null and an empty result; either one becomes NotFoundException.
             if (r != null && r.Count() > 0)

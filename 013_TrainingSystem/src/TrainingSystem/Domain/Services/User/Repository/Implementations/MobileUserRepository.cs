@@ -68,15 +68,15 @@ namespace TrainingSystem.Domain.Services.User.Repository.Implementations
             try
             {
                 ret = passThruApiRepo.GetCurrentUser(currentUserId);
-                // The key is only the method name and leaves out currentUserId, so the last user
-                // fetched is what a not-found fallback returns for any id.
-                cache.CreateCacheEntry(nameof(GetCurrentUser), ret);
+                // The key carries currentUserId, so a not-found fallback only returns the user
+                // fetched for that same id.
+                cache.CreateCacheEntry(nameof(GetCurrentUser) + "_" + currentUserId, ret);
             }
             catch (Exception ex)
             {
                 // A NotFoundException from the remote returns the cached value under the same key,
                 // and any other failure becomes an OperationException.
-                ret = HandleError<AuthUser>(nameof(GetCurrentUser), ex);
+                ret = HandleError<AuthUser>(nameof(GetCurrentUser) + "_" + currentUserId, ex);
             }
 
             return ret;
@@ -229,9 +229,8 @@ namespace TrainingSystem.Domain.Services.User.Repository.Implementations
         public override async Task<AuthUser> GetUserByUserNameAndPasswordAsync(string userName, string password)
         {
             AuthUser ret = null;
-            // The key is built before the call so the catch block can use it as well. It includes
-            // a hash of the credentials, so a fallback only returns a user cached for the same
-            // name and password, and the plain password never becomes part of the key.
+            // The key includes a hash of the credentials, so the plain password never becomes part
+            // of it.
             string cacheKey = "GetUserByUserNameAndPasswordAsync_" + userName + "_" + HashCredentials(userName, password);
 
             try
@@ -241,7 +240,10 @@ namespace TrainingSystem.Domain.Services.User.Repository.Implementations
             }
             catch (Exception ex)
             {
-                ret = HandleError<AuthUser>(cacheKey, ex);
+                // No fallback to the cache: a not-found from the remote means these credentials no
+                // longer sign in (e.g. the password was changed), so it gives null, never the user
+                // cached for them.
+                ret = HandleError<AuthUser>(null, ex);
             }
 
             return ret;

@@ -170,13 +170,13 @@ namespace TrainingSystem.Domain.Services.User.Repository.Implementations
         /// <returns>
         /// True or false.
         /// </returns>
-        public override Task<bool> HasUserAsync(string userId)
+        public override async Task<bool> HasUserAsync(string userId)
         {
             Task t = _client.HasUserAsync(userId);
-            // Wait throws if the client task faults, so this never returns false for a faulted
-            // call; the exception propagates to the caller instead.
-            t.Wait();
-            return Task.FromResult((t.IsCompleted && !t.IsFaulted));
+            // WhenAny completes with the call without rethrowing its failure, so a call the server
+            // refuses (an unknown id) gives false, and no thread is blocked while it runs.
+            await Task.WhenAny(t).ConfigureAwait(false);
+            return (t.IsCompleted && !t.IsFaulted && !t.IsCanceled);
         }
 
 
