@@ -2,8 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Net.Http;
 using System.Reflection;
+using System.Threading;
 using System.Threading.Tasks;
 using Common.Cache.Implementations;
 using Common.Configuration;
@@ -15,6 +17,7 @@ using TrainingSystem.Domain.Client.TokenConstruction.Interfaces;
 using TrainingSystem.Domain.Models;
 using TrainingSystem.Domain.Services.Training;
 using TrainingSystem.Domain.Services.Training.Repository.Implementations;
+using TrainingSystem.Domain.Services.Training.Repository.Implementations.Interfaces;
 using TrainingSystem.Domain.Services.Training.Repository.Interfaces;
 using TrainingSystem.Domain.Services.User;
 using TrainingSystem.Domain.Services.User.Repository.Implementations;
@@ -167,6 +170,35 @@ namespace MilaTor.Tests
             finally
             {
                 await tokens.RevokeTokenAsync();
+            }
+        }
+
+        [Fact]
+        public void Work_queue_keeps_an_item_the_server_refused_and_still_sends_the_ones_after_it()
+        {
+            var database = new SQLiteConnection(Path.Combine(_fixture.DataDirectory, "queue-test.sqlite"));
+            database.CreateTable<QueueTable>();
+            var queue = new MobileWorkQueue(database, new object());
+            queue.PushWork(new StatusWorkItem { Status = HttpStatusCode.BadRequest });
+            queue.PushWork(new StatusWorkItem { Status = HttpStatusCode.OK });
+
+            Assert.Throws<OperationException>(() => queue.ProcessWork(CancellationToken.None));
+            Assert.Equal(new[] { HttpStatusCode.BadRequest, HttpStatusCode.OK }, StatusWorkItem.Sent);
+            Assert.Equal(HttpStatusCode.BadRequest, ((StatusWorkItem)database.Table<QueueTable>().Single().CreateWorkItem(true)).Status);
+            database.Close();
+        }
+
+        /// <summary>A queued call that the server answers with Status.</summary>
+        public class StatusWorkItem : IWorkItem
+        {
+            public static List<HttpStatusCode> Sent = new List<HttpStatusCode>();
+            public HttpStatusCode Status { get; set; }
+            public string Name => "Status " + Status;
+
+            public Task<HttpResponseMessage> ExecuteAsync()
+            {
+                Sent.Add(Status);
+                return Task.FromResult(new HttpResponseMessage(Status));
             }
         }
 

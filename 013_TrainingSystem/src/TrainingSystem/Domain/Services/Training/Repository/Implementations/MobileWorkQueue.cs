@@ -71,6 +71,8 @@ namespace TrainingSystem.Domain.Services.Training.Repository.Implementations
 
                         IEnumerable<QueueTable> items = GetWorkItems();
                         IWorkItem workItem = null;
+                        IWorkItem failedItem = null;
+                        System.Exception failure = null;
 
                         foreach (var qi in items)
                         {
@@ -82,21 +84,36 @@ namespace TrainingSystem.Domain.Services.Training.Repository.Implementations
                                 try
                                 {
                                     // Blocks synchronously while holding the lock; cancelling ends
-                                    // the wait, and the resulting exception is handled below.
-                                    _queueEntryRetryPolicy.ExecuteAsync(workItem.ExecuteAsync)
-                                                          .Wait(cancellationToken);
+                                    // the wait, and the resulting exception is handled below. An
+                                    // error status (not retried, or still there after the retries)
+                                    // fails the item as well.
+                                    Task<HttpResponseMessage> sending = _queueEntryRetryPolicy.ExecuteAsync(workItem.ExecuteAsync);
+                                    sending.Wait(cancellationToken);
+                                    sending.Result.EnsureSuccessStatusCode();
                                 }
                                 catch (System.Exception e)
                                 {
-                                    // workItem is never null here, so this always throws an
-                                    // OperationException, which leaves the loop before Dequeue and
-                                    // keeps the item for a later run.
-                                    HandleQueueEntryProcessAttempt(workItem, e);
+                                    // For a work item HandleQueueEntryProcessAttempt always throws
+                                    // an OperationException: a cancel leaves the loop at once. Any
+                                    // other failure keeps the item for a later run, the items after
+                                    // it are still sent, and the first failure is thrown after them.
+                                    if (cancellationToken.IsCancellationRequested)
+                                    {
+                                        HandleQueueEntryProcessAttempt(workItem, e);
+                                    }
+                                    failedItem = failedItem ?? workItem;
+                                    failure = failure ?? e;
+                                    continue;
                                 }
 
-                                // An item is removed only after it has run without throwing.
+                                // An item is removed only after it has been sent with a success status.
                                 Dequeue(qi);
                             }
+                        }
+
+                        if (failedItem != null)
+                        {
+                            HandleQueueEntryProcessAttempt(failedItem, failure);
                         }
                     }
                 }
