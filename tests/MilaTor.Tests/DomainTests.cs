@@ -14,6 +14,8 @@ using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json;
 using SQLite;
 using TrainingSystem.Domain.Client.TokenConstruction.Interfaces;
+using TrainingSystem.Domain.Configuration;
+using TrainingSystem.Domain.Configuration.DIConfigs;
 using TrainingSystem.Domain.Models;
 using TrainingSystem.Domain.Services.Training;
 using TrainingSystem.Domain.Services.Training.Repository.Implementations;
@@ -152,6 +154,22 @@ namespace MilaTor.Tests
             Assert.Equal("Site 1", (await repository.GetCourseValuesAsync("C101", 1)).Single().Value);
             await Assert.ThrowsAsync<NotFoundException>(() => repository.GetCourseValuesAsync("C101", 6));
             database.Close();
+        }
+
+        [Fact]
+        public void Resolving_the_repositories_again_opens_no_further_cache_connection()
+        {
+            string file = Path.Combine(MobileDIConfig.SQLITE_DIRECTORY, TrainingKeyValues.MobileDBFileName);
+            int Open() => Directory.GetFiles("/proc/self/fd").Count(fd => { try { return new FileInfo(fd).LinkTarget == file; } catch (IOException) { return false; } });
+            var resolved = new List<object> { ConfigurationConstants.DI.GetService<IMultiTrainingRepositoryWithSelector>(), ConfigurationConstants.DI.GetService<IMultiUserRepositoryWithSelector>() };
+            int open = Open();
+
+            for (int i = 0; i < 5; i++)
+            {
+                resolved.Add(ConfigurationConstants.DI.GetService<IMultiTrainingRepositoryWithSelector>());
+                resolved.Add(ConfigurationConstants.DI.GetService<IMultiUserRepositoryWithSelector>());
+            }
+            Assert.Equal(open, Open());
         }
 
         [Fact]

@@ -100,10 +100,14 @@ namespace TrainingSystem.Domain.Configuration.DIConfigs
                 return new AccountRecoveryServerClient(TrainingKeyValues.SecurityTokenServerUrl.ToString() + "AccountRecovery");
             });
 
+            // One cache connection, opened at the first resolve, serves every repository resolved
+            // below; each cache locks on this configuration, so their uses of it never overlap.
+            var cacheConn = new Lazy<SQLiteConnection>(CreateConn);
+
             serviceCollection.AddTransient<IMultiUserRepositoryWithSelector>((sp) =>
             {
                 IUserRepository[] repos = {
-                    new MobileUserRepository(new SqlLiteCache(CreateConn(), this, 10, true), new WebAPIUserRepository())
+                    new MobileUserRepository(new SqlLiteCache(cacheConn.Value, this, 10, true), new WebAPIUserRepository())
                 };
 
                 return new MultiUserRepository(repos);
@@ -112,7 +116,7 @@ namespace TrainingSystem.Domain.Configuration.DIConfigs
             serviceCollection.AddTransient<IMultiTrainingRepositoryWithSelector>((sp) =>
             {
                 ITrainingRepository[] repos = {
-                    new MobileTrainingRepository(new SqlLiteCache(CreateConn(), this, 10, true), new WebAPIAndScormEngineTrainingRepository())
+                    new MobileTrainingRepository(new SqlLiteCache(cacheConn.Value, this, 10, true), new WebAPIAndScormEngineTrainingRepository())
                 };
 
                 return new MultiTrainingRepository(repos);
