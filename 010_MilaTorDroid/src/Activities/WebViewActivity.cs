@@ -35,7 +35,10 @@ namespace MilaTor.Droid.Activities
                     ScreenOrientation.Portrait : ScreenOrientation.Landscape;
             try
             {
+#if DEBUG
+                // The player's web content can be inspected by an attached debugger only in debug builds.
                 WebView.SetWebContentsDebuggingEnabled(true);
+#endif
                 base.OnCreate(savedInstanceState);
                 var stringUrl = Intent.GetStringExtra("data");
                 var defaultWebbrowser = Intent.GetBooleanExtra("isCourse", true);

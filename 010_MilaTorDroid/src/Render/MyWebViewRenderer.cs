@@ -26,7 +26,10 @@ namespace MilaTor.Droid.Render
 
             var newElement = e.NewElement;
 
+#if DEBUG
+            // Web content can be inspected by an attached debugger only in debug builds.
             WebView.SetWebContentsDebuggingEnabled(true);
+#endif
 
             if (Control != null)
             {
@@ -46,7 +49,7 @@ namespace MilaTor.Droid.Render
                 Control.Settings.BlockNetworkLoads = false;
                 Control.Settings.BlockNetworkImage = false;
                 Control.Settings.SetSupportMultipleWindows(true);
-                Control.Settings.MixedContentMode = MixedContentHandling.AlwaysAllow;
+                Control.Settings.MixedContentMode = MixedContentHandling.NeverAllow;
 
                 Control.LayoutParameters = new Android.Widget.RelativeLayout.LayoutParams(
                     Android.Widget.RelativeLayout.LayoutParams.MatchParent,
