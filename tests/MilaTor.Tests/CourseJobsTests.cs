@@ -216,6 +216,19 @@ namespace MilaTor.Tests
         }
 
         [Fact]
+        public void J24_results_the_engine_refuses_online_are_kept_as_not_sent_after_an_earlier_sync()
+        {
+            Launch();
+            FinishInPlayer("<runtime><score>85</score></runtime>");
+            Assert.True(Item().SentToServer);
+
+            Screen.Tap("LAUNCH COURSE");
+            FinishInPlayer("");
+            Assert.False(Item().SentToServer);
+            SignOut();
+        }
+
+        [Fact]
         public void J24_results_finished_offline_are_kept_and_posted_when_my_courses_appears_online()
         {
             Launch();

@@ -181,6 +181,11 @@ namespace MilaTor.Droid.Activities
                         selectedItem.SentToServer = true;
                         selectedItem.SyncDate = DateTime.Now;
                     }
+                    else
+                    {
+                        // The item may carry SentToServer from an earlier sync; these results are not sent yet.
+                        selectedItem.SentToServer = false;
+                    }
                 }
                 else
                 {
