@@ -2,8 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Net.Http;
 using System.Reflection;
+using System.Threading;
 using System.Threading.Tasks;
 using Common.Cache.Implementations;
 using Common.Configuration;
@@ -12,11 +14,16 @@ using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json;
 using SQLite;
 using TrainingSystem.Domain.Client.TokenConstruction.Interfaces;
+using TrainingSystem.Domain.Configuration;
+using TrainingSystem.Domain.Configuration.DIConfigs;
 using TrainingSystem.Domain.Models;
 using TrainingSystem.Domain.Services.Training;
 using TrainingSystem.Domain.Services.Training.Repository.Implementations;
+using TrainingSystem.Domain.Services.Training.Repository.Implementations.Interfaces;
 using TrainingSystem.Domain.Services.Training.Repository.Interfaces;
 using TrainingSystem.Domain.Services.User;
+using TrainingSystem.Domain.Services.User.Repository.Implementations;
+using TrainingSystem.Domain.Services.User.Repository.Interfaces;
 using Xunit;
 
 namespace MilaTor.Tests
@@ -121,6 +128,120 @@ namespace MilaTor.Tests
             ((FakeRepository)(object)passThru).Failure = new HttpRequestException("server down");
             await Assert.ThrowsAsync<OperationException>(() => repository.GetAvailableCoursesAsync(user));
             database.Close();
+        }
+
+        [Fact]
+        public async Task Mobile_user_repository_falls_back_only_to_the_same_users_cache_and_never_for_old_credentials()
+        {
+            var database = new SQLiteConnection(Path.Combine(_fixture.DataDirectory, "user-cache-test.sqlite"));
+            Exception failure = null;
+            var remote = Answering.Create<IUserRepository>((method, args) => failure != null ? throw failure
+                : method.Name == "GetCurrentUser" ? new AuthUser { Id = (string)args[0] } : Task.FromResult(new AuthUser { Id = (string)args[0] }));
+            var repository = new MobileUserRepository(new SqlLiteCache(database, new object(), 60), remote);
+            repository.GetCurrentUser("SiteId:1|StudentId:1001");
+            await repository.GetUserByUserNameAndPasswordAsync("alice", "Northwind1!");
+
+            failure = new NotFoundException("nothing");
+            Assert.Equal("SiteId:1|StudentId:1001", repository.GetCurrentUser("SiteId:1|StudentId:1001").Id);
+            Assert.Throws<NotFoundException>(() => repository.GetCurrentUser("SiteId:1|StudentId:1002"));
+            // The remote no longer knows these credentials (the password was changed): no cached user.
+            Assert.Null(await repository.GetUserByUserNameAndPasswordAsync("alice", "Northwind1!"));
+            database.Close();
+        }
+
+        [Fact]
+        public async Task Mobile_repository_answers_course_values_from_the_cache_only_for_the_same_site()
+        {
+            var database = new SQLiteConnection(Path.Combine(_fixture.DataDirectory, "values-cache-test.sqlite"));
+            Exception failure = null;
+            var remote = Answering.Create<ITrainingRepository>((method, args) => failure != null ? throw failure
+                : Task.FromResult<IEnumerable<CourseValue>>(new[] { new CourseValue { CourseId = "C101", Key = "Description", Value = "Site 1" } }));
+            var repository = new MobileTrainingRepository(new SqlLiteCache(database, new object(), 60), remote);
+            await repository.GetCourseValuesAsync("C101", 1);
+
+            failure = new NotFoundException("nothing");
+            Assert.Equal("Site 1", (await repository.GetCourseValuesAsync("C101", 1)).Single().Value);
+            await Assert.ThrowsAsync<NotFoundException>(() => repository.GetCourseValuesAsync("C101", 6));
+            database.Close();
+        }
+
+        [Fact]
+        public void Resolving_the_repositories_again_opens_no_further_cache_connection()
+        {
+            string file = Path.Combine(MobileDIConfig.SQLITE_DIRECTORY, TrainingKeyValues.MobileDBFileName);
+            int Open() => Directory.GetFiles("/proc/self/fd").Count(fd => { try { return new FileInfo(fd).LinkTarget == file; } catch (IOException) { return false; } });
+            var resolved = new List<object> { ConfigurationConstants.DI.GetService<IMultiTrainingRepositoryWithSelector>(), ConfigurationConstants.DI.GetService<IMultiUserRepositoryWithSelector>() };
+            int open = Open();
+
+            for (int i = 0; i < 5; i++)
+            {
+                resolved.Add(ConfigurationConstants.DI.GetService<IMultiTrainingRepositoryWithSelector>());
+                resolved.Add(ConfigurationConstants.DI.GetService<IMultiUserRepositoryWithSelector>());
+            }
+            Assert.Equal(open, Open());
+        }
+
+        [Fact]
+        public async Task User_repository_tells_a_known_user_id_from_an_unknown_one()
+        {
+            var tokens = ConfigurationConstants.DI.GetRequiredService<ITokenBuilder>();
+            tokens.CurrentUsername = "alice";
+            tokens.CurrentPassword = "Northwind1!";
+            await tokens.SetOrGetTokenAsync();
+            try
+            {
+                var repository = new WebAPIUserRepository();
+                Assert.True(await repository.HasUserAsync("SiteId:1|StudentId:1001"));
+                Assert.False(await repository.HasUserAsync("SiteId:1|StudentId:9999"));
+            }
+            finally
+            {
+                await tokens.RevokeTokenAsync();
+            }
+        }
+
+        [Fact]
+        public void Work_queue_keeps_an_item_the_server_refused_and_still_sends_the_ones_after_it()
+        {
+            var database = new SQLiteConnection(Path.Combine(_fixture.DataDirectory, "queue-test.sqlite"));
+            database.CreateTable<QueueTable>();
+            var queue = new MobileWorkQueue(database, new object());
+            queue.PushWork(new StatusWorkItem { Status = HttpStatusCode.BadRequest });
+            queue.PushWork(new StatusWorkItem { Status = HttpStatusCode.OK });
+
+            Assert.Throws<OperationException>(() => queue.ProcessWork(CancellationToken.None));
+            Assert.Equal(new[] { HttpStatusCode.BadRequest, HttpStatusCode.OK }, StatusWorkItem.Sent);
+            Assert.Equal(HttpStatusCode.BadRequest, ((StatusWorkItem)database.Table<QueueTable>().Single().CreateWorkItem(true)).Status);
+            database.Close();
+        }
+
+        /// <summary>A queued call that the server answers with Status.</summary>
+        public class StatusWorkItem : IWorkItem
+        {
+            public static List<HttpStatusCode> Sent = new List<HttpStatusCode>();
+            public HttpStatusCode Status { get; set; }
+            public string Name => "Status " + Status;
+
+            public Task<HttpResponseMessage> ExecuteAsync()
+            {
+                Sent.Add(Status);
+                return Task.FromResult(new HttpResponseMessage(Status));
+            }
+        }
+
+        /// <summary>A repository of type T that answers each call with what the test's function gives.</summary>
+        public class Answering : DispatchProxy
+        {
+            Func<MethodInfo, object[], object> _answer;
+
+            public static T Create<T>(Func<MethodInfo, object[], object> answer) where T : class
+            {
+                T repository = Create<T, Answering>();
+                ((Answering)(object)repository)._answer = answer;
+                return repository;
+            }
+
+            protected override object Invoke(MethodInfo method, object[] args) => _answer(method, args);
         }
 
         /// <summary>A pass-through repository that answers the courses call with what the test sets.</summary>

@@ -35,7 +35,10 @@ namespace MilaTor.Droid.Activities
                     ScreenOrientation.Portrait : ScreenOrientation.Landscape;
             try
             {
+#if DEBUG
+                // The player's web content can be inspected by an attached debugger only in debug builds.
                 WebView.SetWebContentsDebuggingEnabled(true);
+#endif
                 base.OnCreate(savedInstanceState);
                 var stringUrl = Intent.GetStringExtra("data");
                 var defaultWebbrowser = Intent.GetBooleanExtra("isCourse", true);
@@ -177,6 +180,11 @@ namespace MilaTor.Droid.Activities
                     {
                         selectedItem.SentToServer = true;
                         selectedItem.SyncDate = DateTime.Now;
+                    }
+                    else
+                    {
+                        // The item may carry SentToServer from an earlier sync; these results are not sent yet.
+                        selectedItem.SentToServer = false;
                     }
                 }
                 else
