@@ -256,6 +256,33 @@ namespace MilaTor.Tests
         }
 
         [Fact]
+        public void Send_offline_card_is_dismissed_and_a_later_card_leaves_the_page()
+        {
+            SignIn("fiona", "Northwind12!");
+            Menu("Contact Trainer");
+            Screen.Tap("Select Trainer to Message");
+            Screen.Tap("Carla Jensen");
+            Screen.Type("Your Message Here...", "Hello");
+            Screen.Network(false);
+            Screen.Tap("SEND");
+            Screen.Tap("Dismiss");
+            var dismissed = Lines();
+            Screen.Tap("SEND");
+            Screen.Network(true);
+            Assert.DoesNotContain("Connection Error", dismissed);
+            // Back online, with no subject picked: the subject card replaces the connection card.
+            Screen.Tap("SEND");
+            var screen = Lines();
+            Assert.Contains("A subject is required.", screen);
+            Assert.Contains("Your Message Here...: [Hello]", screen);
+            Assert.DoesNotContain("Connection Error", screen);
+            Screen.Tap("Dismiss");
+            Screen.Tap("back_icon");
+            Screen.Tap("back_icon");
+            SignOut();
+        }
+
+        [Fact]
         public void History_without_messages_says_so()
         {
             OpenHistory("erin", "Northwind11!");

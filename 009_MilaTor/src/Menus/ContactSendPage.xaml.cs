@@ -192,7 +192,7 @@ namespace MilaTor.Menus
                         if (SubjectPicker.PickerObject.SelectedIndex == -1)
                         {
                             if (notificationCard != null)
-                                FullLayout.Children.Clear();
+                                FullLayout.Children.Remove(notificationCard);
 
                             var card = DrawNotificationCard(FullLayout.Height, FullLayout.Width, NotificationType.Error, NotificationMessage.ValidationError("subject"), "Dismiss",
                                                            DismissButtonClicked);
@@ -236,14 +236,14 @@ namespace MilaTor.Menus
                     }
                     else
                     {
-                        // Connection cards are placed in PageLayout, unlike the validation and
-                        // sent cards, which go in FullLayout.
+                        // Connection cards go in FullLayout, like the validation and sent cards,
+                        // which is where every removal and Dismiss take them from.
                         if (notificationCard != null)
-                            PageLayout.Children.Remove(notificationCard);
+                            FullLayout.Children.Remove(notificationCard);
                         var card = DrawNotificationCard(PageLayout.Height, PageLayout.Width, NotificationType.ConnectionError, NotificationMessage.ServerConnection, "Dismiss",
                                        DismissButtonClicked);
                         notificationCard = card.overlay;
-                        PageLayout.Children.Add(notificationCard);
+                        FullLayout.Children.Add(notificationCard);
 
 
                         isRunning = false;
@@ -253,13 +253,13 @@ namespace MilaTor.Menus
                 else
                 {
                     if (notificationCard != null)
-                        PageLayout.Children.Remove(notificationCard);
+                        FullLayout.Children.Remove(notificationCard);
 
                     var card = DrawNotificationCard(PageLayout.Height, PageLayout.Width, NotificationType.ConnectionError, NotificationMessage.InternetConnection, "Dismiss",
                                                    DismissButtonClicked);
 
                     notificationCard = card.overlay;
-                    PageLayout.Children.Add(notificationCard);
+                    FullLayout.Children.Add(notificationCard);
 
                     isRunning = false;
                     return;
@@ -275,7 +275,7 @@ namespace MilaTor.Menus
 
                 CardButton1Clicked);
                 notificationCard = card.overlay;
-                PageLayout.Children.Add(notificationCard);
+                FullLayout.Children.Add(notificationCard);
 
                 isRunning = false;
                 return;
