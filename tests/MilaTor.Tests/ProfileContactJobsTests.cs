@@ -10,7 +10,8 @@ namespace MilaTor.Tests
 {
     /// <summary>
     /// J8-J16 on the device: guides, profile changes, contacting a trainer. Users erin (profile),
-    /// fiona (new messages), gina (history), hank (reply) and ivan (delete) are only used here.
+    /// fiona (new messages), gina (history), hank (reply), ivan (delete) and nadia (a trainer no
+    /// longer listed) are only used here.
     /// </summary>
     [Collection("server")]
     public class ProfileContactJobsTests
@@ -287,6 +288,21 @@ namespace MilaTor.Tests
         {
             OpenHistory("erin", "Northwind11!");
             Assert.Contains("You have no messages at this time.", Lines());
+            Screen.Tap("back_icon");
+            SignOut();
+        }
+
+        [Fact]
+        public void History_lists_a_conversation_whose_trainer_is_no_longer_listed_and_refreshes_after_opening_it()
+        {
+            OpenHistory("nadia", "Northwind31!");
+            Screen.Tap(":: Fire Extinguisher Use ::");
+            Assert.Contains("A CO2 extinguisher, class C.", Lines());
+            Screen.Tap("back_icon");
+            Screen.Refresh();
+            var screen = Lines();
+            Assert.DoesNotContain("(refreshing)", screen);
+            Assert.Contains(screen, l => l.Contains(":: Fire Extinguisher Use ::"));
             Screen.Tap("back_icon");
             SignOut();
         }

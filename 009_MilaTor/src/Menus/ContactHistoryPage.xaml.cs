@@ -175,9 +175,9 @@ namespace MilaTor.Menus
                                         DownloadsButton messageButton = new DownloadsButton();
                                         // The coordinator is matched on TrainingCoordinatorId, and
                                         // the name is built as first name, a space, then last
-                                        // name.
-                                        string trainerName = trainers.Where(t => t.Id == _conversation.TrainingCoordinatorId).FirstOrDefault().FirstName + " " + 
-                                        trainers.Where(t => t.Id == _conversation.TrainingCoordinatorId).FirstOrDefault().LastName;
+                                        // name; a coordinator missing from the list leaves it blank.
+                                        string trainerName = trainers.Where(t => t.Id == _conversation.TrainingCoordinatorId).FirstOrDefault()?.FirstName + " " + 
+                                        trainers.Where(t => t.Id == _conversation.TrainingCoordinatorId).FirstOrDefault()?.LastName;
                                         // The row title joins the culture's short date, the
                                         // subject and the coordinator's name with " :: " between
                                         // them.
@@ -235,8 +235,8 @@ namespace MilaTor.Menus
                                     foreach (Conversation _conversation in conversations)
                                     {
                                         DownloadsButton messageButton = new DownloadsButton();
-                                        string trainerName = trainers.Where(t => t.Id == _conversation.TrainingCoordinatorId).FirstOrDefault().FirstName + " " + 
-                                        trainers.Where(t => t.Id == _conversation.TrainingCoordinatorId).FirstOrDefault().LastName;
+                                        string trainerName = trainers?.Where(t => t.Id == _conversation.TrainingCoordinatorId).FirstOrDefault()?.FirstName + " " + 
+                                        trainers?.Where(t => t.Id == _conversation.TrainingCoordinatorId).FirstOrDefault()?.LastName;
                                         string buttonTitle = _conversation.DateSubmitted.ToString("d") + " :: " + _conversation.Subject + " :: " + trainerName;
                                         RefreshView.IsRefreshing = false;
                                         messageButton.SetProperties(buttonTitle);
@@ -323,8 +323,8 @@ namespace MilaTor.Menus
                 foreach (Conversation _conversation in conversations)
                 {
                     DownloadsButton messageButton = new DownloadsButton();
-                    string trainerName = trainers.Where(t => t.Id == _conversation.TrainingCoordinatorId).FirstOrDefault().FirstName + " " + 
-                    trainers.Where(t => t.Id == _conversation.TrainingCoordinatorId).FirstOrDefault().LastName;
+                    string trainerName = trainers?.Where(t => t.Id == _conversation.TrainingCoordinatorId).FirstOrDefault()?.FirstName + " " + 
+                    trainers?.Where(t => t.Id == _conversation.TrainingCoordinatorId).FirstOrDefault()?.LastName;
                     string buttonTitle = _conversation.DateSubmitted.ToString("d") + " :: " + _conversation.Subject + " :: " + trainerName;
                     RefreshView.IsRefreshing = false;
                     messageButton.SetProperties(buttonTitle);
@@ -398,8 +398,8 @@ namespace MilaTor.Menus
                                     Device.BeginInvokeOnMainThread(() =>
                                     {
                                         DownloadsButton messageButton = new DownloadsButton();
-                                        string trainerName = trainers.Where(t => t.Id == _conversation.TrainingCoordinatorId).FirstOrDefault().FirstName + " " + 
-                                        trainers.Where(t => t.Id == _conversation.TrainingCoordinatorId).FirstOrDefault().LastName;
+                                        string trainerName = trainers?.Where(t => t.Id == _conversation.TrainingCoordinatorId).FirstOrDefault()?.FirstName + " " + 
+                                        trainers?.Where(t => t.Id == _conversation.TrainingCoordinatorId).FirstOrDefault()?.LastName;
                                         string buttonTitle = _conversation.DateSubmitted.ToString("d") + " :: " + _conversation.Subject + " :: " + trainerName;
                                         RefreshView.IsRefreshing = false;
                                         messageButton.SetProperties(buttonTitle);
@@ -438,8 +438,8 @@ namespace MilaTor.Menus
                                 Device.BeginInvokeOnMainThread(() =>
                                 {
                                     DownloadsButton messageButton = new DownloadsButton();
-                                    string trainerName = trainers.Where(t => t.Id == _conversation.TrainingCoordinatorId).FirstOrDefault().FirstName + " " +
-                                    trainers.Where(t => t.Id == _conversation.TrainingCoordinatorId).FirstOrDefault().LastName;
+                                    string trainerName = trainers?.Where(t => t.Id == _conversation.TrainingCoordinatorId).FirstOrDefault()?.FirstName + " " +
+                                    trainers?.Where(t => t.Id == _conversation.TrainingCoordinatorId).FirstOrDefault()?.LastName;
                                     // On this reuse path the subject in the title is replaced by
                                     // the fixed text "CLASS".
                                     string buttonTitle = _conversation.DateSubmitted.ToString("d") + " :: " + "CLASS" + " :: " + trainerName;
@@ -581,7 +581,8 @@ namespace MilaTor.Menus
             {
                 _isRunning = true;
                 // Pull-to-refresh is switched off and every row is disabled while the conversation
-                // loads, so the list cannot change under the pending navigation.
+                // loads, so the list cannot change under the pending navigation; both come back
+                // once the conversation page is shown.
                 RefreshView.Command = null;
                 RefreshView.IsRefreshing = true;
                 foreach (DownloadsButton button in messageButtons)
@@ -590,10 +591,10 @@ namespace MilaTor.Menus
                 }
                 Conversation conversation;
                 // This local trainers list is fetched fresh and hides the field of the same name.
-                // messageTrainer stays null if no coordinator id matches.
+                // messageTrainer stays null if no coordinator id matches or the fetch fails.
                 IEnumerable<TrainingCoordinator> trainers = await _viewModel.RetrieveTrainers();
                 TrainingCoordinator messageTrainer = null;
-                foreach (TrainingCoordinator trainer in trainers)
+                foreach (TrainingCoordinator trainer in trainers ?? Enumerable.Empty<TrainingCoordinator>())
                 {
                     if (trainer.Id == _conversation.TrainingCoordinatorId)
                     {
@@ -606,12 +607,14 @@ namespace MilaTor.Menus
                 RefreshView.IsRefreshing = false;
                 // PushAsync completes once the new page is shown, so the rows are re-enabled while
                 // the conversation page is still open.
-                await Navigation.PushAsync(new ContactViewMessagePage(User, conversation, messageTrainer));
+                // A failed fetch opens the row's own conversation, which that page loads again.
+                await Navigation.PushAsync(new ContactViewMessagePage(User, conversation ?? _conversation, messageTrainer));
 
                 foreach (DownloadsButton button in messageButtons)
                 {
                     button.IsEnabled = true;
                 }
+                RefreshView.Command = RefreshCommand;
 
                 _isRunning = false;
             }
