@@ -49,10 +49,12 @@ namespace MilaTor.Menus
             _isRunning = true;
             RefreshView.IsRefreshing = true;
             ContentLayout.Children.Clear();
-            // Keep the subject id before clearing the conversation, since the reload needs it.
+            // Keep the subject id before clearing the conversation, since the reload needs it; a
+            // failed reload (null) keeps and draws the thread already held.
             var subjectId = conversation.SubjectId;
+            var thread = conversation;
             conversation = null;
-            conversation = (Conversation)await _viewModel.GetConversationById(subjectId);
+            conversation = (Conversation)await _viewModel.GetConversationById(subjectId) ?? thread;
             DrawMessages(conversation);
             RefreshView.IsRefreshing = false;
             _isRunning = false;
@@ -107,10 +109,12 @@ namespace MilaTor.Menus
                 if (conversation != null)
                 {
                     var subjectId = conversation.SubjectId;
+                    var thread = conversation;
                     RefreshView.IsRefreshing = true;
                     ContentLayout.Children.Clear();
                     conversation = null;
-                    conversation = (Conversation)await _viewModel.GetConversationById(subjectId);
+                    // A failed reload (null) keeps and draws the thread already held.
+                    conversation = (Conversation)await _viewModel.GetConversationById(subjectId) ?? thread;
                     DrawMessages(conversation);
                     RefreshView.IsRefreshing = false;
                 }
@@ -118,7 +122,7 @@ namespace MilaTor.Menus
             catch (Exception ex)
             {
                 var message = ex.Message;
-                throw;
+                RefreshView.IsRefreshing = false;
             }
 
             _isRunning = false;
