@@ -141,6 +141,11 @@ namespace MilaTor.Menus
                 catch (Exception ex)
                 {
                     var msg = ex.Message;
+                    // A failed trainer fetch (null) ends here: the learner is told and the card's
+                    // Dismiss leaves the page, so opening it again retries.
+                    NotificationCardView card = DrawNotificationCard(PageLayout.Height, PageLayout.Width, NotificationType.Error, NotificationMessage.RequestError, "Dismiss", DismissNotificationAndPop);
+                    notificationCard = card.overlay;
+                    PageLayout.Children.Add(notificationCard);
                 }
             }
         }
