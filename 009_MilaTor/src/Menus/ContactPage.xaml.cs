@@ -115,12 +115,12 @@ namespace MilaTor.Menus {
 		/// </summary>
 		/// <returns>Boolean whether to continue with back page or not</returns>
 		protected override bool OnBackButtonPressed() {
-			// Pop only when a page lies below this one; on the root page, returning true consumes
-			// the press so the platform's default back action does not run.
+			// Pop only when a page lies below this one; returning true consumes the press, so the
+			// platform's default back action neither pops a second page nor runs on the root page.
 			if(Navigation.NavigationStack.Count > 1) {
 				Navigation.PopAsync();
 
-				return false;
+				return true;
 			}
 
 			return true;
