@@ -111,12 +111,11 @@ namespace MilaTor.ViewModels
 
             try
             {
-                // Checks connectivity before marking busy, so an offline device returns null
-                // without IsBusy ever being set.
+                // Marks busy before the awaited reachability probe, so a second call made while
+                // the probe runs is turned away; every path below clears it again.
+                IsBusy = true;
                 if (await IsServerReachableAndRunning())
                 {
-                    IsBusy = true;
-
                     // A null questionAnswer sends nothing and returns null, with no error message,
                     // the same as an unreachable server.
                     if (questionAnswer != null)
