@@ -10,7 +10,8 @@ namespace MilaTor.Tests
 {
     /// <summary>
     /// J8-J16 on the device: guides, profile changes, contacting a trainer. Users erin (profile),
-    /// fiona (new messages), gina (history), hank (reply) and ivan (delete) are only used here.
+    /// fiona (new messages), gina (history), hank (reply), ivan (delete) and nadia (a trainer no
+    /// longer listed) are only used here.
     /// </summary>
     [Collection("server")]
     public class ProfileContactJobsTests
@@ -256,10 +257,52 @@ namespace MilaTor.Tests
         }
 
         [Fact]
+        public void Send_offline_card_is_dismissed_and_a_later_card_leaves_the_page()
+        {
+            SignIn("fiona", "Northwind12!");
+            Menu("Contact Trainer");
+            Screen.Tap("Select Trainer to Message");
+            Screen.Tap("Carla Jensen");
+            Screen.Type("Your Message Here...", "Hello");
+            Screen.Network(false);
+            Screen.Tap("SEND");
+            Screen.Tap("Dismiss");
+            var dismissed = Lines();
+            Screen.Tap("SEND");
+            Screen.Network(true);
+            Assert.DoesNotContain("Connection Error", dismissed);
+            // Back online, with no subject picked: the subject card replaces the connection card.
+            Screen.Tap("SEND");
+            var screen = Lines();
+            Assert.Contains("A subject is required.", screen);
+            Assert.Contains("Your Message Here...: [Hello]", screen);
+            Assert.DoesNotContain("Connection Error", screen);
+            Screen.Tap("Dismiss");
+            Screen.Tap("back_icon");
+            Screen.Tap("back_icon");
+            SignOut();
+        }
+
+        [Fact]
         public void History_without_messages_says_so()
         {
             OpenHistory("erin", "Northwind11!");
             Assert.Contains("You have no messages at this time.", Lines());
+            Screen.Tap("back_icon");
+            SignOut();
+        }
+
+        [Fact]
+        public void History_lists_a_conversation_whose_trainer_is_no_longer_listed_and_refreshes_after_opening_it()
+        {
+            OpenHistory("nadia", "Northwind31!");
+            Screen.Tap(":: Fire Extinguisher Use ::");
+            Assert.Contains("A CO2 extinguisher, class C.", Lines());
+            Screen.Tap("back_icon");
+            Screen.Refresh();
+            var screen = Lines();
+            Assert.DoesNotContain("(refreshing)", screen);
+            Assert.Contains(screen, l => l.Contains(":: Fire Extinguisher Use ::"));
             Screen.Tap("back_icon");
             SignOut();
         }
