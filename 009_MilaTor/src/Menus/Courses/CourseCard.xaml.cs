@@ -183,7 +183,11 @@ namespace MilaTor.Menus.Courses
 
                 var playerConfiguration = await _engineApiService.GetPlayerConfigurationAsync(registrationId, courseId);
                 if (string.IsNullOrEmpty(playerConfiguration))
+                {
+                    SetDownloadButtonState(DownloadState.FAILED);
+                    downloadHandler?.Invoke(this, null);
                     return false;
+                }
 
                 item.PlayerConfiguration = playerConfiguration.Replace("\\u0026", "&");
                 if (item.CourseId != null && await App.Database.SaveCourseItemAsync(item) == 0)

@@ -59,16 +59,15 @@ namespace MilaTor.Menus.Courses
             }
             else
             {
-                using (_cts = new CancellationTokenSource())
+                // The token source is disposed when GetAllCourses has finished, and _course is set
+                // on the main thread, where the buttons read it, only when the lookup succeeded.
+                var cts = _cts = new CancellationTokenSource();
+                var _ = Task.Run(async () => await _viewModel.GetAllCourses(cts.Token)).ContinueWith((t) =>
                 {
-                    // The continuation runs on a thread-pool thread after GetAllCourses finishes,
-                    // and it runs whether that task completed, faulted or was cancelled. The using
-                    // block disposes _cts as soon as the task is started, not when it ends.
-                    var _ = Task.Run(async () => await _viewModel.GetAllCourses(_cts.Token)).ContinueWith((t) =>
-                    {
-                        _course = _viewModel.Courses.Where(c => c.Id == data.CourseId).FirstOrDefault();
-                    });
-                }
+                    cts.Dispose();
+                    if (t.Status == TaskStatus.RanToCompletion)
+                        Device.BeginInvokeOnMainThread(() => _course = _viewModel.Courses?.Where(c => c.Id == data.CourseId).FirstOrDefault());
+                });
             }
 
             if (user != null)
@@ -118,9 +117,9 @@ namespace MilaTor.Menus.Courses
 
             #region "Set the Visibility of the Launch Course Button"
 
-            // _course is always assigned on the branch where courses is given; when courses is
-            // null it is filled only by the background continuation, so here it can still be null.
-            bool RequiresWifi = _course.RequiresWiFi;
+            // _course is null when courses is null (the background lookup fills it later) or holds
+            // no such course; such a course is taken as not requiring Wi-Fi.
+            bool RequiresWifi = _course != null && _course.RequiresWiFi;
 
             var isWifiConnected = CrossConnectivity.Current.ConnectionTypes.Contains(ConnectionType.WiFi);
 
@@ -291,8 +290,7 @@ namespace MilaTor.Menus.Courses
                                                               _user.FirstName, 
                                                               _user.LastName);
 
-                        // An empty or null configuration skips the save and the COMPLETE state, so
-                        // the method returns false without raising a final event.
+                        // An empty or null configuration skips the save and ends in the FAILED state.
                         playerConfiguration = await _engineApiService.GetPlayerConfigurationAsync(registrationId, courseId);
                         if (!string.IsNullOrEmpty(playerConfiguration))
                         {
@@ -336,6 +334,11 @@ namespace MilaTor.Menus.Courses
 
                             downloadHandler?.Invoke(this, null);
                         }
+                        else
+                        {
+                            SetDownloadButtonState(DownloadState.FAILED);
+                            downloadHandler?.Invoke(this, null);
+                        }
                     }
                 }
                 catch (Exception ex)
@@ -361,28 +364,24 @@ namespace MilaTor.Menus.Courses
                 var connectionTypes = CrossConnectivity.Current.ConnectionTypes;
                 var connection = Connectivity.NetworkAccess;
 
-                // This reads _course before the null check below, so a null _course throws here
-                // and is caught by the outer catch.
-                WifiToggle = _course.RequiresWiFi;
-                
                 if (_course == null)
                 {
                     using (_cts = new CancellationTokenSource())
                     {
-                        // The continuation sets _course later, but execution continues straight on
-                        // to the RequiresWiFi check without waiting for it.
-                        var _ = Task.Run(async () => await _viewModel.GetAllCourses(_cts.Token)).ContinueWith((t) =>
-                        {
-                            _course = _viewModel.Courses.Where(c => c.Id == CourseData.CourseId).FirstOrDefault();                        
-                        });
+                        // The lookup is awaited, so the Wi-Fi check below reads the course it found;
+                        // a course it does not find is taken as not requiring Wi-Fi.
+                        await _viewModel.GetAllCourses(_cts.Token);
+                        _course = _viewModel.Courses?.Where(c => c.Id == CourseData.CourseId).FirstOrDefault();
                     }
                 }
+
+                WifiToggle = _course != null && _course.RequiresWiFi;
 
                 bool isComplianceTablet = App.IsComplianceTablet;
 
                 // Only compliance tablets enforce Wi-Fi, and only for courses that require it;
                 // every other case accepts any connection that reports internet access.
-                if (_course.RequiresWiFi && isComplianceTablet)
+                if (WifiToggle && isComplianceTablet)
                 {
                     // user has to be be wifi connected to the internet in order to download or sync anything
                     if (connectionTypes.Contains(ConnectionType.WiFi) && connection == NetworkAccess.Internet)
