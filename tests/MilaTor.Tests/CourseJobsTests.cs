@@ -103,6 +103,19 @@ namespace MilaTor.Tests
         }
 
         [Fact]
+        public void J18_back_from_a_course_the_courses_of_the_filter_are_drawn_once()
+        {
+            SignIn("alice", "Northwind1!");
+            Screen.Pick("Course Filter", "All Courses");
+            Screen.Tap("LAUNCH COURSE");
+            Screen.Back();
+            string screen = Screen.Render();
+            Assert.Equal(2, screen.Split("Hazard Communication").Length);
+            Assert.DoesNotContain("Fire Extinguisher Use", screen);
+            SignOut();
+        }
+
+        [Fact]
         public void J19_launch_opens_the_details_with_the_server_description_and_info_the_description_page()
         {
             SignIn("alice", "Northwind1!");

@@ -129,7 +129,8 @@ namespace MilaTor.Menus
             FilterPicker.SelectedIndex = 0;
             SizeChanged += OnSizeChanged;
             // Once this handler is attached, every later assignment to FilterPicker.SelectedIndex
-            // in this page clears and redraws the cards and listings.
+            // in this page clears and redraws the cards and listings, except where the page
+            // detaches it to set the index for cards it draws itself.
             FilterPicker.SelectedIndexChanged += FilterSelectedIndexChanged;
 
             App.Downloader.OnFileDownloaded += OnFileDownloaded;
@@ -217,7 +218,6 @@ namespace MilaTor.Menus
                     CourseDatas = apiData;
 
                 FilterPicker.IsEnabled = false;
-                FilterSelectedIndexChanged(FilterPicker, new EventArgs());
 
                 _isRunning = true;
                 if (ListRefreshView.IsVisible)
@@ -240,7 +240,8 @@ namespace MilaTor.Menus
                 }
 
                 // When no course is active, the filter switches to All Courses so the list is not
-                // empty. Changing the index redraws the list through FilterSelectedIndexChanged.
+                // empty. The index is changed without the handler, which then draws the list once.
+                FilterPicker.SelectedIndexChanged -= FilterSelectedIndexChanged;
                 if (activeCount <= 0)
                 {
                     FilterPicker.SelectedIndex = 2;
@@ -249,6 +250,8 @@ namespace MilaTor.Menus
                 {
                     FilterPicker.SelectedIndex = 0;
                 }
+                FilterPicker.SelectedIndexChanged += FilterSelectedIndexChanged;
+                FilterSelectedIndexChanged(FilterPicker, new EventArgs());
 
 
                 UpdateCardBasis();
@@ -622,10 +625,12 @@ namespace MilaTor.Menus
         #region Filter Selection Change
         /// <summary>
         /// This handler disables the picker and marks the page as running while it redraws, then
-        /// re-enables the picker at the end even if drawing threw.
+        /// re-enables the picker at the end even if drawing threw. Called within a load, it leaves
+        /// the running flag for the load to clear.
         /// </summary>
         private async void FilterSelectedIndexChanged(object sender, EventArgs e)
         {
+            bool loading = _isRunning;
             _isRunning = true;
             FilterPicker.IsEnabled = false;
             FilterPicker.Opacity = 0.5;
@@ -696,7 +701,8 @@ namespace MilaTor.Menus
             if (RefreshView.IsRefreshing)
                 RefreshView.IsRefreshing = false;
 
-            _isRunning = false;
+            if (!loading)
+                _isRunning = false;
             FilterPicker.IsEnabled = true;
             FilterPicker.Opacity = 1;
             FilterPickerCV.Opacity = 1;
@@ -825,7 +831,9 @@ namespace MilaTor.Menus
                         }
 
                         // When no course is active, the inactive ones are drawn under All Courses.
-                        // Otherwise only active ones are drawn under the Active filter.
+                        // Otherwise only active ones are drawn under the Active filter. The index
+                        // is set without the handler, which would redraw beside this loop.
+                        FilterPicker.SelectedIndexChanged -= FilterSelectedIndexChanged;
                         if (activeCount <= 0)
                         {
                             for (int i = 0; i < apiData.Length; i++)
@@ -848,6 +856,7 @@ namespace MilaTor.Menus
                                 }
                             }
                         }
+                        FilterPicker.SelectedIndexChanged += FilterSelectedIndexChanged;
 
                         UpdateCardBasis();
 
@@ -924,6 +933,7 @@ namespace MilaTor.Menus
                         CardLayout.Children.Clear();
                         ListLayout.Children.Clear();
 
+                        FilterPicker.SelectedIndexChanged -= FilterSelectedIndexChanged;
                         if (activeCount <= 0)
                         {
                             for (int i = 0; i < apiData.Length; i++)
@@ -946,6 +956,7 @@ namespace MilaTor.Menus
                                 }
                             }
                         }
+                        FilterPicker.SelectedIndexChanged += FilterSelectedIndexChanged;
 
                         UpdateCardBasis();
 
