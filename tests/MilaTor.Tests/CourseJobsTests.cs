@@ -81,6 +81,14 @@ namespace MilaTor.Tests
         }
 
         [Fact]
+        public void J17_a_course_without_a_preview_image_is_cached_with_the_others()
+        {
+            SignIn("kim", "Northwind31!");
+            Assert.NotNull(App.Database.GetCourseDataByEnrollmentId("E1032").Result);
+            SignOut();
+        }
+
+        [Fact]
         public void J18_filters_redraw_the_right_courses_and_the_header_button_switches_to_the_list()
         {
             SignIn("alice", "Northwind1!");
@@ -183,6 +191,16 @@ namespace MilaTor.Tests
             Screen.Tap("Dismiss");
             Menu("Manage Downloads");
             Assert.Contains("Workplace Safety Fundamentals", Screen.Render());
+            SignOut();
+        }
+
+        [Fact]
+        public void J21_a_launch_url_naming_the_registration_first_downloads()
+        {
+            SignIn("kim", "Northwind31!");
+            Screen.Tap("download_icon");
+            Assert.Contains("Download Complete!", Screen.Render());
+            Screen.Tap("Dismiss");
             SignOut();
         }
 

@@ -904,9 +904,9 @@ namespace MilaTor.Menus
                                 courseItem.SentToServer = false;
                                 courseItem.Version = CourseDatas[i].CourseVersion;
                                 var uri = new Uri(CourseDatas[i].LaunchUrl);
-                                // The whole launch URL string is parsed as a query string, and the
-                                // "registration" parameter becomes the engine registration id.
-                                var results = System.Web.HttpUtility.ParseQueryString(uri.ToString());
+                                // The launch URL's query is parsed, and its "registration" parameter
+                                // becomes the engine registration id.
+                                var results = System.Web.HttpUtility.ParseQueryString(uri.Query);
                                 var id = results.Get("registration");
                                 courseItem.EngineRegistrationId = id;
 
@@ -1274,11 +1274,11 @@ namespace MilaTor.Menus
 
                                 valueReturn = await _viewModel.GetAllCourseValues(token, course.CourseId);
 
-                                course.PreviewImageUrl = valueReturn.Where(v => v.Key == "CoursePreviewImageUrl").FirstOrDefault().Value;
+                                course.PreviewImageUrl = valueReturn?.Where(v => v.Key == "CoursePreviewImageUrl").FirstOrDefault()?.Value;
 
                                 // Offline readiness is true only when IsOfflineMobileReady reads
-                                // "true", ignoring case.
-                                course.isOfflineReady = (valueReturn.Where(v => v.Key == "IsOfflineMobileReady").FirstOrDefault().Value.ToLower() == "true" ? true : false);
+                                // "true", ignoring case; a missing value (or no values) is false.
+                                course.isOfflineReady = (valueReturn?.Where(v => v.Key == "IsOfflineMobileReady").FirstOrDefault()?.Value?.ToLower() == "true" ? true : false);
                             }
                             else
                             {
