@@ -89,6 +89,18 @@ namespace MilaTor.Tests
         }
 
         [Fact]
+        public void J17_enrollments_the_app_cannot_read_show_the_error_card_on_every_visit()
+        {
+            Assert.Contains("There was an error processing your request.", SignIn("max", "Northwind33!"));
+            Screen.Tap("Dismiss");
+            Menu("Profile");
+            Menu("My Courses");
+            Assert.Contains("There was an error processing your request.", Screen.Render());
+            Screen.Tap("Dismiss");
+            SignOut();
+        }
+
+        [Fact]
         public void J18_filters_redraw_the_right_courses_and_the_header_button_switches_to_the_list()
         {
             SignIn("alice", "Northwind1!");

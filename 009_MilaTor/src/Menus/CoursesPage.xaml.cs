@@ -773,8 +773,8 @@ namespace MilaTor.Menus
 
         /// <summary>
         /// This fetches enrollments and then courses, draws a first pass, fetches each active
-        /// course's values, saves local rows and redraws. A null enrollment result shows the
-        /// no-enrollments notice and label.
+        /// course's values, saves local rows and redraws. A null or empty enrollment result shows
+        /// the no-enrollments notice and label; any other failure shows the request error notice.
         /// </summary>
         async Task GetAndDrawCourses(CancellationTokenSource cts)
         {
@@ -782,7 +782,7 @@ namespace MilaTor.Menus
             {
                 var enrollments = await _viewModel.GetEnrollmentsAsync(cts.Token);
 
-                if (enrollments != null)
+                if (enrollments != null && enrollments.Count() > 0)
                 {
                     CourseDatas = BuildCourseDataFromEnrollments(enrollments);
 
@@ -997,6 +997,17 @@ namespace MilaTor.Menus
             catch (Exception ex)
             {
                 Console.WriteLine(ex.Message);
+
+                if (notificationCard != null)
+                    FullLayout.Children.Remove(notificationCard);
+
+                var noty = DrawNotificationCard(FullLayout.Height, FullLayout.Width, NotificationType.Warning, NotificationMessage.RequestError, "Dismiss", CardButton1Clicked);
+                notificationCard = noty.overlay;
+                FullLayout.Children.Add(notificationCard);
+                RefreshView.IsRefreshing = false;
+                FilterPicker.IsEnabled = true;
+                FilterPicker.Opacity = 1;
+                FilterPickerCV.Opacity = 1;
             }
 
         }
@@ -1433,7 +1444,8 @@ namespace MilaTor.Menus
         }
         /// <summary>
         /// This loads local enrollments and course values for the user and reloads expiry flags. An
-        /// enrollment with no stored course data adds a null entry, which is skipped later.
+        /// enrollment with no stored course data is left out, so with none stored OnAppearing
+        /// fetches from the service.
         /// </summary>
         async Task GetDataFromLocalDB()
         {
@@ -1450,7 +1462,8 @@ namespace MilaTor.Menus
                         {
                             MilaTor.Models.LocalCourseData item = new LocalCourseData();
                             item = await App.Database.GetCourseDataByEnrollmentId(enrollment.EnrollmentId);
-                            LocalCourseData.Add(item);
+                            if (item != null)
+                                LocalCourseData.Add(item);
                         }
                     }
 
