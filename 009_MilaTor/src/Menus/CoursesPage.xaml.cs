@@ -134,6 +134,8 @@ namespace MilaTor.Menus
             FilterPicker.SelectedIndexChanged += FilterSelectedIndexChanged;
 
             App.Downloader.OnFileDownloaded += OnFileDownloaded;
+            // The view model is built before the user check, which keeps a null user's error on it.
+            BindingContext = _viewModel = new CourseViewModel(_userParam);
             if (_userParam == null)
                 _viewModel.ErrorMessage = "User was null!";
             else
@@ -141,7 +143,6 @@ namespace MilaTor.Menus
 
             // The page itself is the binding context of both refresh views, so their pull gesture
             // runs RefreshCommand on this page.
-            BindingContext = _viewModel = new CourseViewModel(User);
             RefreshView.BindingContext = this;
             RefreshView.IsRefreshing = true;
             ListRefreshView.BindingContext = this;
@@ -156,6 +157,7 @@ namespace MilaTor.Menus
 
             InitializeComponent();
             BindingContext = _viewModel = viewModel;
+            User = viewModel.User;
         }
 
         protected async override void OnAppearing()
@@ -296,12 +298,12 @@ namespace MilaTor.Menus
             var pages = Navigation.NavigationStack;
             var navPages = Navigation.NavigationStack.Where(p => p is CoursesPage).ToList();
 
-            // The page is popped only when something lies beneath it in the stack. At the root the
-            // back press is consumed.
+            // The page is popped only when something lies beneath it in the stack. Either way the
+            // back press is consumed, so the navigation page does not pop a second time.
             if (pages.Count > 1)
             {
                 Navigation.PopAsync();
-                return false;
+                return true;
             }
             return true;
         }
@@ -1021,6 +1023,9 @@ namespace MilaTor.Menus
             {
                 _engineApiService = new EngineApiService();
             }
+            // A page without a user has no downloads of its own to sync.
+            if (User == null)
+                return;
             var results = await _engineApiService.GetDownloadsFromStorage(User.Id);
             bool itemsNeedSync = false;
             bool didSyncCourse = false;
