@@ -1,4 +1,5 @@
 using System.IO;
+using System.Threading.Tasks;
 using Device;
 using Xamarin.Essentials;
 using Xunit;
@@ -81,10 +82,10 @@ namespace MilaTor.Tests
         }
 
         [Fact]
-        public void J17_a_course_without_a_preview_image_is_cached_with_the_others()
+        public async Task J17_a_course_without_a_preview_image_is_cached_with_the_others()
         {
             SignIn("kim", "Northwind31!");
-            Assert.NotNull(App.Database.GetCourseDataByEnrollmentId("E1032").Result);
+            Assert.NotNull(await App.Database.GetCourseDataByEnrollmentId("E1032"));
             SignOut();
         }
 
