@@ -1,5 +1,4 @@
 using System.IO;
-using System.Threading.Tasks;
 using Device;
 using Xamarin.Essentials;
 using Xunit;
@@ -75,29 +74,29 @@ namespace MilaTor.Tests
         }
 
         [Fact]
-        public void J17_a_user_without_enrollments_gets_the_no_enrollments_card()
+        public async System.Threading.Tasks.Task J17_a_course_without_a_preview_image_is_cached_with_the_others()
         {
-            Assert.Contains("No enrollments were found for this user.", SignIn("carol", "Northwind2!"));
-            SignOut();
-        }
-
-        [Fact]
-        public async Task J17_a_course_without_a_preview_image_is_cached_with_the_others()
-        {
-            SignIn("kim", "Northwind31!");
-            Assert.NotNull(await App.Database.GetCourseDataByEnrollmentId("E1032"));
+            SignIn("kim", "Northwind71!");
+            Assert.NotNull(await App.Database.GetCourseDataByEnrollmentId("E1072"));
             SignOut();
         }
 
         [Fact]
         public void J17_enrollments_the_app_cannot_read_show_the_error_card_on_every_visit()
         {
-            Assert.Contains("There was an error processing your request.", SignIn("max", "Northwind33!"));
+            Assert.Contains("There was an error processing your request.", SignIn("max", "Northwind73!"));
             Screen.Tap("Dismiss");
             Menu("Profile");
             Menu("My Courses");
             Assert.Contains("There was an error processing your request.", Screen.Render());
             Screen.Tap("Dismiss");
+            SignOut();
+        }
+
+        [Fact]
+        public void J17_a_user_without_enrollments_gets_the_no_enrollments_card()
+        {
+            Assert.Contains("No enrollments were found for this user.", SignIn("carol", "Northwind2!"));
             SignOut();
         }
 
@@ -210,7 +209,7 @@ namespace MilaTor.Tests
         [Fact]
         public void J21_a_launch_url_naming_the_registration_first_downloads()
         {
-            SignIn("kim", "Northwind31!");
+            SignIn("kim", "Northwind71!");
             Screen.Tap("download_icon");
             Assert.Contains("Download Complete!", Screen.Render());
             Screen.Tap("Dismiss");
