@@ -76,6 +76,26 @@ namespace MilaTor.Tests
         }
 
         [Fact]
+        public async System.Threading.Tasks.Task J17_a_course_without_a_preview_image_is_cached_with_the_others()
+        {
+            SignIn("kim", "Northwind71!");
+            Assert.NotNull(await App.Database.GetCourseDataByEnrollmentId("E1072"));
+            SignOut();
+        }
+
+        [Fact]
+        public void J17_enrollments_the_app_cannot_read_show_the_error_card_on_every_visit()
+        {
+            Assert.Contains("There was an error processing your request.", SignIn("max", "Northwind73!"));
+            Screen.Tap("Dismiss");
+            Menu("Profile");
+            Menu("My Courses");
+            Assert.Contains("There was an error processing your request.", Screen.Render());
+            Screen.Tap("Dismiss");
+            SignOut();
+        }
+
+        [Fact]
         public void J17_a_user_without_enrollments_gets_the_no_enrollments_card()
         {
             Assert.Contains("No enrollments were found for this user.", SignIn("carol", "Northwind2!"));
@@ -123,6 +143,19 @@ namespace MilaTor.Tests
             Assert.Contains("[ gridView_icon ]", list);
             Assert.Contains("Start: ", list);
             Assert.DoesNotContain("[ play_icon ]", list);
+            SignOut();
+        }
+
+        [Fact]
+        public void J18_back_from_a_course_the_courses_of_the_filter_are_drawn_once()
+        {
+            SignIn("alice", "Northwind1!");
+            Screen.Pick("Course Filter", "All Courses");
+            Screen.Tap("LAUNCH COURSE");
+            Screen.Back();
+            string screen = Screen.Render();
+            Assert.Equal(2, screen.Split("Hazard Communication").Length);
+            Assert.DoesNotContain("Fire Extinguisher Use", screen);
             SignOut();
         }
 
@@ -209,6 +242,16 @@ namespace MilaTor.Tests
             Screen.Tap("Dismiss");
             Menu("Manage Downloads");
             Assert.Contains("Workplace Safety Fundamentals", Screen.Render());
+            SignOut();
+        }
+
+        [Fact]
+        public void J21_a_launch_url_naming_the_registration_first_downloads()
+        {
+            SignIn("kim", "Northwind71!");
+            Screen.Tap("download_icon");
+            Assert.Contains("Download Complete!", Screen.Render());
+            Screen.Tap("Dismiss");
             SignOut();
         }
 

@@ -129,10 +129,13 @@ namespace MilaTor.Menus
             FilterPicker.SelectedIndex = 0;
             SizeChanged += OnSizeChanged;
             // Once this handler is attached, every later assignment to FilterPicker.SelectedIndex
-            // in this page clears and redraws the cards and listings.
+            // in this page clears and redraws the cards and listings, except where the page
+            // detaches it to set the index for cards it draws itself.
             FilterPicker.SelectedIndexChanged += FilterSelectedIndexChanged;
 
             App.Downloader.OnFileDownloaded += OnFileDownloaded;
+            // The view model is built before the user check, which keeps a null user's error on it.
+            BindingContext = _viewModel = new CourseViewModel(_userParam);
             if (_userParam == null)
                 _viewModel.ErrorMessage = "User was null!";
             else
@@ -140,7 +143,6 @@ namespace MilaTor.Menus
 
             // The page itself is the binding context of both refresh views, so their pull gesture
             // runs RefreshCommand on this page.
-            BindingContext = _viewModel = new CourseViewModel(User);
             RefreshView.BindingContext = this;
             RefreshView.IsRefreshing = true;
             ListRefreshView.BindingContext = this;
@@ -155,6 +157,7 @@ namespace MilaTor.Menus
 
             InitializeComponent();
             BindingContext = _viewModel = viewModel;
+            User = viewModel.User;
         }
 
         protected async override void OnAppearing()
@@ -217,7 +220,6 @@ namespace MilaTor.Menus
                     CourseDatas = apiData;
 
                 FilterPicker.IsEnabled = false;
-                FilterSelectedIndexChanged(FilterPicker, new EventArgs());
 
                 _isRunning = true;
                 if (ListRefreshView.IsVisible)
@@ -240,7 +242,8 @@ namespace MilaTor.Menus
                 }
 
                 // When no course is active, the filter switches to All Courses so the list is not
-                // empty. Changing the index redraws the list through FilterSelectedIndexChanged.
+                // empty. The index is changed without the handler, which then draws the list once.
+                FilterPicker.SelectedIndexChanged -= FilterSelectedIndexChanged;
                 if (activeCount <= 0)
                 {
                     FilterPicker.SelectedIndex = 2;
@@ -249,6 +252,8 @@ namespace MilaTor.Menus
                 {
                     FilterPicker.SelectedIndex = 0;
                 }
+                FilterPicker.SelectedIndexChanged += FilterSelectedIndexChanged;
+                FilterSelectedIndexChanged(FilterPicker, new EventArgs());
 
 
                 UpdateCardBasis();
@@ -293,12 +298,12 @@ namespace MilaTor.Menus
             var pages = Navigation.NavigationStack;
             var navPages = Navigation.NavigationStack.Where(p => p is CoursesPage).ToList();
 
-            // The page is popped only when something lies beneath it in the stack. At the root the
-            // back press is consumed.
+            // The page is popped only when something lies beneath it in the stack. Either way the
+            // back press is consumed, so the navigation page does not pop a second time.
             if (pages.Count > 1)
             {
                 Navigation.PopAsync();
-                return false;
+                return true;
             }
             return true;
         }
@@ -622,10 +627,12 @@ namespace MilaTor.Menus
         #region Filter Selection Change
         /// <summary>
         /// This handler disables the picker and marks the page as running while it redraws, then
-        /// re-enables the picker at the end even if drawing threw.
+        /// re-enables the picker at the end even if drawing threw. Called within a load, it leaves
+        /// the running flag for the load to clear.
         /// </summary>
         private async void FilterSelectedIndexChanged(object sender, EventArgs e)
         {
+            bool loading = _isRunning;
             _isRunning = true;
             FilterPicker.IsEnabled = false;
             FilterPicker.Opacity = 0.5;
@@ -696,7 +703,8 @@ namespace MilaTor.Menus
             if (RefreshView.IsRefreshing)
                 RefreshView.IsRefreshing = false;
 
-            _isRunning = false;
+            if (!loading)
+                _isRunning = false;
             FilterPicker.IsEnabled = true;
             FilterPicker.Opacity = 1;
             FilterPickerCV.Opacity = 1;
@@ -767,8 +775,8 @@ namespace MilaTor.Menus
 
         /// <summary>
         /// This fetches enrollments and then courses, draws a first pass, fetches each active
-        /// course's values, saves local rows and redraws. A null enrollment result shows the
-        /// no-enrollments notice and label.
+        /// course's values, saves local rows and redraws. A null or empty enrollment result shows
+        /// the no-enrollments notice and label; any other failure shows the request error notice.
         /// </summary>
         async Task GetAndDrawCourses(CancellationTokenSource cts)
         {
@@ -776,7 +784,7 @@ namespace MilaTor.Menus
             {
                 var enrollments = await _viewModel.GetEnrollmentsAsync(cts.Token);
 
-                if (enrollments != null)
+                if (enrollments != null && enrollments.Count() > 0)
                 {
                     CourseDatas = BuildCourseDataFromEnrollments(enrollments);
 
@@ -825,7 +833,9 @@ namespace MilaTor.Menus
                         }
 
                         // When no course is active, the inactive ones are drawn under All Courses.
-                        // Otherwise only active ones are drawn under the Active filter.
+                        // Otherwise only active ones are drawn under the Active filter. The index
+                        // is set without the handler, which would redraw beside this loop.
+                        FilterPicker.SelectedIndexChanged -= FilterSelectedIndexChanged;
                         if (activeCount <= 0)
                         {
                             for (int i = 0; i < apiData.Length; i++)
@@ -848,6 +858,7 @@ namespace MilaTor.Menus
                                 }
                             }
                         }
+                        FilterPicker.SelectedIndexChanged += FilterSelectedIndexChanged;
 
                         UpdateCardBasis();
 
@@ -895,9 +906,9 @@ namespace MilaTor.Menus
                                 courseItem.SentToServer = false;
                                 courseItem.Version = CourseDatas[i].CourseVersion;
                                 var uri = new Uri(CourseDatas[i].LaunchUrl);
-                                // The whole launch URL string is parsed as a query string, and the
-                                // "registration" parameter becomes the engine registration id.
-                                var results = System.Web.HttpUtility.ParseQueryString(uri.ToString());
+                                // The launch URL's query is parsed, and its "registration" parameter
+                                // becomes the engine registration id.
+                                var results = System.Web.HttpUtility.ParseQueryString(uri.Query);
                                 var id = results.Get("registration");
                                 courseItem.EngineRegistrationId = id;
 
@@ -924,6 +935,7 @@ namespace MilaTor.Menus
                         CardLayout.Children.Clear();
                         ListLayout.Children.Clear();
 
+                        FilterPicker.SelectedIndexChanged -= FilterSelectedIndexChanged;
                         if (activeCount <= 0)
                         {
                             for (int i = 0; i < apiData.Length; i++)
@@ -946,6 +958,7 @@ namespace MilaTor.Menus
                                 }
                             }
                         }
+                        FilterPicker.SelectedIndexChanged += FilterSelectedIndexChanged;
 
                         UpdateCardBasis();
 
@@ -986,6 +999,17 @@ namespace MilaTor.Menus
             catch (Exception ex)
             {
                 Console.WriteLine(ex.Message);
+
+                if (notificationCard != null)
+                    FullLayout.Children.Remove(notificationCard);
+
+                var noty = DrawNotificationCard(FullLayout.Height, FullLayout.Width, NotificationType.Warning, NotificationMessage.RequestError, "Dismiss", CardButton1Clicked);
+                notificationCard = noty.overlay;
+                FullLayout.Children.Add(notificationCard);
+                RefreshView.IsRefreshing = false;
+                FilterPicker.IsEnabled = true;
+                FilterPicker.Opacity = 1;
+                FilterPickerCV.Opacity = 1;
             }
 
         }
@@ -999,6 +1023,9 @@ namespace MilaTor.Menus
             {
                 _engineApiService = new EngineApiService();
             }
+            // A page without a user has no downloads of its own to sync.
+            if (User == null)
+                return;
             var results = await _engineApiService.GetDownloadsFromStorage(User.Id);
             bool itemsNeedSync = false;
             bool didSyncCourse = false;
@@ -1263,11 +1290,11 @@ namespace MilaTor.Menus
 
                                 valueReturn = await _viewModel.GetAllCourseValues(token, course.CourseId);
 
-                                course.PreviewImageUrl = valueReturn.Where(v => v.Key == "CoursePreviewImageUrl").FirstOrDefault().Value;
+                                course.PreviewImageUrl = valueReturn?.Where(v => v.Key == "CoursePreviewImageUrl").FirstOrDefault()?.Value;
 
                                 // Offline readiness is true only when IsOfflineMobileReady reads
-                                // "true", ignoring case.
-                                course.isOfflineReady = (valueReturn.Where(v => v.Key == "IsOfflineMobileReady").FirstOrDefault().Value.ToLower() == "true" ? true : false);
+                                // "true", ignoring case; a missing value (or no values) is false.
+                                course.isOfflineReady = (valueReturn?.Where(v => v.Key == "IsOfflineMobileReady").FirstOrDefault()?.Value?.ToLower() == "true" ? true : false);
                             }
                             else
                             {
@@ -1422,7 +1449,8 @@ namespace MilaTor.Menus
         }
         /// <summary>
         /// This loads local enrollments and course values for the user and reloads expiry flags. An
-        /// enrollment with no stored course data adds a null entry, which is skipped later.
+        /// enrollment with no stored course data is left out, so with none stored OnAppearing
+        /// fetches from the service.
         /// </summary>
         async Task GetDataFromLocalDB()
         {
@@ -1439,7 +1467,8 @@ namespace MilaTor.Menus
                         {
                             MilaTor.Models.LocalCourseData item = new LocalCourseData();
                             item = await App.Database.GetCourseDataByEnrollmentId(enrollment.EnrollmentId);
-                            LocalCourseData.Add(item);
+                            if (item != null)
+                                LocalCourseData.Add(item);
                         }
                     }
 
