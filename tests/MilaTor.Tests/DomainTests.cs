@@ -62,9 +62,9 @@ namespace MilaTor.Tests
             Assert.Throws<ValidationException>(() => new UserService(""));
             var service = new TrainingService("SiteId:1|StudentId:1001");
             var mobile = ConfigurationConstants.DI.GetRequiredService<IMultiTrainingRepositoryWithSelector>();
-            Assert.True(service.UseRepository(FakeRepository.Create(TrainingServiceConstants.RepositoryDatasourceEnum.Mobile)));
-            Assert.True(service.UseRepository(FakeRepository.Create(TrainingServiceConstants.RepositoryDatasourceEnum.NotApplicable)));
-            Assert.False(service.UseRepository(FakeRepository.Create(TrainingServiceConstants.RepositoryDatasourceEnum.LegacyDB), new AuthUser { Claims = new List<AuthClaim> { new AuthClaim { Name = "UserTypeClaim", Value = "AdminTrainingUser" } } }));
+            Assert.True(service.UseRepository(Datasource(TrainingServiceConstants.RepositoryDatasourceEnum.Mobile)));
+            Assert.True(service.UseRepository(Datasource(TrainingServiceConstants.RepositoryDatasourceEnum.NotApplicable)));
+            Assert.False(service.UseRepository(Datasource(TrainingServiceConstants.RepositoryDatasourceEnum.LegacyDB), new AuthUser { Claims = new List<AuthClaim> { new AuthClaim { Name = "UserTypeClaim", Value = "AdminTrainingUser" } } }));
         }
 
         [Fact]
@@ -113,19 +113,20 @@ namespace MilaTor.Tests
         {
             var database = new SQLiteConnection(Path.Combine(_fixture.DataDirectory, "cache-test.sqlite"));
             var cache = new SqlLiteCache(database, new object(), 60);
-            var passThru = FakeRepository.Create(TrainingServiceConstants.RepositoryDatasourceEnum.LiveData);
+            Exception failure = null;
+            var passThru = Answering.Create<ITrainingRepository>((method, args) => failure != null ? Task.FromException<IEnumerable<Course>>(failure)
+                : Task.FromResult<IEnumerable<Course>>(new[] { new Course { Id = "C101", Name = "Safety" } }));
             var repository = new MobileTrainingRepository(cache, passThru);
             var user = new AuthUser { Id = "SiteId:1|StudentId:1001" };
 
-            ((FakeRepository)(object)passThru).Answer = new[] { new Course { Id = "C101", Name = "Safety" } };
             await repository.GetAvailableCoursesAsync(user);
             Assert.DoesNotContain("Safety", database.Table<LocalCache>().First().Entry);
 
-            ((FakeRepository)(object)passThru).Failure = new NotFoundException("nothing");
+            failure = new NotFoundException("nothing");
             Assert.Equal("Safety", (await repository.GetAvailableCoursesAsync(user)).Single().Name);
             await Assert.ThrowsAsync<NotFoundException>(() => repository.GetAvailableCoursesAsync(new AuthUser { Id = "other" }));
 
-            ((FakeRepository)(object)passThru).Failure = new HttpRequestException("server down");
+            failure = new HttpRequestException("server down");
             await Assert.ThrowsAsync<OperationException>(() => repository.GetAvailableCoursesAsync(user));
             database.Close();
         }
@@ -244,25 +245,10 @@ namespace MilaTor.Tests
             protected override object Invoke(MethodInfo method, object[] args) => _answer(method, args);
         }
 
-        /// <summary>A pass-through repository that answers the courses call with what the test sets.</summary>
-        public class FakeRepository : DispatchProxy
+        /// <summary>A pass-through training repository of the given datasource.</summary>
+        static ITrainingRepository Datasource(TrainingServiceConstants.RepositoryDatasourceEnum datasource)
         {
-            public TrainingServiceConstants.RepositoryDatasourceEnum Datasource;
-            public IEnumerable<Course> Answer;
-            public Exception Failure;
-
-            public static ITrainingRepository Create(TrainingServiceConstants.RepositoryDatasourceEnum datasource)
-            {
-                var repository = Create<ITrainingRepository, FakeRepository>();
-                ((FakeRepository)(object)repository).Datasource = datasource;
-                return repository;
-            }
-
-            protected override object Invoke(MethodInfo method, object[] args)
-            {
-                if (method.Name == "get_RepositoryDatasource") return Datasource;
-                return Failure != null ? Task.FromException<IEnumerable<Course>>(Failure) : Task.FromResult(Answer);
-            }
+            return Answering.Create<ITrainingRepository>((method, args) => method.Name == "get_RepositoryDatasource" ? datasource : null);
         }
     }
 }
