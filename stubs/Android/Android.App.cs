@@ -1,4 +1,4 @@
-// Stand-in for Android.App as 010 uses it: Application, Activity (SetContentView inflates 010's
+// Stand-in for Android.App as MilaTor.Droid uses it: Application, Activity (SetContentView inflates MilaTor.Droid's
 // layouts), the manifest attributes and notifications. NotificationManager.Notify shows the notification on the phone's screen
 // (Android.StandIn.Phone, event "notification").
 using System;

@@ -1,4 +1,4 @@
-// Stand-in for Android.Content, .Content.PM and .Content.Res as 010 uses them. StartActivity
+// Stand-in for Android.Content, .Content.PM and .Content.Res as MilaTor.Droid uses them. StartActivity
 // goes to the phone (Android.StandIn.Phone), which creates the activity and runs its OnCreate.
 using System;
 using System.Collections.Generic;

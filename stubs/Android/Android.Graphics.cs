@@ -1,4 +1,4 @@
-// Stand-in for Android.Graphics as 010 uses it: Color, Bitmap, BitmapFactory.
+// Stand-in for Android.Graphics as MilaTor.Droid uses it: Color, Bitmap, BitmapFactory.
 using Android.Content.Res;
 
 namespace Android.Graphics

@@ -1,4 +1,4 @@
-// Stand-in for Android.Runtime, plus the namespaces 010 imports but takes nothing from
+// Stand-in for Android.Runtime, plus the namespaces MilaTor.Droid imports but takes nothing from
 // (Android.Util, Android.Gms.Common): each gets one placeholder type so the using compiles.
 using System;
 

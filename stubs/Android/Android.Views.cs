@@ -1,4 +1,4 @@
-// Stand-in for Android.Views as 010 uses it: View, ViewGroup, IViewParent, MotionEvent.
+// Stand-in for Android.Views as MilaTor.Droid uses it: View, ViewGroup, IViewParent, MotionEvent.
 using Android.Content;
 
 namespace Android.Views

@@ -1,4 +1,4 @@
-// Stand-in for Android.Webkit (and the Android.Net types it hands out) as 010 uses it. Nothing is
+// Stand-in for Android.Webkit (and the Android.Net types it hands out) as MilaTor.Droid uses it. Nothing is
 // rendered: a load records the URL and then reports the page finished to the WebViewClient, on the
 // main thread. For the device to drive a page, the stand-in adds ClickLink (the user follows a
 // link), OpenWindow (the page opens a new window) and LocalStorage (what the page's scripts

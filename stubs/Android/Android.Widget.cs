@@ -1,4 +1,4 @@
-// Stand-in for Android.Widget as 010 uses it: Button (Click) and RelativeLayout.LayoutParams.
+// Stand-in for Android.Widget as MilaTor.Droid uses it: Button (Click) and RelativeLayout.LayoutParams.
 // PerformClick is how the device taps the button.
 using System;
 using Android.Content;

@@ -1,5 +1,5 @@
 // Stand-in for AndroidX AppCompat (AppCompatActivity, ActionBar, Toolbar) and
-// AndroidX.Core.App.NotificationCompat as 010 uses them.
+// AndroidX.Core.App.NotificationCompat as MilaTor.Droid uses them.
 using Android.App;
 using Android.Content;
 using Android.Graphics;

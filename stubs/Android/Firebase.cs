@@ -1,4 +1,4 @@
-// Stand-in for Firebase (Xamarin.Firebase.Common): FirebaseApp.InitializeApp as 010 calls it.
+// Stand-in for Firebase (Xamarin.Firebase.Common): FirebaseApp.InitializeApp as MilaTor.Droid calls it.
 using Android.Content;
 
 namespace Firebase

@@ -1,4 +1,4 @@
-// Stand-in for Java.Lang (Mono.Android's Java binding): Object and String as 010 uses them.
+// Stand-in for Java.Lang (Mono.Android's Java binding): Object and String as MilaTor.Droid uses them.
 namespace Java.Lang
 {
     public class Object

@@ -1,4 +1,4 @@
-// Stand-in for the parts of Xamarin.Forms.Platform.Android that 010 derives from or uses:
+// Stand-in for the parts of Xamarin.Forms.Platform.Android that MilaTor.Droid derives from or uses:
 // FormsAppCompatActivity (LoadApplication shows the app through HeadlessPlatform), the renderer
 // bases, WebViewRenderer with FormsWebViewClient (the Forms WebView's source is loaded into an
 // Android.Webkit.WebView, whose navigations come back as the Forms Navigating/Navigated events),

@@ -1,4 +1,4 @@
-// Stand-in for Microsoft.AppCenter, .Analytics and .Crashes: the calls 010 makes. Each prints what
+// Stand-in for Microsoft.AppCenter, .Analytics and .Crashes: the calls MilaTor.Droid makes. Each prints what
 // it receives to the console instead of sending it to App Center.
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Stand-in for Plugin.CurrentActivity (CrossCurrentActivity): the members 010 calls.
+// Stand-in for Plugin.CurrentActivity (CrossCurrentActivity): the members MilaTor.Droid calls.
 // This project cannot see the Android stand-in (stubs/Android references it), so the Android
 // types of the real signatures (Application, Activity, Bundle) are taken as object.
 namespace Plugin.CurrentActivity

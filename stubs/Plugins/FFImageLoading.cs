@@ -1,4 +1,4 @@
-// Stand-in for FFImageLoading.Forms.Platform.CachedImageRenderer: the two set-up calls 010 makes.
+// Stand-in for FFImageLoading.Forms.Platform.CachedImageRenderer: the two set-up calls MilaTor.Droid makes.
 // Nothing is drawn headless, so they do nothing.
 namespace FFImageLoading.Forms.Platform
 {

@@ -1,4 +1,4 @@
-// Stand-in for Plugin.FirebasePushNotification: the members 010 calls (Initialize hands out a first
+// Stand-in for Plugin.FirebasePushNotification: the members MilaTor.Droid calls (Initialize hands out a first
 // token, as Firebase does at the start), plus the two calls by which the device stand-in delivers
 // what Firebase would (a push message, a new token).
 // This project cannot see the Android stand-in, so the Android types of the real signatures

@@ -1,5 +1,5 @@
 // Stands in for the Resource class that the Android build generates from Resources/: the ids of the
-// layouts, of the views they declare and of the mipmap icon, as 010 uses them. The Android stand-in's
+// layouts, of the views they declare and of the mipmap icon, as MilaTor.Droid uses them. The Android stand-in's
 // SetContentView finds a layout's file and its views' ids here by name.
 namespace MilaTor.Droid
 {

@@ -1,4 +1,4 @@
-// Stand-in for Xamarin.Essentials Platform, the Android entry points 010 calls.
+// Stand-in for Xamarin.Essentials Platform, the Android entry points MilaTor.Droid calls.
 using System;
 
 namespace Xamarin.Essentials
