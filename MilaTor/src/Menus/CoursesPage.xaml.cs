@@ -864,8 +864,7 @@ namespace MilaTor.Menus
 
                         // Values are fetched only for active courses. Inactive entries keep
                         // whatever image and offline flag they already had.
-                        var cv = await GetValuesForCourses(apiData, false);
-                        apiData = cv;
+                        apiData = await GetValuesForCourses(apiData, false);
                         CourseDatas = apiData;
 
                         for (int i = 0; i < CourseDatas.Length; i++)
