@@ -263,10 +263,7 @@ namespace MilaTor.Menus
 		{
 
 			_engineApiService = new EngineApiService ( );
-			var item2 = item;
-			var temp = await _engineApiService.GetPlayerConfigurationAsync ( item.EngineRegistrationId, item.CourseId );
-
-			item2.PlayerConfiguration = temp;
+			item.PlayerConfiguration = await _engineApiService.GetPlayerConfigurationAsync ( item.EngineRegistrationId, item.CourseId );
 
 			if (item.PlayerConfiguration != null)
 			{
