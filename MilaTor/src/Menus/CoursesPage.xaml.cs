@@ -437,10 +437,10 @@ namespace MilaTor.Menus
             // type. A sender of any other type does nothing.
             if (sender.GetType() == typeof(CourseCard))
             {
-                var x = sender as CourseCard;
+                var card = sender as CourseCard;
                 // Awaiting and downloading both show the in-progress notice and then mark the item
                 // as downloading. Failed and completed items show their own result cards instead.
-                if (x.downloadState == CourseCard.DownloadState.AWAITING || x.downloadState == CourseCard.DownloadState.DOWNLOADING)
+                if (card.downloadState == CourseCard.DownloadState.AWAITING || card.downloadState == CourseCard.DownloadState.DOWNLOADING)
                 {
                     if (notificationCard != null)
                     {
@@ -460,9 +460,9 @@ namespace MilaTor.Menus
                     noty.button1.Clicked += CardButton1Clicked;
 
                     FullLayout.Children.Add(notificationCard);
-                    x.SetDownloadButtonState(CourseCard.DownloadState.DOWNLOADING);
+                    card.SetDownloadButtonState(CourseCard.DownloadState.DOWNLOADING);
                 }
-                else if (x.downloadState == CourseCard.DownloadState.FAILED)
+                else if (card.downloadState == CourseCard.DownloadState.FAILED)
                 {
                     CardDownloadFailed(sender, e);
                 }
@@ -473,8 +473,8 @@ namespace MilaTor.Menus
             }
             else if (sender.GetType() == typeof(CourseListing))
             {
-                var x = sender as CourseListing;
-                if (x.downloadState == CourseListing.DownloadState.AWAITING || x.downloadState == CourseListing.DownloadState.DOWNLOADING)
+                var listing = sender as CourseListing;
+                if (listing.downloadState == CourseListing.DownloadState.AWAITING || listing.downloadState == CourseListing.DownloadState.DOWNLOADING)
                 {
                     if (notificationCard != null)
                     {
@@ -493,9 +493,9 @@ namespace MilaTor.Menus
                     noty.button1.Clicked += CardButton1Clicked;
 
                     FullLayout.Children.Add(notificationCard);
-                    x.SetDownloadButtonState(CourseListing.DownloadState.DOWNLOADING);
+                    listing.SetDownloadButtonState(CourseListing.DownloadState.DOWNLOADING);
                 }
-                else if (x.downloadState == CourseListing.DownloadState.FAILED)
+                else if (listing.downloadState == CourseListing.DownloadState.FAILED)
                 {
                     CardDownloadFailed(sender, e);
                 }
