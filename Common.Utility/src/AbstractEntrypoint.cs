@@ -145,10 +145,8 @@ namespace Common.Utility
                 throw new UtilityParsingException("Could not parse argument: " +
                     argString + ". Arguments must be structured as <ARG>:<VALUE>");
             }
-            var def = new KeyValuePair<string, string>(argString.Substring(0, argString.IndexOf(":")),
+            return new KeyValuePair<string, string>(argString.Substring(0, argString.IndexOf(":")),
                 argString.Substring(argString.IndexOf(":") + 1));
-
-            return def;
         }
 
         private void AbortOnDestructive()
