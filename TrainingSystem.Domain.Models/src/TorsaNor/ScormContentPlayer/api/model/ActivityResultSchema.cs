@@ -375,13 +375,13 @@ namespace TorsaNor.ScormContentPlayer.api.model
             public DispatchSchema() {
                 AllowNewRegistrations = false;
                 Instanced = false;
-                RegistrationCap = (int)0;
+                RegistrationCap = 0;
                 // ExpirationDate holds the text "none" rather than null or an empty string. Code
                 // that reads this field must treat "none" as a sentinel, not as a date to parse.
                 ExpirationDate = "none";
                 ExternalConfig = "";
                 Enabled = false;
-                RegistrationCount = (int)0;
+                RegistrationCount = 0;
                 RegistrationResetDate = "";
             }
 
@@ -1204,7 +1204,7 @@ namespace TorsaNor.ScormContentPlayer.api.model
         /// </summary>
         public ActivityResultSchema() {
             ActivityProgressKnown = false;
-            Attempts = (int)0;
+            Attempts = 0;
             // ActivityCompletion, PreviousAttemptCompletion and ActivitySuccess are not declared
             // in this file. Enum.Parse throws ArgumentException if the named member does not
             // exist, so each string here must match a member of that enum, compared
@@ -1218,7 +1218,7 @@ namespace TorsaNor.ScormContentPlayer.api.model
             Suspended = false;
             Active = false;
             Included = false;
-            Ordinal = (int)0;
+            Ordinal = 0;
             SelectedChildren = false;
             RandomizedChildren = false;
         }     
