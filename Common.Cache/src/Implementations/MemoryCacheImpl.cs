@@ -41,9 +41,8 @@ namespace Common.Cache.Implementations
 
         public bool HasCacheEntry(string cacheKey)
         {
-            object val = null;
             // No key check here, so a null key is passed straight to TryGetValue.
-            return _mCache.TryGetValue(cacheKey, out val);
+            return _mCache.TryGetValue(cacheKey, out _);
         }
     }
 }
