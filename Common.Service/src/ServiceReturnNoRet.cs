@@ -94,8 +94,7 @@ namespace Common.Service
 
 			// Comparison goes through a temporary return so that both == overloads share the same
 			// hash-code rule.
-			var k = new ServiceReturnNoRet ( right );
-			return left == k;
+			return left == new ServiceReturnNoRet ( right );
 		}
 
 		/// <summary>
@@ -106,9 +105,8 @@ namespace Common.Service
 		/// <returns></returns>
 		public static bool operator != ( ServiceReturnNoRet left , System.Enum right )
 		{
-			var k = new ServiceReturnNoRet ( right );
 			// A null left makes the inner == false, so this returns true for null.
-			return !( left == k );
+			return !( left == new ServiceReturnNoRet ( right ) );
 		}
 
 		/// <summary>
