@@ -54,7 +54,7 @@ namespace MilaTor.Menus
             var subjectId = conversation.SubjectId;
             var thread = conversation;
             conversation = null;
-            conversation = (Conversation)await _viewModel.GetConversationById(subjectId) ?? thread;
+            conversation = await _viewModel.GetConversationById(subjectId) ?? thread;
             DrawMessages(conversation);
             RefreshView.IsRefreshing = false;
             _isRunning = false;
@@ -114,7 +114,7 @@ namespace MilaTor.Menus
                     ContentLayout.Children.Clear();
                     conversation = null;
                     // A failed reload (null) keeps and draws the thread already held.
-                    conversation = (Conversation)await _viewModel.GetConversationById(subjectId) ?? thread;
+                    conversation = await _viewModel.GetConversationById(subjectId) ?? thread;
                     DrawMessages(conversation);
                     RefreshView.IsRefreshing = false;
                 }
@@ -133,7 +133,7 @@ namespace MilaTor.Menus
             try
             {
                 var conversation = new Conversation();
-                return (Conversation) await _viewModel.GetConversationById(id);
+                return await _viewModel.GetConversationById(id);
             }
             catch (Exception ex)
             {

@@ -51,13 +51,13 @@ namespace MilaTor.Menus
             helpString.Spans.Add(new Span
             {
                 Text = "If you are still having problems using the Learning Center, please contact us at ",
-                TextColor = (Color)App.ColorDictionary[AppColor.TextPrimary]
+                TextColor = App.ColorDictionary[AppColor.TextPrimary]
             });
 
             var phoneNumberLink = new Span
             {
                 Text = "1-800-555-0100",
-                TextColor = (Color)App.ColorDictionary[AppColor.ColorPrimaryLight],
+                TextColor = App.ColorDictionary[AppColor.ColorPrimaryLight],
                 TextDecorations = TextDecorations.Underline
             };
             phoneNumberLink.GestureRecognizers.Add(new TapGestureRecognizer
@@ -71,13 +71,13 @@ namespace MilaTor.Menus
             helpString.Spans.Add(new Span
             {
                 Text = " Monday through Friday from 7:00 am to 6:00 pm CST, or email us at ",
-                TextColor = (Color)App.ColorDictionary[AppColor.TextPrimary]
+                TextColor = App.ColorDictionary[AppColor.TextPrimary]
             });
 
             var emailLink = new Span
             {
                 Text = "support@helpdesk.example",
-                TextColor = (Color)App.ColorDictionary[AppColor.ColorPrimaryLight],
+                TextColor = App.ColorDictionary[AppColor.ColorPrimaryLight],
                 TextDecorations = TextDecorations.Underline
             };
 
@@ -95,7 +95,7 @@ namespace MilaTor.Menus
             helpString.Spans.Add(new Span
             {
                 Text = " Fusce consequat quam ligula, accumsan eleifend ante consequat sit amet.",
-                TextColor = (Color)App.ColorDictionary[AppColor.ColorTransparent]
+                TextColor = App.ColorDictionary[AppColor.ColorTransparent]
             });
 
 
