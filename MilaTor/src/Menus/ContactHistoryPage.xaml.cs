@@ -509,8 +509,7 @@ namespace MilaTor.Menus
                 {
                     // The server call uses the subject id stored on the button. That id is the
                     // same one used to open the full conversation.
-                    bool success = await _viewModel.DeleteMessage(id);
-                    isDeleted = success;
+                    isDeleted = await _viewModel.DeleteMessage(id);
                 }
                 else
                 {

@@ -209,7 +209,6 @@ namespace MilaTor.Menus
                         newqa.TrainingCoordinatorId = recipient.Id;
                         // The chosen course name is sent as the subject of the new conversation.
                         var select = SubjectPicker.PickerObject.SelectedItem.ToString();
-                        var convo = new Conversation();
                         var newresponse = await _viewModel.SendMessage(select, newqa);
                         if (newresponse == null) throw new Exception(_viewModel.ErrorMessage);
                         currentConversation = newresponse;
@@ -313,7 +312,6 @@ namespace MilaTor.Menus
 
                 FullLayout.Children.Remove(notificationCard);
                 notificationCard = null;
-                var theStack = Navigation.NavigationStack;
                 var count = Navigation.NavigationStack.Count();
                 if (count > 0)
                 {

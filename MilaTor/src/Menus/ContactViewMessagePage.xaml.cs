@@ -132,7 +132,6 @@ namespace MilaTor.Menus
         {
             try
             {
-                var conversation = new Conversation();
                 return await _viewModel.GetConversationById(id);
             }
             catch (Exception ex)

@@ -224,11 +224,9 @@ namespace MilaTor.Menus
                                 PageLayout.Children.Remove(notificationCard);
                             }
 
-                            double width = PageLayout.Width;    
-                            double height = PageLayout.Height;  
                             // The card is sized from the current layout, not from the display
                             // values captured at startup.
-                            NotificationCardView notyCard = DrawNotificationCard(height, width, NotificationType.Unauthorized, NotificationMessage.ImproperCredentials, "Dismiss", CardButton1Clicked);
+                            NotificationCardView notyCard = DrawNotificationCard(PageLayout.Height, PageLayout.Width, NotificationType.Unauthorized, NotificationMessage.ImproperCredentials, "Dismiss", CardButton1Clicked);
                             this.notificationCard = notyCard.overlay;
                             PageLayout.Children.Add(this.notificationCard);
                         }

@@ -116,8 +116,7 @@ namespace MilaTor.Menus
                 {
                     var task = Task.Run(async () =>
                     {
-                        var jsonGuides = await _viewModel.GetUserGuides();
-                        return guides = jsonGuides;
+                        return guides = await _viewModel.GetUserGuides();
                     });
 
                     await task.ContinueWith(t =>
@@ -127,7 +126,6 @@ namespace MilaTor.Menus
                         // or one with fewer than two guides skips the update.
                         if (task.IsCompleted && guides != null && guides.Items.Count > 1)
                         {
-                            var test = guides.Items.Count;
                             var guidesArr = guides.Items.ToArray();
                             // Uses the second guide in the collection.
                             var url = guidesArr[1].Url;
