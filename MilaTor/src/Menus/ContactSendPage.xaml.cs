@@ -66,15 +66,15 @@ namespace MilaTor.Menus
 
             // The children are taken out and re-added so the custom title bar with the Send button
             // sits above the XAML content.
-            var c = PageLayout.Children.ToArray();
+            var layoutChildren = PageLayout.Children.ToArray();
             PageLayout.Children.Clear();
 
             var title = TextButtonBackTitleView(Title, "Send");
             title.textButton.Clicked += SendButtonClicked;
             PageLayout.Children.Add(title.view);
-            for (int i = 0; i < c.Length; i++)
+            for (int i = 0; i < layoutChildren.Length; i++)
             {
-                PageLayout.Children.Add(c[i]);
+                PageLayout.Children.Add(layoutChildren[i]);
             }
 
            
@@ -340,9 +340,9 @@ namespace MilaTor.Menus
 
 
             }
-            catch (Exception teste)
+            catch (Exception ex)
             {
-                Console.WriteLine(teste.Message);
+                Console.WriteLine(ex.Message);
             }
         }
 

@@ -243,12 +243,12 @@ namespace MilaTor.Menus
 
             // Builds the first character followed by one '*' for each remaining character, so
             // "jdoe" becomes "j***". A single-character entry gets no stars.
-            var str = "";
+            var stars = "";
             for (var i = 1; i < UserEntry.Text.Length; i++)
             {
-                str += "*";
+                stars += "*";
             }
-            var symbol = UserEntry.Text[0].ToString() + str;
+            var maskedName = UserEntry.Text[0].ToString() + stars;
 
             UserEntry.IsReadOnly = true;
             UserEntry.Opacity = 0.5;
@@ -261,7 +261,7 @@ namespace MilaTor.Menus
             {
                 // This label text is set even though the row is hidden and disabled just below.
                 // Only rows with a redacted value are ever shown.
-                EmailCheckLabel.Text = "Email: " + symbol + "@e****.com";
+                EmailCheckLabel.Text = "Email: " + maskedName + "@e****.com";
 
                 EmailCheckLabel.IsEnabled = false;
                 EmailCheckLabel.IsVisible = false;

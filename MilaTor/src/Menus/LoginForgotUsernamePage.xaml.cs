@@ -111,7 +111,7 @@ namespace MilaTor.Menus
                             // Something is wrong with the server. It probably went down.
                             if (notificationCard != null) { FullLayout.Children.Remove(notificationCard); }
 
-                            var yes = DrawNotificationCard(
+                            var card = DrawNotificationCard(
                                 FullLayout.Height,
                                 FullLayout.Width,
                                 MilaTor.Resources.NotificationType.ConnectionError,
@@ -119,7 +119,7 @@ namespace MilaTor.Menus
                                 "Dismiss",
                                 CardButton1Dismiss);
 
-                            notificationCard = yes.overlay;
+                            notificationCard = card.overlay;
                             FullLayout.Children.Add(notificationCard);
                             _isRunning = false;
                             return;
@@ -130,7 +130,7 @@ namespace MilaTor.Menus
                         // We are not connected so warn the user.
                         if (notificationCard != null) { FullLayout.Children.Remove(notificationCard); }
 
-                        var yes = DrawNotificationCard(
+                        var card = DrawNotificationCard(
                             FullLayout.Height,
                             FullLayout.Width,
                             MilaTor.Resources.NotificationType.Warning,
@@ -138,7 +138,7 @@ namespace MilaTor.Menus
                             "Dismiss",
                             CardButton1Dismiss);
 
-                        notificationCard = yes.overlay;
+                        notificationCard = card.overlay;
                         FullLayout.Children.Add(notificationCard);
                         _isRunning = false;
                         return;
@@ -190,27 +190,27 @@ namespace MilaTor.Menus
                 //notification card
                 if (notificationCard != null) { FullLayout.Children.Remove(notificationCard); }
 
-                var yes2 = CreateNotificationCard(tempTitle, errorMessage, "Dismiss", "", "");
-                notificationCard = yes2.overlay;
-                AbsoluteLayout.SetLayoutFlags(yes2.card, AbsoluteLayoutFlags.PositionProportional);
+                var resultCard = CreateNotificationCard(tempTitle, errorMessage, "Dismiss", "", "");
+                notificationCard = resultCard.overlay;
+                AbsoluteLayout.SetLayoutFlags(resultCard.card, AbsoluteLayoutFlags.PositionProportional);
                 // X = 0.5 is proportional, so the card is centred horizontally at the top. Width
                 // and height stay absolute, e.g. a 400 x 800 page gives a 390 x about 177.8 card.
-                AbsoluteLayout.SetLayoutBounds(yes2.card, new Rectangle(0.5, 0, _notyWidth, _notyHeight));
+                AbsoluteLayout.SetLayoutBounds(resultCard.card, new Rectangle(0.5, 0, _notyWidth, _notyHeight));
 
-                AbsoluteLayout.SetLayoutFlags(yes2.overlay, AbsoluteLayoutFlags.All);
+                AbsoluteLayout.SetLayoutFlags(resultCard.overlay, AbsoluteLayoutFlags.All);
                 // The overlay fills the whole AbsoluteLayout so it sits over the form while the
                 // card is shown.
-                AbsoluteLayout.SetLayoutBounds(yes2.overlay, new Rectangle(0, 0, 1, 1));
+                AbsoluteLayout.SetLayoutBounds(resultCard.overlay, new Rectangle(0, 0, 1, 1));
 
                 // After a success, dismissing the card goes back to the login page. After a
                 // failure it only closes the card, so the user can correct the address.
                 if (_viewModel.RequestSent) 
                 {
-                    yes2.button1.Clicked += CardButton1Success;
+                    resultCard.button1.Clicked += CardButton1Success;
                 }
                 else 
                 {
-                    yes2.button1.Clicked += CardButton1Dismiss;
+                    resultCard.button1.Clicked += CardButton1Dismiss;
                 }
                 
                 FullLayout.Children.Add(notificationCard);

@@ -14,13 +14,13 @@ namespace MilaTor.Menus {
 
 			// Snapshot the XAML children before clearing, so the title view goes first and the
 			// original content is re-added below it in order.
-			View[] Temp = PageLayout.Children.ToArray();
+			View[] layoutChildren = PageLayout.Children.ToArray();
 			PageLayout.Children.Clear();
 
 			PageLayout.Children.Add(SimpleMenuTitleView(this.Title));
 
-			for(int i = 0; i < Temp.Length; i++) {
-				PageLayout.Children.Add(Temp[i]);
+			for(int i = 0; i < layoutChildren.Length; i++) {
+				PageLayout.Children.Add(layoutChildren[i]);
 			}
 		}
 

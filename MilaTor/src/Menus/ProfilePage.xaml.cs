@@ -39,15 +39,15 @@ namespace MilaTor.Menus
                 PasswordEntry2.Margin = new Thickness(10);
 			}
 
-			View[] temp = PageLayout.Children.ToArray();
+			View[] layoutChildren = PageLayout.Children.ToArray();
             PageLayout.Children.Clear();
 
             var logoView = SimpleMenuTitleView(Title);
             PageLayout.Children.Add(logoView);
 
-            for (int i = 0; i < temp.Length; i++)
+            for (int i = 0; i < layoutChildren.Length; i++)
             {
-                PageLayout.Children.Add(temp[i]);
+                PageLayout.Children.Add(layoutChildren[i]);
             }
 
             BindingContext = _viewModel = new ProfileEditViewModel();
@@ -86,15 +86,15 @@ namespace MilaTor.Menus
 
             // The XAML children are copied out, cleared and re-added so the title view built from
             // Title sits first in PageLayout, above every control declared in markup.
-            View[] temp = PageLayout.Children.ToArray();
+            View[] layoutChildren = PageLayout.Children.ToArray();
             PageLayout.Children.Clear();
 
             var logoView = SimpleMenuTitleView(Title);
             PageLayout.Children.Add(logoView);
 
-            for (int i = 0; i < temp.Length; i++)
+            for (int i = 0; i < layoutChildren.Length; i++)
             {
-                PageLayout.Children.Add(temp[i]);
+                PageLayout.Children.Add(layoutChildren[i]);
             }
 
             // A null user still gets a working view model, so bindings resolve, and the problem

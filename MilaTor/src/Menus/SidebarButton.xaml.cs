@@ -58,14 +58,14 @@ namespace MilaTor.Menus
         }
 
         /// <summary>
-        /// Stays -1 until the constructor assigns num.
+        /// Stays -1 until the constructor assigns the given id.
         /// </summary>
         public int id = -1;
 
-        public SidebarButton(int num, string text, string image = "")
+        public SidebarButton(int id, string text, string image = "")
         {
             InitializeComponent();
-            id = num;
+            this.id = id;
             buttonText.Text = text;
             buttonImage.Source = image;
         }

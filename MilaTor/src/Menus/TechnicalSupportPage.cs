@@ -198,7 +198,7 @@ namespace MilaTor.Menus
             {
                 // Throws UriFormatException if the string is not an absolute URI. This happens
                 // before the try block, so that exception is not caught there.
-                var tuuri = new Uri(url);
+                var uri = new Uri(url);
 
                 try
                 {
