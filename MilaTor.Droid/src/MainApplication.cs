@@ -213,8 +213,8 @@ namespace MilaTor.Droid
                     // Next(1, 9999) yields 1 to 9998, so each message usually gets its own slot.
                     // If two messages draw the same id, the later one replaces the earlier.
                     var rnd = new Random();
-                    var num = rnd.Next(1, 9999);
-                    notificationManager.Notify(num, builder.Build());
+                    var notificationId = rnd.Next(1, 9999);
+                    notificationManager.Notify(notificationId, builder.Build());
                 }
                 catch (Exception ex)
                 {

@@ -41,7 +41,7 @@ namespace MilaTor.Droid.Activities
 #endif
                 base.OnCreate(savedInstanceState);
                 var stringUrl = Intent.GetStringExtra("data");
-                var defaultWebbrowser = Intent.GetBooleanExtra("isCourse", true);
+                var isCourse = Intent.GetBooleanExtra("isCourse", true);
                 
                 backButton = FindViewById<Android.Widget.Button>(Resource.Id.BackButton);
                 web_view = FindViewById<WebView>(Resource.Id.web_view);
@@ -56,7 +56,7 @@ namespace MilaTor.Droid.Activities
                 web_view.SetWebViewClient(new LaunchWebViewClient(this));
                 web_view.SetWebChromeClient(new LaunchWebChromeClient());
 
-                if (!defaultWebbrowser)
+                if (!isCourse)
                 {
                     backButton.Click += (object sender, System.EventArgs e) =>
                     {
