@@ -24,8 +24,6 @@ namespace MilaTor.Droid.Render
         {
             base.OnElementChanged(e);
 
-            var newElement = e.NewElement;
-
 #if DEBUG
             // Web content can be inspected by an attached debugger only in debug builds.
             WebView.SetWebContentsDebuggingEnabled(true);
