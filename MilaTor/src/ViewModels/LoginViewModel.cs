@@ -156,12 +156,12 @@ namespace MilaTor.ViewModels
                 //get token
                 TokenBuilder.CurrentPassword = Password;
                 TokenBuilder.CurrentUsername = Username;
-                var tqkResponse = await TokenBuilder.SetOrGetTokenAsync();
+                var tokenResponse = await TokenBuilder.SetOrGetTokenAsync();
 
                 // IsBusy is cleared on each exit path by hand because there is no finally block.
-                if (tqkResponse.IsError)
+                if (tokenResponse.IsError)
                 {
-                    _systemMesage = tqkResponse.Error;
+                    _systemMesage = tokenResponse.Error;
                     IsBusy = false;
                     return false;
                 }
@@ -278,12 +278,12 @@ namespace MilaTor.ViewModels
             var returnCode = await IsServerReachableAndRunning();
 
             Console.WriteLine("Can Connect: " + returnCode.ToString());
-            // first grab the tqkresponse
+            // first grab the token response
 
             var _tokenBuilder = ConfigurationConstants.DI.GetService<ITokenBuilder>();
             _tokenBuilder.CurrentUsername = "<dev-username>";
             _tokenBuilder.CurrentPassword = "<dev-password>";
-            var tqkResponse = await _tokenBuilder.SetOrGetTokenAsync();
+            var tokenResponse = await _tokenBuilder.SetOrGetTokenAsync();
             await _tokenBuilder.CurrentUserDetailsAsync();
 
 
@@ -298,16 +298,16 @@ namespace MilaTor.ViewModels
         /// </summary>
         public async Task<bool> IsServerReachableAndRunning()
         {
-            var test = CrossConnectivity.Current;
+            var connectivity = CrossConnectivity.Current;
 
             // first we check if we are connected to wifi, cell, etc
-            if (!test.IsConnected)
+            if (!connectivity.IsConnected)
             {
                 return false;
             }
             // now that we know we actually have network access, we ping the rest, which makes the 
             // timeout more aggressive
-            return await test.IsRemoteReachable("https://dev.identity.api.training.example", 443, 5000);
+            return await connectivity.IsRemoteReachable("https://dev.identity.api.training.example", 443, 5000);
         }
     }
 }

@@ -154,11 +154,11 @@ namespace MilaTor.ViewModels
 
                 // The token is requested through the TokenBuilder property; this gives a token for
                 // the new password only if the container returns the same builder each time.
-                var tqkresponse = await TokenBuilder.SetOrGetTokenAsync();
+                var tokenResponse = await TokenBuilder.SetOrGetTokenAsync();
 
-                if (tqkresponse.IsError)
+                if (tokenResponse.IsError)
                 {
-                    _errorMessage = tqkresponse.Error;
+                    _errorMessage = tokenResponse.Error;
                     return;
                 }
             }
