@@ -160,7 +160,7 @@ namespace MilaTor.Scripts
         /// </summary>
         public async Task<List<CourseItem>> GetCourseList()
         {
-            string authToken = "";
+            string responseJson = "";
 
             AppServerResponse response = new AppServerResponse();
 
@@ -173,11 +173,11 @@ namespace MilaTor.Scripts
 
                 if (_response.IsSuccessStatusCode)
                 {
-                    authToken = await _response.Content.ReadAsStringAsync();
+                    responseJson = await _response.Content.ReadAsStringAsync();
 
-                    Console.WriteLine(authToken);
+                    Console.WriteLine(responseJson);
 
-                    response = JsonConvert.DeserializeObject<AppServerResponse>(authToken);
+                    response = JsonConvert.DeserializeObject<AppServerResponse>(responseJson);
 
                     Console.WriteLine(response.courses.Count);
 

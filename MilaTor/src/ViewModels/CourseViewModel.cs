@@ -250,9 +250,9 @@ namespace MilaTor.ViewModels
                 ct.ThrowIfCancellationRequested();
                 if (result.NoErrors && result.StatusEquals(Common.Service.Constants.RetValEnum.SUCCESS))
                 {
-                    var course1 = result.Return;
+                    var courses = result.Return;
                     IsBusy = false;
-                    return course1;
+                    return courses;
                 }
 
                 Error = BaseErrorException.GetExceptionErrors(result.GetErrors());

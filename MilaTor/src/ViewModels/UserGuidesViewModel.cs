@@ -106,9 +106,9 @@ namespace MilaTor.ViewModels
                 ServiceReturn<GuideInfoCollectionReource> ret = await TrainingService.GetGuideInfoAsync();
                 if (ret.NoErrors)
                 {
-                    GuideInfoCollectionReource url = ret.Return;
+                    GuideInfoCollectionReource guides = ret.Return;
                     IsBusy = false;
-                    return url;
+                    return guides;
                 }
                 else
                 {
