@@ -154,8 +154,6 @@ namespace MilaTor.ViewModels
                 //Check to see if the request was a success
                 if (serviceReturn.NoErrors && serviceReturn.StatusEquals(RetValEnum.Success))
                 {
-                    var payload = serviceReturn.Return;
-
                     IsBusy = false;
 
                     return serviceReturn.Return;
@@ -201,8 +199,6 @@ namespace MilaTor.ViewModels
 
                 if (serviceReturn.NoErrors && serviceReturn.StatusEquals(RetValEnum.Success))
                 {
-                    var payload = serviceReturn.Return;
-
                     IsBusy = false;
 
                     return serviceReturn.Return;
@@ -287,7 +283,6 @@ namespace MilaTor.ViewModels
                 //Check to see if the request was a success
                 if (serviceReturn.NoErrors && serviceReturn.StatusEquals(RetValEnum.Success))
                 {
-                    var payload = serviceReturn.Return;
                     IsBusy = false;
                     return serviceReturn.Return;
                 }

@@ -80,7 +80,6 @@ namespace MilaTor.ViewModels
                 //Check to see if the request was a success
                 if (serviceReturn.NoErrors && serviceReturn.StatusEquals(RetValEnum.Success))
                 {
-                    var payload = serviceReturn.Return;
                     IsBusy = false;
                     return serviceReturn.Return;
                 }

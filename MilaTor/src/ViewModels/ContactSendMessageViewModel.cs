@@ -169,11 +169,10 @@ namespace MilaTor.ViewModels
 
             // Probes port 443 with a 5000 ms timeout, so this can wait up to about five seconds
             // before it returns false.
-            var result = await connectivity.IsRemoteReachable(
+            return await connectivity.IsRemoteReachable(
                 "https://dev.identity.api.training.example",
                 443,
                 5000);
-            return result;
         }
     }
 }

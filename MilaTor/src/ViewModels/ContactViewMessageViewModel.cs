@@ -102,11 +102,7 @@ namespace MilaTor.ViewModels
                 // outcome falls through and records the service errors.
                 if (result.NoErrors && result.StatusEquals(Common.Service.Constants.RetValEnum.SUCCESS))
                 {
-                    // The new instance is replaced at once by result.Return, so the caller gets
-                    // whatever the service returned.
-                    var conversation = new Conversation();
-                    conversation = result.Return;
-                    return conversation;
+                    return result.Return;
                 }
 
                 ErrorMessage = BaseErrorException.GetExceptionErrors(result.GetErrors());

@@ -180,9 +180,7 @@ namespace MilaTor.ViewModels
 
                 // Asks for pending enrollments only; completed ones are loaded by CourseViewModel
                 // instead.
-                var state = EnrollmentStateEnum.PENDING;
-
-                var result = await TrainingService.GetCurrentUsersEnrollmentsAsync(state);
+                var result = await TrainingService.GetCurrentUsersEnrollmentsAsync(EnrollmentStateEnum.PENDING);
 
                 ct.ThrowIfCancellationRequested();
                 // An empty list is treated as a failure: it sets Error from result.GetErrors(),

@@ -356,8 +356,7 @@ namespace MilaTor.ViewModels
 
                 // Asks for completed enrollments, unlike CourseDetailPageViewModel, which loads
                 // pending ones.
-                TrainingSystem.Domain.Models.EnrollmentStateEnum enrollmentStateEnum = EnrollmentStateEnum.COMPLETED;
-                var result = await Training.GetCurrentUsersEnrollmentsAsync(enrollmentStateEnum);
+                var result = await Training.GetCurrentUsersEnrollmentsAsync(EnrollmentStateEnum.COMPLETED);
 
                 ct.ThrowIfCancellationRequested();
                 if (result.NoErrors &&

@@ -133,8 +133,7 @@ namespace MilaTor.ViewModels
                 }
 
                 var userResponse = await UserService.GetRedactedIdentityAsync(searchString);
-                var userNotPooled = userResponse;
-                if (userNotPooled.NoErrors && userNotPooled.StatusEquals(RetValEnum.Successful))
+                if (userResponse.NoErrors && userResponse.StatusEquals(RetValEnum.Successful))
                 {
 
                     // A match counts as found only if it has an email or a phone to send a PIN to;
@@ -158,7 +157,7 @@ namespace MilaTor.ViewModels
                 else
                 {
                     // The error text is built but not shown; only RedactedUserFound changes.
-                    var errorReturn = BaseErrorException.GetExceptionErrors(userNotPooled.GetErrors());
+                    var errorReturn = BaseErrorException.GetExceptionErrors(userResponse.GetErrors());
                     RedactedUserFound = false;
                 }
             }
