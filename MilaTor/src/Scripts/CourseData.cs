@@ -121,8 +121,7 @@ namespace MilaTor.Scripts
             else
                 CompletionDate = "--";
 
-            string launch = enrollment.EnrollmentValues.Where(e => e.Key == "ScormPlayer").FirstOrDefault().Value;
-            LaunchUrl = launch;
+            LaunchUrl = enrollment.EnrollmentValues.Where(e => e.Key == "ScormPlayer").FirstOrDefault().Value;
 
             string downloadLink = enrollment.EnrollmentValues.Where(e => e.Key == "ScormPackage").FirstOrDefault().FileDownloadContext.LocationUri;
             DownloadZip = downloadLink;
