@@ -6,7 +6,6 @@ using TrainingSystem.Domain.Models;
 using TrainingSystem.Domain.Services.Training;
 using TrainingSystem.Domain.Services.User;
 using Common.Configuration;
-using System.Collections.Generic;
 using TrainingSystem.Domain.Client.TokenConstruction.Interfaces;
 using Microsoft.Extensions.DependencyInjection;
 using static Common.Service.Constants;
