@@ -107,7 +107,7 @@ namespace TrainingSystem.Domain.Configuration.DIConfigs
             serviceCollection.AddTransient<IMultiUserRepositoryWithSelector>((sp) =>
             {
                 IUserRepository[] repos = {
-                    new MobileUserRepository(new SqlLiteCache(cacheConn.Value, this, 10, true), new WebAPIUserRepository())
+                    new MobileUserRepository(new SqlLiteCache(cacheConn.Value, this, CacheConstants.DEFAULT_CACHE_TIMEOUT_IN_SECONDS, true), new WebAPIUserRepository())
                 };
 
                 return new MultiUserRepository(repos);
@@ -116,7 +116,7 @@ namespace TrainingSystem.Domain.Configuration.DIConfigs
             serviceCollection.AddTransient<IMultiTrainingRepositoryWithSelector>((sp) =>
             {
                 ITrainingRepository[] repos = {
-                    new MobileTrainingRepository(new SqlLiteCache(cacheConn.Value, this, 10, true), new WebAPIAndScormEngineTrainingRepository())
+                    new MobileTrainingRepository(new SqlLiteCache(cacheConn.Value, this, CacheConstants.DEFAULT_CACHE_TIMEOUT_IN_SECONDS, true), new WebAPIAndScormEngineTrainingRepository())
                 };
 
                 return new MultiTrainingRepository(repos);

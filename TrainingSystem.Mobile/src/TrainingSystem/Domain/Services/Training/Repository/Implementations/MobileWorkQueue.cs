@@ -54,7 +54,7 @@ namespace TrainingSystem.Domain.Services.Training.Repository.Implementations
         {
             return Policy.Handle<HttpRequestException>()
                                         .OrResult<HttpResponseMessage>(r => HTTP_STATUS_CODES_WORTH_RETRYING.Contains(r.StatusCode))
-                                        .WaitAndRetryAsync(3, retry => TimeSpan.FromSeconds(30));
+                                        .WaitAndRetryAsync(NUMBER_OF_RETRIES_ON_MOBILE_REQUEST, retry => TimeSpan.FromSeconds(RETRY_MOBILE_REQUEST_IN_SECONDS));
         }
 
         public void ProcessWork(CancellationToken cancellationToken)
