@@ -331,7 +331,7 @@ namespace TrainingSystem.Domain.Services.Training
 				}
 				courseToFind.SiteId = siteId;
 
-				IEnumerable<Course> list = await ( (ITrainingRepository)this._repository ).FindCoursesAsync( courseToFind, user, searchTypeEnum, pagingContext ).ConfigureAwait( false );
+				IEnumerable<Course> list = await this._repository.FindCoursesAsync( courseToFind, user, searchTypeEnum, pagingContext ).ConfigureAwait( false );
 
 				return new ServiceReturn<IEnumerable<Course>>( Constants.RetValEnum.Ok, list);
 			}
@@ -441,7 +441,7 @@ namespace TrainingSystem.Domain.Services.Training
 
 				AuthUser user = await this.GetCurrentUserAsync();
 
-				IEnumerable<Enrollment> list = await ( (ITrainingRepository)this._repository ).FindEnrollmentsAsync ( enrolllentUseToFind, user, stateFilter, searchTypeEnum, pagingContext ).ConfigureAwait( false );
+				IEnumerable<Enrollment> list = await this._repository.FindEnrollmentsAsync ( enrolllentUseToFind, user, stateFilter, searchTypeEnum, pagingContext ).ConfigureAwait( false );
 
 				return new ServiceReturn<IEnumerable<Enrollment>>( Constants.RetValEnum.Ok, null ){ Return = list };
 			}
@@ -463,7 +463,7 @@ namespace TrainingSystem.Domain.Services.Training
 			{
 				AuthUser user = await this.GetCurrentUserAsync().ConfigureAwait( false );
 
-				IEnumerable<Enrollment> list = await ( (ITrainingRepository)this._repository ).FindEnrollmentsAsync
+				IEnumerable<Enrollment> list = await this._repository.FindEnrollmentsAsync
 				(
 					new Enrollment {StudentId = user.Id},
 					user,
