@@ -877,8 +877,7 @@ namespace TrainingSystem.Domain.Services.Training
 					throw new OperationException( "User not authorized for this action." );
 				}
 
-				string courseId;
-				courseId = request.CourseId;
+				string courseId = request.CourseId;
 				GlobalCourse course = await this._repository.GetGlobalCourse( courseId );
 				if (course == null)
 				{
