@@ -86,13 +86,13 @@ namespace TrainingSystem.Domain.Services.Training
 			}
 			catch (Exception e)
 			{
-				var o = new ServiceReturn<GuideInfoCollectionReource>(
+				var ret = new ServiceReturn<GuideInfoCollectionReource>(
 						Constants.RetValEnum.Error,
 						null
 					);
 
-				this.HandleError( e, o );
-				return o;
+				this.HandleError( e, ret );
+				return ret;
 			}
 		}
 
