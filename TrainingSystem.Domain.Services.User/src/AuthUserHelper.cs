@@ -146,7 +146,7 @@ namespace TrainingSystem.Domain.Services.User {
         public static Boolean UserInLegacyTables(Int32? siteId) {
             // Only site ID 4 is stored in the legacy tables. Null, as well as every other site,
             // returns false.
-            if (siteId != null && siteId == 4) {
+            if (siteId != null && siteId == UserServiceConstants.SITE_ID_TRAINING_ON_DEMAND) {
                 return true;
             } else {
                 return false;
@@ -166,7 +166,7 @@ namespace TrainingSystem.Domain.Services.User {
             // && binds tighter than ||, so this reads (siteId != null && siteId == 6) || siteId ==
             // 7; a null siteId compares unequal to 7 and yields false, so the default call with no
             // argument returns false.
-            if (siteId != null && siteId == 6 || siteId == 7) {
+            if (siteId != null && siteId == UserServiceConstants.SITE_ID_SMS || siteId == UserServiceConstants.SITE_ID_ENCOMPASS) {
                 return true;
             } else {
                 return false;
