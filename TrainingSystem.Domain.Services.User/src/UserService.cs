@@ -318,22 +318,22 @@ namespace TrainingSystem.Domain.Services.User
         /// <returns>The Group Resources of the current user.</returns>
         public async Task<ServiceReturn<IEnumerable<GroupResource>>> GetCurrentUserGroupResourcesAsync()
         {
-            ServiceReturn<AuthUser> ret1 = await GetCurrentUserAsync();
+            ServiceReturn<AuthUser> userRet = await GetCurrentUserAsync();
             ServiceReturn<IEnumerable<GroupResource>> ret = new ServiceReturn<IEnumerable<GroupResource>>(Constants.RetValEnum.Error);
 
             // Finish computing the return value.
             try
             {
                 // Ensure the current user was retrieved.
-                if (!ret1.StatusEquals(Constants.RetValEnum.Success))
+                if (!userRet.StatusEquals(Constants.RetValEnum.Success))
                 {
                     // Errors from the failed user lookup are carried into this exception so the
                     // caller sees why the group could not be resolved.
-                    throw new OperationException("Error getting curent AuthUser.", ret1.GetErrors());
+                    throw new OperationException("Error getting curent AuthUser.", userRet.GetErrors());
                 }
 
                 // Get the Group Resources of the current user
-                ret = await GetGroupResourcesAsync(ret1.Return.GroupId);
+                ret = await GetGroupResourcesAsync(userRet.Return.GroupId);
             }
 
             // If unhandled exception.
@@ -388,20 +388,20 @@ namespace TrainingSystem.Domain.Services.User
         /// <returns>The user group that the currently logged in user is a part of.</returns>
         public async Task<ServiceReturn<Group>> GetCurrentUserGroupAsync()
         {
-            ServiceReturn<AuthUser> ret1 = await GetCurrentUserAsync();
+            ServiceReturn<AuthUser> userRet = await GetCurrentUserAsync();
             ServiceReturn<Group> ret = new ServiceReturn<Group>(Constants.RetValEnum.Error);
 
             // Finish computing the return value.
             try
             {
                 // Ensure the current user was retrieved.
-                if (!ret1.StatusEquals(Constants.RetValEnum.Success))
+                if (!userRet.StatusEquals(Constants.RetValEnum.Success))
                 {
-                    throw new OperationException("Error getting curent AuthUser.", ret1.GetErrors());
+                    throw new OperationException("Error getting curent AuthUser.", userRet.GetErrors());
                 }
 
                 // Get the group of the current user
-                ret = await GetGroupAsync(ret1.Return.GroupId);
+                ret = await GetGroupAsync(userRet.Return.GroupId);
             }
 
             // If unhandled exception.
@@ -895,11 +895,11 @@ namespace TrainingSystem.Domain.Services.User
             {
                 // With no id passed, the current user decides; if that lookup fails or the id is
                 // empty, the check below routes the call to legacy.
-                ServiceReturn<AuthUser> ret1 = GetCurrentUser();
+                ServiceReturn<AuthUser> userRet = GetCurrentUser();
 
-                if (ret1.Successful && userRepositoryToCheck != null)
+                if (userRet.Successful && userRepositoryToCheck != null)
                 {
-                    userIdToCheck = ret1.Return?.Id;
+                    userIdToCheck = userRet.Return?.Id;
                 }
             }
 
