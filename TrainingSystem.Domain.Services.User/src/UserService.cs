@@ -596,18 +596,18 @@ namespace TrainingSystem.Domain.Services.User
         {
             // Each validator is set only when its attribute is present, and the checks below read
             // Valid only after HasAttribute is true, so a null validator is never read.
-            AbstractValidatorMask cellValidator = null;
-            AbstractValidatorMask homeValidator = null;
+            AbstractValidatorMask businessPhoneValidator = null;
+            AbstractValidatorMask cellPhoneValidator = null;
 
             // Check for a valid phone number.
             if (toFind.HasAttribute(UserAttributeEnum.BusinessPhoneNumber))
             {
-                cellValidator = MaskBuilder<PhoneValidatorMask>.Validate(
+                businessPhoneValidator = MaskBuilder<PhoneValidatorMask>.Validate(
                     toFind.AttributeValue(UserAttributeEnum.BusinessPhoneNumber));
 
-                if (!cellValidator.Valid)
+                if (!businessPhoneValidator.Valid)
                 {
-                    errorString += cellValidator.ValidationErrorsString;
+                    errorString += businessPhoneValidator.ValidationErrorsString;
                 }
             }
 
@@ -615,12 +615,12 @@ namespace TrainingSystem.Domain.Services.User
             // Check for a valid phone number.
             if (toFind.HasAttribute(UserAttributeEnum.CellPhoneNumber))
             {
-                homeValidator = MaskBuilder<PhoneValidatorMask>.Validate(
+                cellPhoneValidator = MaskBuilder<PhoneValidatorMask>.Validate(
                         toFind.AttributeValue(UserAttributeEnum.CellPhoneNumber));
 
-                if (!homeValidator.Valid)
+                if (!cellPhoneValidator.Valid)
                 {
-                    errorString += homeValidator.ValidationErrorsString;
+                    errorString += cellPhoneValidator.ValidationErrorsString;
                 }
             }
 
@@ -631,8 +631,8 @@ namespace TrainingSystem.Domain.Services.User
                 !string.IsNullOrEmpty(toFind.FirstName))
             {
                 // Check a phone number providied and associated with a group. Validation template for other info should not go to the front-end.
-                if ((toFind.HasAttribute(UserAttributeEnum.BusinessPhoneNumber) && cellValidator.Valid) ||
-                    (toFind.HasAttribute(UserAttributeEnum.CellPhoneNumber) && homeValidator.Valid))
+                if ((toFind.HasAttribute(UserAttributeEnum.BusinessPhoneNumber) && businessPhoneValidator.Valid) ||
+                    (toFind.HasAttribute(UserAttributeEnum.CellPhoneNumber) && cellPhoneValidator.Valid))
                 {
                     // Ensure there is a group.
                     if (!string.IsNullOrEmpty(toFind.GroupId))
