@@ -1,8 +1,4 @@
-//----------------------
-// Written by hand in the shape of the NSwag v13.2.5.0 clients (clientBaseClass BaseClient,
-// useHttpClientCreationMethod, exceptionClass ApiException): the repository has no OpenAPI document
-// to generate from. Routes are {BaseUrl}/{Action}, id parameters in the path, other values in the query.
-//----------------------
+// Routes are {BaseUrl}/{Action}, id parameters in the path, other values in the query.
 
 using System.Collections.ObjectModel;
 using System.Net.Http;
